@@ -1,0 +1,76 @@
+namespace DorvoFen
+{
+    using CallBizDTO;
+    using HelperCommon;
+    using System;
+    using System.Collections.Generic;
+
+    public class CommunicationManager
+    {
+        /// <summary>
+        /// Builds one SMS body from the call's answered steps and sends it to every distribution
+        /// entry, then logs one DistributionsList row per recipient; always returns true, even when
+        /// every send failed.
+        /// </summary>
+        public bool SendSMS_Call(CustomerDistribution[] To, Call CallMessage)
+        {
+            List<string> list = new List<string>();
+            foreach (CallStep step in CallMessage.CallSteps)
+            {
+                // Steps missing either a question or an answer add nothing to the message.
+                if (step.QuestionID.HasValue && step.AnswerID.HasValue)
+                {
+                    // Answer ID 0x1b (27) takes its text from FreeAnswerDetails instead of the
+                    // answer's stored value.
+                    if (step.QuestionAnswer.idxAnswer.ID == 0x1b)
+                    {
+                        list.Add(step.FreeAnswerDetails);
+                    }
+                    else
+                    {
+                        list.Add(step.QuestionAnswer.idxAnswer.txtValue);
+                    }
+                }
+            }
+            List<DistributionsList> dl = new List<DistributionsList>();
+            foreach (CustomerDistribution distribution in To)
+            {
+                string str = DistributionCommunication.SenedSMS("CallBiz", "2010", distribution.DistributionValue, list.ToArray());
+                DistributionsList item = new DistributionsList();
+                item.DistributionType = 3;
+                item.Call = CallMessage;
+                item.SendDate = new DateTime?(DateTime.Now);
+                // Only the exact string "OK" counts as sent; any other reply is stored as the
+                // remark of a failed row.
+                if (str == "OK")
+                {
+                    item.Status = true;
+                }
+                else
+                {
+                    item.Status = false;
+                    item.Remark = str;
+                }
+                dl.Add(item);
+            }
+            this.SaveDistributionList(dl.ToArray());
+            return true;
+        }
+
+        /// <summary>
+        /// All rows are applied to one context and written by a single SaveChanges, so they are
+        /// saved together or not at all.
+        /// </summary>
+        public void SaveDistributionList(DistributionsList[] dl)
+        {
+            using (CallBizEntities entities = new CallBizEntities())
+            {
+                foreach (DistributionsList list in dl)
+                {
+                    entities.DistributionsLists.ApplyChanges(list);
+                }
+                entities.SaveChanges();
+            }
+        }
+    }
+}

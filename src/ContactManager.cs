@@ -1,0 +1,337 @@
+namespace DorvoFen
+{
+    using CallBizDTO;
+    using CallBizDTO.BLL.IO;
+    using HelperCommon;
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.Specialized;
+    using System.Configuration;
+    using System.Data;
+    using System.Linq;
+
+    public class ContactManager
+    {
+        /// <summary>
+        /// Returns null for a zero ID, otherwise only the active availability rows of that contact.
+        /// </summary>
+        public ContactAvailability[] GetContactAvailability_ByContactId(int ContactID)
+        {
+            if (ContactID != 0)
+            {
+                using (CallBizEntities entities = new CallBizEntities())
+                {
+                    return entities.ContactAvailabilities.Where(c => (c.ContactId == ContactID) && (c.IsActive == true)).ToArray<ContactAvailability>();
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A contact is returned when at least one of its active availability rows matches the
+        /// current day and time; a zero department ID returns null.
+        /// </summary>
+        public Contact[] GetAvailableContacts_ByDepartmentID(int DepartmentID)
+        {
+            if (DepartmentID != 0)
+            {
+                using (CallBizEntities entities = new CallBizEntities())
+                {
+                    List<Contact> list = (from p in entities.Contacts.Include("ContactAvailabilities")
+                        where p.DepartmentID == DepartmentID
+                        select p).ToList<Contact>();
+                    List<Contact> list2 = new List<Contact>();
+                    foreach (Contact contact in list)
+                    {
+                        foreach (ContactAvailability availability in contact.ContactAvailabilities)
+                        {
+                            // The Contains check keeps a contact with several matching rows from
+                            // being added twice.
+                            if ((availability.IsActive && this.CheckContactAvailability(availability)) && !list2.Contains(contact))
+                            {
+                                list2.Add(contact);
+                            }
+                        }
+                    }
+                    list2 = list2.Distinct<Contact>().ToList<Contact>();
+                    return list2.ToArray();
+                }
+            }
+            return null;
+        }
+
+        public int SaveContact(Contact c)
+        {
+            if (c == null)
+            {
+                return 0;
+            }
+            using (CallBizEntities entities = new CallBizEntities())
+            {
+                entities.Contacts.ApplyChanges(c);
+                entities.SaveChanges();
+            }
+            // After SaveChanges the ID is read back from the entity, so a new contact returns its
+            // generated key.
+            return c.ID;
+        }
+
+        /// <summary>
+        /// Gathers the contacts of every department of the customer; a zero ID returns null, a
+        /// customer without departments an empty list.
+        /// </summary>
+        public List<Contact> GetAllContactsToCustomer(int customerId)
+        {
+            if (customerId == 0)
+            {
+                return null;
+            }
+            List<Contact> list = new List<Contact>();
+            using (CallBizEntities entities = new CallBizEntities())
+            {
+                List<Department> list2 = (from p in entities.Departments.Include("Contacts")
+                    where p.CustomerID == customerId
+                    select p).ToList<Department>();
+                for (int i = 0; i < list2.Count; i++)
+                {
+                    list.AddRange(list2[i].Contacts);
+                }
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Same matching rule as the department lookup, applied across all departments of the
+        /// customer.
+        /// </summary>
+        public Contact[] GetAvailableContacts_ToCustomer(int customerId)
+        {
+            if (customerId != 0)
+            {
+                using (CallBizEntities entities = new CallBizEntities())
+                {
+                    List<Contact> list = new List<Contact>();
+                    List<Department> list2 = (from p in entities.Departments.Include("Contacts.ContactAvailabilities")
+                        where p.CustomerID == customerId
+                        select p).ToList<Department>();
+                    for (int i = 0; i < list2.Count; i++)
+                    {
+                        for (int j = 0; j < list2[i].Contacts.Count; j++)
+                        {
+                            foreach (ContactAvailability availability in list2[i].Contacts[j].ContactAvailabilities)
+                            {
+                                if ((availability.IsActive && this.CheckContactAvailability(availability)) && !list.Contains(list2[i].Contacts[j]))
+                                {
+                                    list.Add(list2[i].Contacts[j]);
+                                }
+                            }
+                        }
+                    }
+                    list = list.Distinct<Contact>().ToList<Contact>();
+                    return list.ToArray();
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A contact is listed when any one of its active rows does not match now, so a contact can
+        /// appear here and in the available list at once; contacts with no active rows appear in
+        /// neither.
+        /// </summary>
+        public Contact[] GetUnAvailableContacts_ToCustomer(int customerId)
+        {
+            if (customerId != 0)
+            {
+                using (CallBizEntities entities = new CallBizEntities())
+                {
+                    List<Contact> list = new List<Contact>();
+                    List<Department> list2 = (from p in entities.Departments.Include("Contacts.ContactAvailabilities")
+                        where p.CustomerID == customerId
+                        select p).ToList<Department>();
+                    for (int i = 0; i < list2.Count; i++)
+                    {
+                        for (int j = 0; j < list2[i].Contacts.Count; j++)
+                        {
+                            foreach (ContactAvailability availability in list2[i].Contacts[j].ContactAvailabilities)
+                            {
+                                if ((availability.IsActive && !this.CheckContactAvailability(availability)) && !list.Contains(list2[i].Contacts[j]))
+                                {
+                                    list.Add(list2[i].Contacts[j]);
+                                }
+                            }
+                        }
+                    }
+                    list = list.Distinct<Contact>().ToList<Contact>();
+                    return list.ToArray();
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Reads the dashboard view through a stored procedure rather than the entity context; a
+        /// result with no tables gives an empty list, while a zero customer ID gives null.
+        /// </summary>
+        public List<Contact> GetAllContactsForDashBoard(int customerId, bool IsActiveNow)
+        {
+            if (customerId == 0)
+            {
+                return null;
+            }
+            List<Contact> list = new List<Contact>();
+            SqlProviders providers = new SqlProviders();
+            providers.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            ListDictionary parameters = new ListDictionary();
+            parameters.Add("@CustomerID", customerId);
+            parameters.Add("@IsActiveNow", IsActiveNow);
+            DataSet set = providers.LoadFromSqlDataSet("sp_get_contactAvailability_forDashBoard", parameters);
+            if (set.Tables.Count == 0)
+            {
+                return list;
+            }
+            DataTable table = set.Tables[0];
+            // Each row is mapped by column name, so the procedure's result must keep these column
+            // names, including "FirsName".
+            return table.Rows.Cast<DataRow>().Select(row => new Contact { ID = Input.Num(row["ContactID"]), FirsName = Input.Str(row["FirsName"]), LastName = Input.Str(row["LastName"]), DepartmentID = Input.Num(row["DepartmentID"]), Phone = Input.Str(row["Phone"]), Cellular = Input.Str(row["Cellular"]), Fax = Input.Str(row["Fax"]), IsActive = Input.Bool(row["IsActive"]), Job = Input.Str(row["Job"]), Email = Input.Str(row["Email"]), TemporaryAvailability = new int?(Input.Num(row["TemporaryAvailability"])) }).ToList<Contact>();
+        }
+
+        /// <summary>
+        /// No check on the contact ID; the value is passed straight to the stored procedure.
+        /// </summary>
+        public void SetContactsTemporaryAvailabilityForDashBoard(int ContactID, int TemporaryAvailability)
+        {
+            SqlProviders providers = new SqlProviders();
+            providers.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            ListDictionary parameters = new ListDictionary();
+            parameters.Add("@ID", ContactID);
+            parameters.Add("@TemporaryAvailability", TemporaryAvailability);
+            providers.LoadFromSql("sp_set_contactAvailability_forDashBoard", parameters);
+        }
+
+        /// <summary>
+        /// Picks the weekday flag matching today on the server clock; the time window is checked
+        /// only when that flag is set.
+        /// </summary>
+        private bool CheckContactAvailability(ContactAvailability ca)
+        {
+            DateTime now = DateTime.Now;
+            switch (now.DayOfWeek)
+            {
+                case DayOfWeek.Sunday:
+                    if (ca.Sunday && this.CheckDateTime(ca))
+                    {
+                        return true;
+                    }
+                    break;
+
+                case DayOfWeek.Monday:
+                    if (ca.Monday && this.CheckDateTime(ca))
+                    {
+                        return true;
+                    }
+                    break;
+
+                case DayOfWeek.Tuesday:
+                    if (ca.Tuesday && this.CheckDateTime(ca))
+                    {
+                        return true;
+                    }
+                    break;
+
+                case DayOfWeek.Wednesday:
+                    if (ca.Wednesday && this.CheckDateTime(ca))
+                    {
+                        return true;
+                    }
+                    break;
+
+                case DayOfWeek.Thursday:
+                    if (ca.Thursday && this.CheckDateTime(ca))
+                    {
+                        return true;
+                    }
+                    break;
+
+                case DayOfWeek.Friday:
+                    if (ca.Friday && this.CheckDateTime(ca))
+                    {
+                        return true;
+                    }
+                    break;
+
+                case DayOfWeek.Saturday:
+                    if (ca.Saturday && this.CheckDateTime(ca))
+                    {
+                        return true;
+                    }
+                    break;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Each branch covers one combination of StartDate and EndDate being set. StartTime and
+        /// EndTime must hold values, or reading them in the first branch throws.
+        /// </summary>
+        private bool CheckDateTime(ContactAvailability ca)
+        {
+            // With no dates, only the time of day is compared, so a window of 08:00 to 17:00
+            // matches at 12:00 on any date.
+            if ((!ca.StartDate.HasValue && !ca.EndDate.HasValue) && ((ca.StartTime.Value.TimeOfDay <= DateTime.Now.TimeOfDay) && (ca.EndTime.Value.TimeOfDay >= DateTime.Now.TimeOfDay)))
+            {
+                return true;
+            }
+            // From here on StartTime and EndTime are compared as full date-times against now, not
+            // as times of day.
+            if ((!ca.StartDate.HasValue && ca.EndDate.HasValue) && ((ca.EndDate.Value.Date <= DateTime.Now.Date) && (ca.StartTime <= DateTime.Now) && (ca.EndTime >= DateTime.Now)))
+            {
+                return true;
+            }
+            if ((ca.StartDate.HasValue && !ca.EndDate.HasValue) && ((ca.StartDate.Value.Date >= DateTime.Now.Date) && (ca.StartTime <= DateTime.Now) && (ca.EndTime >= DateTime.Now)))
+            {
+                return true;
+            }
+            if ((((ca.StartDate.HasValue && ca.EndDate.HasValue) && ((ca.StartDate.Value.Date >= DateTime.Now.Date) && (ca.EndDate.Value.Date <= DateTime.Now.Date))) && (ca.StartTime <= DateTime.Now)) && (ca.EndTime >= DateTime.Now))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Casts each column directly, so a null ID, Name or Order_ID in the result throws.
+        /// </summary>
+        public GeneralListItems[] GetNotAvailabityReasons()
+        {
+            SqlProviders providers = new SqlProviders();
+            providers.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            DataTable table = providers.LoadFromSqlDataTable("sp_get_notAvailabityReasons", null);
+            return table.Rows.Cast<DataRow>().Select(row => new GeneralListItems { ID = (int) row["ID"], Name = (string) row["Name"], OrderID = (int) row["Order_ID"] }).ToArray<GeneralListItems>();
+        }
+
+        public GeneralListItems[] GetNotAvailabityTimeIntervals()
+        {
+            SqlProviders providers = new SqlProviders();
+            providers.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            DataTable table = providers.LoadFromSqlDataTable("sp_get_notAvailabityTimeIntervals", null);
+            return table.Rows.Cast<DataRow>().Select(row => new GeneralListItems { ID = (int) row["ID"], Name = (string) row["Name"], OrderID = (int) row["Order_ID"] }).ToArray<GeneralListItems>();
+        }
+
+        /// <summary>
+        /// Passes the mobile user's choice of reason, time interval and availability straight to
+        /// the stored procedure without checking it here.
+        /// </summary>
+        public void SetContactAvailabilityFromMobile(int user_id, int ReasonID, int TimeIntervalID, bool IsAvailabity)
+        {
+            SqlProviders providers = new SqlProviders();
+            providers.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            ListDictionary parameters = new ListDictionary();
+            parameters.Add("@user_id", user_id);
+            parameters.Add("@ReasonID", ReasonID);
+            parameters.Add("@TimeIntervalID", TimeIntervalID);
+            parameters.Add("@IsAvailabity", IsAvailabity);
+            providers.LoadFromSql("sp_set_contactAvailabilityFromMobile", parameters);
+        }
+    }
+}
