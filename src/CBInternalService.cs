@@ -1,5 +1,5 @@
-using BrimeNexDTO;
-using BrimeNexDTO.BLL;
+using CallBizDTO;
+using CallBizDTO.BLL;
 using HelperCommon;
 using System;
 using System.Collections.Generic;
@@ -284,7 +284,7 @@ namespace DorvoFen
             }
         }
 
-        public User GetUserByReshetCallUserID(string reshetCallUserId)
+        public User GetUserByZalsatoCallUserID(string reshetCallUserId)
         {
             try
             {
@@ -2385,7 +2385,7 @@ namespace DorvoFen
 
         public void SetCustomerDetectionCalls(int CallID)
         {
-            using (var db = new BrimeNexEntities())
+            using (var db = new CallBizEntities())
             {
                 var call = db.Calls.Include("Department.Customer").
                     Include("CallSteps.Question.CallScript.Form").

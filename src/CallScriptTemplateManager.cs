@@ -1,7 +1,7 @@
 using CallBizDTO;
 using System.Collections.Generic;
 using System.Linq;
-using System.Data.Objects.DataClasses;
+using System.Data.Entity.Core.Objects.DataClasses;
 
 namespace DorvoFen
 {

@@ -29,7 +29,7 @@ namespace DorvoFen
                 int formId;
                 int customerId;
                 string name;
-                string script;
+                CallScript script;
                 NewCall = context.Calls.Include("Department.Customer").Include("CallSteps").Include("CallSteps.Question")
                     .Include("CallSteps.QuestionAnswer").Include("CallSteps.QuestionAnswer.idxAnswer")
                     .SingleOrDefault(p => p.ID == callid);
@@ -40,7 +40,7 @@ namespace DorvoFen
                 formId = 0;
                 customerId = 0;
                 name = string.Empty;
-                script = string.Empty;
+                script = null;
 
                 if (NewCall.CallSteps.Count > 0)
                 {

@@ -40,7 +40,7 @@ namespace DorvoFen
                     XElement elemSubscriberNum = elemCallID.Element("SubscriberNum");
                     if (elemSubscriberNum != null)
                     {
-                        subscriberNum = BrimeNexDTO.BLL.IO.Input.Str(elemSubscriberNum.FirstNode);
+                        subscriberNum = CallBizDTO.BLL.IO.Input.Str(elemSubscriberNum.FirstNode);
                     }
                 }
                 catch
@@ -325,7 +325,7 @@ namespace DorvoFen
                     XElement elemSubscriberNum = elemCallID.Element("SubscriberNum");
                     if (elemSubscriberNum != null)
                     {
-                        subscriberNum = BrimeNexDTO.BLL.IO.Input.Str(elemSubscriberNum.FirstNode);
+                        subscriberNum = CallBizDTO.BLL.IO.Input.Str(elemSubscriberNum.FirstNode);
                     }
                 }
                 catch
@@ -625,8 +625,8 @@ namespace DorvoFen
                     DataTable dt = sqlProviders.LoadFromSqlDataTable("sp_get_messages_email_distribution", null);
                     if (dt.Rows.Count > 0)
                     {
-                        string messageTitle = BrimeNexDTO.BLL.IO.Input.Str(dt.Rows[0]["message_title"]).Trim();
-                        string messageText = BrimeNexDTO.BLL.IO.Input.Str(dt.Rows[0]["message_text"]).Trim();
+                        string messageTitle = CallBizDTO.BLL.IO.Input.Str(dt.Rows[0]["message_title"]).Trim();
+                        string messageText = CallBizDTO.BLL.IO.Input.Str(dt.Rows[0]["message_text"]).Trim();
                         if(messageText != "")
                         {
                             sectionNotifications = newsText;

@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Mail;
 using System.Text;
-using BrimeNexDTO;
+using CallBizDTO;
 using HelperCommon;
 using System.Collections.Specialized;
 using Newtonsoft.Json;
@@ -236,7 +236,7 @@ namespace DorvoFen
         /// </summary>
         public void GenerateXmlStringToCallIsNotClose(int CallID)
         {
-            using (BrimeNexEntities db = new BrimeNexEntities())
+            using (CallBizEntities db = new CallBizEntities())
             {
                 var query = (from p in db.Calls.Include("Department.Customer")
                                                     .Include("CallSteps.Question.CallScript.Form")
@@ -470,7 +470,7 @@ namespace DorvoFen
         /// </summary>
         public List<CallDescription> getcalldesc()
         {
-            using (BrimeNexEntities db = new BrimeNexEntities())
+            using (CallBizEntities db = new CallBizEntities())
             {
                 return db.CallDescriptions.ToList();
             }
@@ -478,7 +478,7 @@ namespace DorvoFen
 
         public void savecalldesc(CallDescription cd)
         {
-            using (BrimeNexEntities db = new BrimeNexEntities())
+            using (CallBizEntities db = new CallBizEntities())
             {
                 // ApplyChanges uses the change state carried by cd to decide whether rows are
                 // inserted, updated or deleted, and SaveChanges then writes them.
@@ -505,8 +505,8 @@ namespace DorvoFen
             {
                 callActionStatus = new CallActionStatus();
 
-                callActionStatus.ID = BrimeNexDTO.BLL.IO.Input.Num(row["ID"]);
-                callActionStatus.Name = BrimeNexDTO.BLL.IO.Input.Str(row["Name"]);
+                callActionStatus.ID = CallBizDTO.BLL.IO.Input.Num(row["ID"]);
+                callActionStatus.Name = CallBizDTO.BLL.IO.Input.Str(row["Name"]);
                 callActionStatus.IsActive = true;
 
                 allCallActionStatus.Add(callActionStatus);
@@ -529,8 +529,8 @@ namespace DorvoFen
             {
                 reasonsNoDistribution = new ReasonsNoDistribution();
 
-                reasonsNoDistribution.ID = BrimeNexDTO.BLL.IO.Input.Num(row["ID"]);
-                reasonsNoDistribution.Name = BrimeNexDTO.BLL.IO.Input.Str(row["Name"]);
+                reasonsNoDistribution.ID = CallBizDTO.BLL.IO.Input.Num(row["ID"]);
+                reasonsNoDistribution.Name = CallBizDTO.BLL.IO.Input.Str(row["Name"]);
                 reasonsNoDistribution.IsActive = true;
 
                 allReasonsNoDistribution.Add(reasonsNoDistribution);
@@ -554,8 +554,8 @@ namespace DorvoFen
             {
                 reasonsNoDistribution = new ReasonsNoBilling();
 
-                reasonsNoDistribution.ID = BrimeNexDTO.BLL.IO.Input.Num(row["ID"]);
-                reasonsNoDistribution.Name = BrimeNexDTO.BLL.IO.Input.Str(row["Name"]);
+                reasonsNoDistribution.ID = CallBizDTO.BLL.IO.Input.Num(row["ID"]);
+                reasonsNoDistribution.Name = CallBizDTO.BLL.IO.Input.Str(row["Name"]);
                 reasonsNoDistribution.isActive = true;
 
                 allReasonsNoBilling.Add(reasonsNoDistribution);
@@ -569,7 +569,7 @@ namespace DorvoFen
         /// </summary>
         public bool GenerateXmlStringToCallTest(int CallID)
         {
-            using (BrimeNexEntities db = new BrimeNexEntities())
+            using (CallBizEntities db = new CallBizEntities())
             {
                 var query = (from p in db.Calls.Include("Department.Customer")
                                                    .Include("CallSteps.Question.CallScript.Form")
@@ -717,7 +717,7 @@ namespace DorvoFen
 
         public List<ReleaseReason> GetReleaseReasons()
         {
-            using (BrimeNexEntities db = new BrimeNexEntities())
+            using (CallBizEntities db = new CallBizEntities())
             {
                 return db.ReleaseReasons.ToList();
             }
@@ -725,7 +725,7 @@ namespace DorvoFen
 
         public List<RSReasonType> GetRSReasonTypes()
         {
-            using (BrimeNexEntities db = new BrimeNexEntities())
+            using (CallBizEntities db = new CallBizEntities())
             {
                 return db.RSReasonTypes.ToList();
             }

@@ -24,7 +24,7 @@ namespace DorvoFen
         const int APIDistribution = 53;
         const int WHATSAPP_DISTRIBUTION = 61;
         MessageQueue MyMessageQ;
-        Message MyMessage;
+        System.Messaging.Message MyMessage;
 
         /// <summary>
         /// Returns null, not an empty array, when the department is 0. Calls are taken from the
@@ -184,7 +184,7 @@ namespace DorvoFen
             {
                 if (NewCall.ID != 0)
                 {
-                    this.SaveZalsatoCallAudioLink(NewCall);
+                    this.SaveReshetCallAudioLink(NewCall);
                 }
                 // Existing calls that arrive without steps only get their audio link saved.
                 // Distribution, closing and alerts below run only when steps are present.

@@ -3,7 +3,7 @@ using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Xml.Linq;
-using BrimeNexDTO;
+using CallBizDTO;
 using HelperCommon;
 using EM.Common;
 using System.Collections.Generic;

@@ -185,7 +185,7 @@ namespace DorvoFen
                             try
                             {
                                 // Add Message TO Private Queues
-                                Message ss = new Message(q);
+                                System.Messaging.Message ss = new System.Messaging.Message(q);
                                 ss.Label = mc.ID.ToString();
                                 MsgQueues.Send(ss, MessageQueueTransactionType.None);
                                 MsgQueues.Close();

@@ -2,7 +2,7 @@ using System;
 using CallBizDTO;
 using System.Linq;
 using System.Collections.Generic;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 
 
 namespace DorvoFen

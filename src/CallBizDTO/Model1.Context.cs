@@ -1,7 +1,7 @@
 namespace CallBizDTO
 {
-    using System.Data.Objects;
-    using System.Data.EntityClient;
+    using System.Data.Entity.Core.Objects;
+    using System.Data.Entity.Core.EntityClient;
     using System.ComponentModel;
 
     /// <summary>
