@@ -666,7 +666,7 @@ CREATE TABLE "EasyRun_CustomerVipContact" (
 
 CREATE TABLE "CustomerPayWays" (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    "CC_ExpirationDate" DATETIME,
+    "CC_ExpirationDate" NVARCHAR,
     "CC_Number" NVARCHAR,
     "CC_Owner" NVARCHAR,
     "CC_OwnerID" NVARCHAR,
@@ -679,7 +679,19 @@ CREATE TABLE "CustomerPayWays" (
 );
 
 CREATE TABLE "CustomerDetectionCalls" (
-    ID INTEGER PRIMARY KEY AUTOINCREMENT
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    "CustomerID" INT NOT NULL DEFAULT 0,
+    "DepartmentID" INT NOT NULL DEFAULT 0,
+    "CallID" INT NOT NULL DEFAULT 0,
+    "Phone" NVARCHAR,
+    "FormID" INT NOT NULL DEFAULT 0,
+    "FormName" NVARCHAR,
+    "CallScriptID" INT NOT NULL DEFAULT 0,
+    "QuestionID" INT NOT NULL DEFAULT 0,
+    "QuestionText" NVARCHAR,
+    "AnswerID" INT NOT NULL DEFAULT 0,
+    "AnswerText" NVARCHAR,
+    "FreeAnswerDetails" NVARCHAR
 );
 
 CREATE TABLE "CustomerDetections" (

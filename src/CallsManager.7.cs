@@ -39,6 +39,17 @@ namespace DorvoFen
         }
 
         /// <summary>
+        /// The detection answers stored by SetCustomerDetectionCall for this phone at this customer.
+        /// </summary>
+        public List<CustomerDetectionCall> GetEndClientDetectionDetails(int customerID, string phoneNumber)
+        {
+            using (CallBizEntities db = new CallBizEntities())
+            {
+                return db.CustomerDetectionCalls.Where(p => p.CustomerID == customerID && p.Phone == phoneNumber).ToList();
+            }
+        }
+
+        /// <summary>
         /// Question TypeIDs whose answers are free text rather than a chosen answer value.
         /// </summary>
         List<int> FreeQuestions = new List<int>() { 21, 22, 23, 24, 25, 26, 27, 28 };

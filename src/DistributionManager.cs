@@ -145,6 +145,15 @@ namespace DorvoFen
         }
 
         /// <summary>
+        /// The monthly entry point of the distribution run: sp_distributionRender chooses the
+        /// distributions that are due, so it runs the same process as StartDistributionProccessForExel.
+        /// </summary>
+        public void StartDistributionProccessMonthly()
+        {
+            StartDistributionProccessForExel();
+        }
+
+        /// <summary>
         /// Main distribution run. It reads pending distributions, groups them by customer and
         /// recipient value, builds one HTML file per group from calls after each distribution's
         /// FromCall, optionally adds an Excel workbook, and queues a message per group. A group

@@ -2226,8 +2226,8 @@ namespace CallBizDTO
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
         [DataMember]
-        public DateTime? CC_ExpirationDate { get { return _cC_ExpirationDate; } set { this.SetValue(ref _cC_ExpirationDate, value); } }
-        private DateTime? _cC_ExpirationDate;
+        public string CC_ExpirationDate { get { return _cC_ExpirationDate; } set { this.SetValue(ref _cC_ExpirationDate, value); } }
+        private string _cC_ExpirationDate;
         [DataMember]
         public string CC_Number { get { return _cC_Number; } set { this.SetValue(ref _cC_Number, value); } }
         private string _cC_Number;
@@ -2269,6 +2269,42 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public int CustomerID { get { return _customerID; } set { this.SetValue(ref _customerID, value); } }
+        private int _customerID;
+        [DataMember]
+        public int DepartmentID { get { return _departmentID; } set { this.SetValue(ref _departmentID, value); } }
+        private int _departmentID;
+        [DataMember]
+        public int CallID { get { return _callID; } set { this.SetValue(ref _callID, value); } }
+        private int _callID;
+        [DataMember]
+        public string Phone { get { return _phone; } set { this.SetValue(ref _phone, value); } }
+        private string _phone;
+        [DataMember]
+        public int FormID { get { return _formID; } set { this.SetValue(ref _formID, value); } }
+        private int _formID;
+        [DataMember]
+        public string FormName { get { return _formName; } set { this.SetValue(ref _formName, value); } }
+        private string _formName;
+        [DataMember]
+        public int CallScriptID { get { return _callScriptID; } set { this.SetValue(ref _callScriptID, value); } }
+        private int _callScriptID;
+        [DataMember]
+        public int QuestionID { get { return _questionID; } set { this.SetValue(ref _questionID, value); } }
+        private int _questionID;
+        [DataMember]
+        public string QuestionText { get { return _questionText; } set { this.SetValue(ref _questionText, value); } }
+        private string _questionText;
+        [DataMember]
+        public int AnswerID { get { return _answerID; } set { this.SetValue(ref _answerID, value); } }
+        private int _answerID;
+        [DataMember]
+        public string AnswerText { get { return _answerText; } set { this.SetValue(ref _answerText, value); } }
+        private string _answerText;
+        [DataMember]
+        public string FreeAnswerDetails { get { return _freeAnswerDetails; } set { this.SetValue(ref _freeAnswerDetails, value); } }
+        private string _freeAnswerDetails;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }

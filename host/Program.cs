@@ -1,0 +1,21 @@
+using System;
+using System.ServiceModel;
+using System.Threading;
+
+namespace DorvoFen.Host
+{
+    /// <summary>
+    /// The start of the service: a ServiceHost for CBInternalService with the endpoint and the
+    /// address of its configuration.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main()
+        {
+            ServiceHost host = new ServiceHost(typeof(CBInternalService));
+            host.Open();
+            Console.WriteLine("CBInternalService is listening on " + host.BaseAddresses[0]);
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.Linq;
+using System.ServiceModel;
+using CallBizDTO;
+using Xunit;
+
+namespace DorvoFen.Tests
+{
+    [Collection("service")]
+    public class ServiceTests
+    {
+        private readonly ICBInternalService service;
+
+        public ServiceTests(ServiceFixture fixture)
+        {
+            service = fixture.Client();
+        }
+
+        [Fact]
+        public void QuestionTypesSavedOverWcfAreListed()
+        {
+            service.SaveQuestionType(new QuestionType { Name = "Yes or no" });
+            service.SaveQuestionType(new QuestionType { Name = "Free text" });
+
+            string[] names = service.GetAllQuestionTypes().Select(t => t.Name).ToArray();
+
+            Assert.Contains("Yes or no", names);
+            Assert.Contains("Free text", names);
+        }
+
+        [Fact]
+        public void FailingOperationAnswersWithItsOwnMessage()
+        {
+            FaultException fault = Assert.Throws<FaultException>(() => service.GetCustomerPriority(-5));
+
+            Assert.StartsWith("שגיאה בקבלת קדימות ללקוח", fault.Message);
+        }
+    }
+}
