@@ -14,6 +14,6 @@ if ! rabbitmqctl -q status >/dev/null 2>&1; then
     for i in $(seq 60); do rabbitmqctl -q status >/dev/null 2>&1 && break; sleep 1; done
 fi
 if ! curl -s -o /dev/null http://127.0.0.1:18090/; then
-    mono stubs/StandIn/bin/Debug/net48/StandIn.exe 18090 run/standin meckano-token > run/standin.log 2>&1 &
+    mono stubs/StandIn/bin/Debug/net48/StandIn.exe 18090 run/standin YOUR_MECKANO_API_TOKEN > run/standin.log 2>&1 &
 fi
 exec mono host/bin/Debug/net48/Host.exe

@@ -628,7 +628,7 @@ namespace DorvoFen
                 SetLog("SendWhatsapp phoneNumber= " + phoneNumber);
 
 
-                string url = "https://graph.facebook.com/v16.0/" + company.WhatsappPhoneID + "/messages";
+                string url = System.Configuration.ConfigurationManager.AppSettings["WhatsappUrl"] + company.WhatsappPhoneID + "/messages";
                 HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpRequest.ServicePoint.Expect100Continue = false;
                 httpRequest.Headers.Add("Cache-Control", "no-cache");

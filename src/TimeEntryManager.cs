@@ -19,7 +19,7 @@ namespace DorvoFen
     public class TimeEntryManager
     {
         private const string MECKANO_AUTH_KEY_VALUE = "YOUR_MECKANO_API_TOKEN";
-        private const string MECKANO_URL = "https://app.meckano.co.il/api/v2";
+        private static readonly string MECKANO_URL = ConfigurationManager.AppSettings["MeckanoUrl"];
         private const string MECKANO_AUTH_KEY_NAME = "token";
 
         SqlProviders _sqlProviders;
