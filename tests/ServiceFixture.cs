@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
@@ -9,16 +10,30 @@ using Xunit;
 namespace DorvoFen.Tests
 {
     /// <summary>
-    /// Starts the service as the README does, on a new database, and hands out WCF clients.
+    /// Starts the service as the README does, on a new database, and hands out WCF clients. One
+    /// test run at a time holds the machine's service ports: a run waits for the lock folder, then
+    /// stops a host and stand-in server left by another checkout.
     /// </summary>
     public class ServiceFixture : IDisposable
     {
         public static readonly string Repo = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ServiceFixture).Assembly.Location), "../../../.."));
+        private static readonly string Lock = Path.Combine(Path.GetTempPath(), "cbinternalservice-tests.lock");
         private readonly Process host;
 
         public ServiceFixture()
         {
+            while (Run("mkdir", Lock) != 0)
+            {
+                if (Directory.GetCreationTime(Lock) < DateTime.Now.AddMinutes(-20))
+                {
+                    Directory.Delete(Lock);
+                }
+                Thread.Sleep(1000);
+            }
+            Run("pkill", "-f StandIn.exe");
+            Run("pkill", "-f Host.exe");
             Directory.CreateDirectory(Path.Combine(Repo, "run"));
+            Run("rm", "-rf run/standin run/sms run/files run/listen");
             Run("bash", "db/create.sh run/callbiz.db");
             host = Process.Start(new ProcessStartInfo("bash", "start.sh") { WorkingDirectory = Repo, UseShellExecute = false });
             for (int i = 0; i < 240 && !Listening(); i++)
@@ -27,9 +42,14 @@ namespace DorvoFen.Tests
             }
         }
 
-        public static void Run(string program, string arguments)
+        public static int Run(string program, string arguments)
         {
-            Process.Start(new ProcessStartInfo(program, arguments) { WorkingDirectory = Repo, UseShellExecute = false }).WaitForExit();
+            using (Process process = Process.Start(new ProcessStartInfo(program, arguments) { WorkingDirectory = Repo, UseShellExecute = false, RedirectStandardError = true }))
+            {
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
         }
 
         private static bool Listening()
@@ -47,6 +67,24 @@ namespace DorvoFen.Tests
             }
         }
 
+        /// <summary>
+        /// Runs SQL on the service's database, with the values as @p0, @p1...; seeds the rows that
+        /// no operation creates. Returns the first column of the first row, if any.
+        /// </summary>
+        public object Sql(string sql, params object[] values)
+        {
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + Path.Combine(Repo, "run/callbiz.db")))
+            using (SQLiteCommand command = new SQLiteCommand(sql, connection))
+            {
+                connection.Open();
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
+                }
+                return command.ExecuteScalar();
+            }
+        }
+
         public ICBInternalService Client()
         {
             BasicHttpBinding binding = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue };
@@ -60,6 +98,8 @@ namespace DorvoFen.Tests
             {
                 host.Kill();
             }
+            Run("pkill", "-f StandIn.exe");
+            Directory.Delete(Lock);
         }
     }
 
