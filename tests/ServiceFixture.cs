@@ -32,6 +32,8 @@ namespace DorvoFen.Tests
             }
             Run("pkill", "-f StandIn.exe");
             Run("pkill", "-f Host.exe");
+            // A test reads the service's message queues through the same provider as the host.
+            Environment.SetEnvironmentVariable("MONO_MESSAGING_PROVIDER", "Mono.Messaging.RabbitMQ.RabbitMQMessagingProvider,Mono.Messaging.RabbitMQ");
             Directory.CreateDirectory(Path.Combine(Repo, "run"));
             Run("rm", "-rf run/standin run/sms run/files run/listen");
             Run("bash", "db/create.sh run/callbiz.db");
