@@ -152,6 +152,9 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public string Name { get { return _name; } set { this.SetValue(ref _name, value); } }
+        private string _name;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -906,6 +909,9 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public string Name { get { return _name; } set { this.SetValue(ref _name, value); } }
+        private string _name;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -921,6 +927,9 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public string Name { get { return _name; } set { this.SetValue(ref _name, value); } }
+        private string _name;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -951,6 +960,9 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public string Name { get { return _name; } set { this.SetValue(ref _name, value); } }
+        private string _name;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -966,6 +978,12 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public int? BankID { get { return _bankID; } set { this.SetValue(ref _bankID, value); } }
+        private int? _bankID;
+        [DataMember]
+        public string Name { get { return _name; } set { this.SetValue(ref _name, value); } }
+        private string _name;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -2446,6 +2464,15 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public DateTime? CreateDate { get { return _createDate; } set { this.SetValue(ref _createDate, value); } }
+        private DateTime? _createDate;
+        [DataMember]
+        public string ExceptionMessage { get { return _exceptionMessage; } set { this.SetValue(ref _exceptionMessage, value); } }
+        private string _exceptionMessage;
+        [DataMember]
+        public string SourceName { get { return _sourceName; } set { this.SetValue(ref _sourceName, value); } }
+        private string _sourceName;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -2461,6 +2488,18 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public DateTime? CreateDate { get { return _createDate; } set { this.SetValue(ref _createDate, value); } }
+        private DateTime? _createDate;
+        [DataMember]
+        public string Request { get { return _request; } set { this.SetValue(ref _request, value); } }
+        private string _request;
+        [DataMember]
+        public string Response { get { return _response; } set { this.SetValue(ref _response, value); } }
+        private string _response;
+        [DataMember]
+        public string Url { get { return _url; } set { this.SetValue(ref _url, value); } }
+        private string _url;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -2764,6 +2803,9 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public string Name { get { return _name; } set { this.SetValue(ref _name, value); } }
+        private string _name;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -2779,6 +2821,9 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public string Name { get { return _name; } set { this.SetValue(ref _name, value); } }
+        private string _name;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }

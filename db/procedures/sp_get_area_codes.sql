@@ -1,0 +1,1 @@
+SELECT ID, Name, IsActive FROM AreaCodes;

@@ -1,0 +1,1 @@
+SELECT ID, Name FROM CallActionStatuses WHERE IsActive = 1;

@@ -1,0 +1,1 @@
+SELECT ID, Name FROM ReasonsNoBillings WHERE isActive = 1;

@@ -1,0 +1,1 @@
+SELECT ID, Name FROM ReasonsNoDistributions WHERE IsActive = 1;
