@@ -1,0 +1,1 @@
+SELECT ID, Name, Order_ID FROM NotAvailabityTimeIntervals ORDER BY Order_ID;

@@ -1,0 +1,1 @@
+UPDATE Contacts SET TemporaryAvailability = @TemporaryAvailability WHERE ID = @ID;
