@@ -212,6 +212,7 @@ CREATE TABLE "Questions" (
 
 CREATE TABLE "QuestionAnswers" (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    "IsActive" BIT,
     "MoreInfo" NVARCHAR,
     "NextQuestionID" INT,
     "QuestionID" INT,

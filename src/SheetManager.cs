@@ -86,9 +86,7 @@ namespace DorvoFen
         {
             using (var myDB = new CallBizEntities())
             {
-                // LINQ to Entities cannot translate LastOrDefault, so this query throws at run
-                // time.
-                return myDB.Sheets.Include("CallScripts").LastOrDefault(s => s.ID == ID);
+                return myDB.Sheets.Include("CallScripts").FirstOrDefault(s => s.ID == ID);
             }
         }
     }

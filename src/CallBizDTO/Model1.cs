@@ -748,6 +748,9 @@ namespace CallBizDTO
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
         [DataMember]
+        public bool? IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
+        private bool? _isActive;
+        [DataMember]
         public string MoreInfo { get { return _moreInfo; } set { this.SetValue(ref _moreInfo, value); } }
         private string _moreInfo;
         [DataMember]

@@ -1,0 +1,1 @@
+SELECT ID, txtValue FROM idxAnswers WHERE ID > @ID ORDER BY ID;

@@ -1,0 +1,1 @@
+SELECT ID, txtValue FROM idxQuestions WHERE ID > @ID ORDER BY ID;

@@ -1,0 +1,1 @@
+UPDATE Questions SET IsActive = 0 WHERE ID = @QuestionID;

@@ -1,0 +1,1 @@
+UPDATE QuestionAnswers SET IsActive = 0 WHERE ID = @QuestionAnswerID;
