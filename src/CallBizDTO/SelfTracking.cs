@@ -65,8 +65,19 @@ namespace CallBizDTO
         }
     }
 
+    /// <summary>
+    /// A navigation collection; an item that is already in it is not added again (the context's
+    /// relationship fix-up may have added it before the code does).
+    /// </summary>
     public class TrackableCollection<T> : ObservableCollection<T>
     {
+        protected override void InsertItem(int index, T item)
+        {
+            if (!this.Contains(item))
+            {
+                base.InsertItem(index, item);
+            }
+        }
     }
 
     public static class ObjectWithChangeTrackerExtensions
