@@ -344,6 +344,9 @@ CREATE TABLE "CustomerProducts" (
     "CustomerID" INT,
     "IsActive" BIT NOT NULL DEFAULT 0,
     "ProductID" INT,
+    "DataValue" DECIMAL(18,2),
+    "ProductDataType" INT,
+    "StartDate" DATETIME,
     FOREIGN KEY ("ProductID") REFERENCES "Products"(ID),
     FOREIGN KEY ("CustomerID") REFERENCES "Customers"(ID)
 );
@@ -539,6 +542,7 @@ CREATE TABLE "SpecialCalls" (
     "CallCenterID" BIGINT NOT NULL DEFAULT 0,
     "CallID" INT,
     "CallType" INT NOT NULL DEFAULT 0,
+    "DurationTime" NVARCHAR,
     "EndTime" DATETIME,
     "IsDone" BIT NOT NULL DEFAULT 0,
     "StartTime" DATETIME
@@ -548,7 +552,9 @@ CREATE TABLE "Debits" (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     "ChargeNumber" INT NOT NULL DEFAULT 0,
     "Month" INT NOT NULL DEFAULT 0,
-    "Year" INT NOT NULL DEFAULT 0
+    "Year" INT NOT NULL DEFAULT 0,
+    "CustomerID" INT,
+    "ProductID" INT
 );
 
 CREATE TABLE "CallsReportIsNotCloses" (
@@ -849,7 +855,10 @@ CREATE TABLE "UsersBreaksReportings" (
 );
 
 CREATE TABLE "UsersHoursReportings" (
-    ID INTEGER PRIMARY KEY AUTOINCREMENT
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    "UserID" INT,
+    "StartDate" DATETIME,
+    "EndDate" DATETIME
 );
 
 CREATE TABLE "MeckanoErrorLogs" (

@@ -2144,7 +2144,7 @@ namespace DorvoFen
         {
             try
             {
-                easyRunManager.AudioUrlProsses();
+                easyRunManager.AudioUrlProsses_BK_Ykv();
                 return "";
             }
             catch (Exception ex)

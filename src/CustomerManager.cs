@@ -969,9 +969,9 @@ namespace DorvoFen
             }
             try
             {
-                if (!System.IO.Directory.Exists(WorkFolder + "\\" + CustomerID.ToString()))
+                if (!System.IO.Directory.Exists(WorkFolder + "/" + CustomerID.ToString()))
                 {
-                    System.IO.Directory.CreateDirectory(WorkFolder + "\\" + CustomerID.ToString());
+                    System.IO.Directory.CreateDirectory(WorkFolder + "/" + CustomerID.ToString());
                     dateContent += "3:true=" + WorkFolder + "\\" + CustomerID.ToString() + ";";
                 }
                 else
@@ -988,7 +988,7 @@ namespace DorvoFen
             if (FilesUrl[FilesUrl.Length - 1].IndexOf(".mp3") > -1 && FilesUrl[FilesUrl.Length - 1].Trim().IndexOfAny(Path.GetInvalidFileNameChars()) < 0)
             {
                 FileName = FilesUrl[FilesUrl.Length - 1].ToString().Trim();
-                if (System.IO.File.Exists(WorkFolder + "\\" + CustomerID.ToString() + "\\" + FileName))
+                if (System.IO.File.Exists(WorkFolder + "/" + CustomerID.ToString() + "/" + FileName))
                 {
                     dateContent += "4:exists=" + WorkFolder + "\\" + CustomerID.ToString() + "\\" + FileName + ";";
                     txtReturn = WorkURL + CustomerID.ToString() + "/" + FileName;
@@ -999,14 +999,14 @@ namespace DorvoFen
                     WebClient webClient = new WebClient();
                     try
                     {
-                        webClient.DownloadFile(new Uri(FilePath), WorkFolder + "\\" + CustomerID.ToString() + "\\" + FileName);
+                        webClient.DownloadFile(new Uri(FilePath), WorkFolder + "/" + CustomerID.ToString() + "/" + FileName);
                         dateContent += "5:DownloadFile;";
                     }
                     catch (Exception Errx)
                     {
                         dateContent += "5:catch DownloadFile,Error=" + Errx.Message + ";";
                     }
-                    if (System.IO.File.Exists(WorkFolder + "\\" + CustomerID.ToString() + "\\" + FileName))
+                    if (System.IO.File.Exists(WorkFolder + "/" + CustomerID.ToString() + "/" + FileName))
                     {
                         dateContent += "6:File Exists=" + WorkFolder + "\\" + CustomerID.ToString() + "\\" + FileName + ";";
                         txtReturn = WorkURL + CustomerID.ToString() + "/" + FileName;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CallBizDTO;
 using System.Data.SqlClient;
+using System.Data.SQLite;
 using System.Collections.Specialized;
 using HelperCommon;
 using System.Configuration;
@@ -90,12 +91,12 @@ namespace DorvoFen
         /// </summary>
         public void deleteCharge(int Month, int Year)
         {
-            SqlConnection con = new SqlConnection(@"Data Source=dbserver.example;Initial Catalog=CallBiz;Persist Security Info=True;User ID=sa;Password=<password>");
-            SqlCommand com = new SqlCommand();
+            SQLiteConnection con = new SQLiteConnection(ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString);
+            SQLiteCommand com = new SQLiteCommand();
             com.Connection = con;
             com.CommandText = "Delete From Debits Where Month=@month and year=@year";
 
-            com.Parameters.AddRange(SetYearMontAndMonthParameters(Month, Year));
+            foreach (SqlParameter p in SetYearMontAndMonthParameters(Month, Year)) com.Parameters.AddWithValue(p.ParameterName, p.Value);
             con.Open();
             com.ExecuteNonQuery();
             if (con.State == ConnectionState.Open)

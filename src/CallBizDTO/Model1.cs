@@ -1185,6 +1185,15 @@ namespace CallBizDTO
         private int? _productID;
         [DataMember]
         public Product Product { get; set; }
+        [DataMember]
+        public decimal? DataValue { get { return _dataValue; } set { this.SetValue(ref _dataValue, value); } }
+        private decimal? _dataValue;
+        [DataMember]
+        public int? ProductDataType { get { return _productDataType; } set { this.SetValue(ref _productDataType, value); } }
+        private int? _productDataType;
+        [DataMember]
+        public DateTime? StartDate { get { return _startDate; } set { this.SetValue(ref _startDate, value); } }
+        private DateTime? _startDate;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -1800,8 +1809,8 @@ namespace CallBizDTO
         public int CallType { get { return _callType; } set { this.SetValue(ref _callType, value); } }
         private int _callType;
         [DataMember]
-        public TimeSpan Duration { get { return _duration; } set { this.SetValue(ref _duration, value); } }
-        private TimeSpan _duration;
+        public string DurationTime { get { return _durationTime; } set { this.SetValue(ref _durationTime, value); } }
+        private string _durationTime;
         [DataMember]
         public DateTime? EndTime { get { return _endTime; } set { this.SetValue(ref _endTime, value); } }
         private DateTime? _endTime;
@@ -1838,6 +1847,12 @@ namespace CallBizDTO
         [DataMember]
         public int Year { get { return _year; } set { this.SetValue(ref _year, value); } }
         private int _year;
+        [DataMember]
+        public int? CustomerID { get { return _customerID; } set { this.SetValue(ref _customerID, value); } }
+        private int? _customerID;
+        [DataMember]
+        public int? ProductID { get { return _productID; } set { this.SetValue(ref _productID, value); } }
+        private int? _productID;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -2824,6 +2839,15 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public int? UserID { get { return _userID; } set { this.SetValue(ref _userID, value); } }
+        private int? _userID;
+        [DataMember]
+        public DateTime? StartDate { get { return _startDate; } set { this.SetValue(ref _startDate, value); } }
+        private DateTime? _startDate;
+        [DataMember]
+        public DateTime? EndDate { get { return _endDate; } set { this.SetValue(ref _endDate, value); } }
+        private DateTime? _endDate;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }

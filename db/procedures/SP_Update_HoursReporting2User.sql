@@ -1,0 +1,2 @@
+-- Clock-out: closes the user's open attendance entry.
+UPDATE UsersHoursReportings SET EndDate = datetime('now', 'localtime') WHERE UserID = @UserID AND EndDate IS NULL;
