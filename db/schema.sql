@@ -332,7 +332,9 @@ CREATE TABLE "UsersAgents" (
 
 CREATE TABLE "VipContacts" (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    "Answer" NVARCHAR,
     "DepartmentID" INT,
+    "IdentificationValue" NVARCHAR,
     "IsActive" BIT,
     "CustomerID" INT,
     FOREIGN KEY ("DepartmentID") REFERENCES "Departments"(ID),

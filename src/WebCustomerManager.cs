@@ -49,12 +49,12 @@ namespace DorvoFen
                 CustomerPayWay newPayWay = new CustomerPayWay();
 
                 //link objects...
-                newDep.Customer = newCustomer;
-                newCategory.Department = newDep;
-                newSheet.Category = newCategory;
-                newCallScript.Form = newSheet;
-                newContact.Department = newDep;
-                newPayWay.Customer = newCustomer;
+                newCustomer.Departments.Add(newDep);
+                newDep.Categories.Add(newCategory);
+                newCategory.Forms.Add(newSheet);
+                newSheet.CallScripts.Add(newCallScript);
+                newDep.Contacts.Add(newContact);
+                newCustomer.CustomerPayWays.Add(newPayWay);
 
                 #region Create Customer
 
@@ -260,7 +260,7 @@ namespace DorvoFen
                     emrMessage.ProcedureDesc = message;
                     emrMessage.IsActive = true;
 
-                    emrMessage.Department = newDep;
+                    newDep.EmergencyMessages.Add(emrMessage);
                     //newDep linked to newCustomer
 
                 }
@@ -328,7 +328,7 @@ namespace DorvoFen
                     {
                         //Create Q&A
                         Question q = new Question();
-                        q.CallScript = callScript; //autolink handle add to CallScript.Questions
+                        callScript.Questions.Add(q);
                         q.TypeID = 21;
                         q.IsActive = true;
                         q.IsNextQuestionEnabled = false;
@@ -351,7 +351,7 @@ namespace DorvoFen
 
                         //create QA and link with q
                         QuestionAnswer qa = new QuestionAnswer();
-                        qa.Question = q;
+                        q.QuestionAnswers.Add(qa);
                         qa.ValueID = 27; //text-type
 
                         //link previousQA to CurrentQ

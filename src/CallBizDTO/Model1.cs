@@ -445,6 +445,9 @@ namespace CallBizDTO
         public string Description { get { return _description; } set { this.SetValue(ref _description, value); } }
         private string _description;
         [DataMember]
+        public TrackableCollection<EmergencyMessage> EmergencyMessages { get { return _emergencyMessages ?? (_emergencyMessages = new TrackableCollection<EmergencyMessage>()); } set { _emergencyMessages = value; } }
+        private TrackableCollection<EmergencyMessage> _emergencyMessages;
+        [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
         [DataMember]
@@ -1149,8 +1152,14 @@ namespace CallBizDTO
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
         [DataMember]
+        public string Answer { get { return _answer; } set { this.SetValue(ref _answer, value); } }
+        private string _answer;
+        [DataMember]
         public int? DepartmentID { get { return _departmentID; } set { this.SetValue(ref _departmentID, value); } }
         private int? _departmentID;
+        [DataMember]
+        public string IdentificationValue { get { return _identificationValue; } set { this.SetValue(ref _identificationValue, value); } }
+        private string _identificationValue;
         [DataMember]
         public bool? IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool? _isActive;

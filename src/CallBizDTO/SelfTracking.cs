@@ -67,6 +67,16 @@ namespace CallBizDTO
 
     public class TrackableCollection<T> : ObservableCollection<T>
     {
+        /// <summary>
+        /// An item is in the collection once, also when both Entity Framework's fixup and the code add it.
+        /// </summary>
+        protected override void InsertItem(int index, T item)
+        {
+            if (!Contains(item))
+            {
+                base.InsertItem(index, item);
+            }
+        }
     }
 
     public static class ObjectWithChangeTrackerExtensions

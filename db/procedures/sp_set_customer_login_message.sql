@@ -1,0 +1,1 @@
+UPDATE Customers SET IsMessageDeshVisible = 0 WHERE ID = @CustomerID;
