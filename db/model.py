@@ -83,7 +83,25 @@ for e in order:
                    '        public %s %s { get { return %s ?? (%s = new %s()); } set { %s = value; } }' % (ct, m, field, field, ct, field),
                    '        private %s %s;' % (ct, field)]
         elif t[0] == '>':
-            cs += ['        [DataMember]', '        public %s %s { get; set; }' % (t[1:].partition(':')[0], m)]
+            target = t[1:].partition(':')[0]
+            inverse = next((a[3] for a in assocs if a[1] == e and a[4] == m), None)
+            if inverse:
+                # Fix-up: a reference that is set puts this entity into the other end's collection.
+                cs += ['        [DataMember]',
+                       '        public %s %s' % (target, m), '        {', '            get { return %s; }' % field,
+                       '            set',
+                       '            {',
+                       '                if (!ReferenceEquals(%s, value))' % field,
+                       '                {',
+                       '                    if (%s != null) { %s.%s.Remove(this); }' % (field, field, inverse),
+                       '                    %s = value;' % field,
+                       '                    if (value != null) { value.%s.Add(this); }' % inverse,
+                       '                }',
+                       '            }',
+                       '        }',
+                       '        private %s %s;' % (target, field)]
+            else:
+                cs += ['        [DataMember]', '        public %s %s { get; set; }' % (target, m)]
         else:
             cs += ['        [DataMember]',
                    '        public %s %s { get { return %s; } set { this.SetValue(ref %s, value); } }' % (t, m, field, field),

@@ -11,7 +11,20 @@ namespace CallBizDTO
         public DateTime? Created { get { return _created; } set { this.SetValue(ref _created, value); } }
         private DateTime? _created;
         [DataMember]
-        public Sheet Form { get; set; }
+        public Sheet Form
+        {
+            get { return _form; }
+            set
+            {
+                if (!ReferenceEquals(_form, value))
+                {
+                    if (_form != null) { _form.CallScripts.Remove(this); }
+                    _form = value;
+                    if (value != null) { value.CallScripts.Add(this); }
+                }
+            }
+        }
+        private Sheet _form;
         [DataMember]
         public int FormID { get { return _formID; } set { this.SetValue(ref _formID, value); } }
         private int _formID;
@@ -94,7 +107,20 @@ namespace CallBizDTO
     public partial class Category : IObjectWithChangeTracker
     {
         [DataMember]
-        public Department Department { get; set; }
+        public Department Department
+        {
+            get { return _department; }
+            set
+            {
+                if (!ReferenceEquals(_department, value))
+                {
+                    if (_department != null) { _department.Categories.Remove(this); }
+                    _department = value;
+                    if (value != null) { value.Categories.Add(this); }
+                }
+            }
+        }
+        private Department _department;
         [DataMember]
         public int? DepartmentID { get { return _departmentID; } set { this.SetValue(ref _departmentID, value); } }
         private int? _departmentID;
@@ -228,7 +254,20 @@ namespace CallBizDTO
         public TrackableCollection<ContactAvailability> ContactAvailabilities { get { return _contactAvailabilities ?? (_contactAvailabilities = new TrackableCollection<ContactAvailability>()); } set { _contactAvailabilities = value; } }
         private TrackableCollection<ContactAvailability> _contactAvailabilities;
         [DataMember]
-        public Department Department { get; set; }
+        public Department Department
+        {
+            get { return _department; }
+            set
+            {
+                if (!ReferenceEquals(_department, value))
+                {
+                    if (_department != null) { _department.Contacts.Remove(this); }
+                    _department = value;
+                    if (value != null) { value.Contacts.Add(this); }
+                }
+            }
+        }
+        private Department _department;
         [DataMember]
         public int? DepartmentID { get { return _departmentID; } set { this.SetValue(ref _departmentID, value); } }
         private int? _departmentID;
@@ -437,7 +476,20 @@ namespace CallBizDTO
         public TrackableCollection<Contact> Contacts { get { return _contacts ?? (_contacts = new TrackableCollection<Contact>()); } set { _contacts = value; } }
         private TrackableCollection<Contact> _contacts;
         [DataMember]
-        public Customer Customer { get; set; }
+        public Customer Customer
+        {
+            get { return _customer; }
+            set
+            {
+                if (!ReferenceEquals(_customer, value))
+                {
+                    if (_customer != null) { _customer.Departments.Remove(this); }
+                    _customer = value;
+                    if (value != null) { value.Departments.Add(this); }
+                }
+            }
+        }
+        private Customer _customer;
         [DataMember]
         public int CustomerID { get { return _customerID; } set { this.SetValue(ref _customerID, value); } }
         private int _customerID;
@@ -447,6 +499,9 @@ namespace CallBizDTO
         [DataMember]
         public string Description { get { return _description; } set { this.SetValue(ref _description, value); } }
         private string _description;
+        [DataMember]
+        public TrackableCollection<EmergencyMessage> EmergencyMessages { get { return _emergencyMessages ?? (_emergencyMessages = new TrackableCollection<EmergencyMessage>()); } set { _emergencyMessages = value; } }
+        private TrackableCollection<EmergencyMessage> _emergencyMessages;
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
@@ -496,7 +551,20 @@ namespace CallBizDTO
     public partial class EmergencyContact : IObjectWithChangeTracker
     {
         [DataMember]
-        public EmergencyMessage EmergencyMessage { get; set; }
+        public EmergencyMessage EmergencyMessage
+        {
+            get { return _emergencyMessage; }
+            set
+            {
+                if (!ReferenceEquals(_emergencyMessage, value))
+                {
+                    if (_emergencyMessage != null) { _emergencyMessage.EmergencyContacts.Remove(this); }
+                    _emergencyMessage = value;
+                    if (value != null) { value.EmergencyContacts.Add(this); }
+                }
+            }
+        }
+        private EmergencyMessage _emergencyMessage;
         [DataMember]
         public string FullName { get { return _fullName; } set { this.SetValue(ref _fullName, value); } }
         private string _fullName;
@@ -534,7 +602,20 @@ namespace CallBizDTO
     public partial class EmergencyMessage : IObjectWithChangeTracker
     {
         [DataMember]
-        public Department Department { get; set; }
+        public Department Department
+        {
+            get { return _department; }
+            set
+            {
+                if (!ReferenceEquals(_department, value))
+                {
+                    if (_department != null) { _department.EmergencyMessages.Remove(this); }
+                    _department = value;
+                    if (value != null) { value.EmergencyMessages.Add(this); }
+                }
+            }
+        }
+        private Department _department;
         [DataMember]
         public int? DepartmentID { get { return _departmentID; } set { this.SetValue(ref _departmentID, value); } }
         private int? _departmentID;
@@ -572,7 +653,20 @@ namespace CallBizDTO
         public TrackableCollection<CallScript> CallScripts { get { return _callScripts ?? (_callScripts = new TrackableCollection<CallScript>()); } set { _callScripts = value; } }
         private TrackableCollection<CallScript> _callScripts;
         [DataMember]
-        public Category Category { get; set; }
+        public Category Category
+        {
+            get { return _category; }
+            set
+            {
+                if (!ReferenceEquals(_category, value))
+                {
+                    if (_category != null) { _category.Forms.Remove(this); }
+                    _category = value;
+                    if (value != null) { value.Forms.Add(this); }
+                }
+            }
+        }
+        private Category _category;
         [DataMember]
         public int? CategoryID { get { return _categoryID; } set { this.SetValue(ref _categoryID, value); } }
         private int? _categoryID;
@@ -685,7 +779,20 @@ namespace CallBizDTO
     public partial class Question : IObjectWithChangeTracker
     {
         [DataMember]
-        public CallScript CallScript { get; set; }
+        public CallScript CallScript
+        {
+            get { return _callScript; }
+            set
+            {
+                if (!ReferenceEquals(_callScript, value))
+                {
+                    if (_callScript != null) { _callScript.Questions.Remove(this); }
+                    _callScript = value;
+                    if (value != null) { value.Questions.Add(this); }
+                }
+            }
+        }
+        private CallScript _callScript;
         [DataMember]
         public int? CallScriptID { get { return _callScriptID; } set { this.SetValue(ref _callScriptID, value); } }
         private int? _callScriptID;
@@ -717,7 +824,20 @@ namespace CallBizDTO
         public TrackableCollection<QuestionAnswer> QuestionAnswers { get { return _questionAnswers ?? (_questionAnswers = new TrackableCollection<QuestionAnswer>()); } set { _questionAnswers = value; } }
         private TrackableCollection<QuestionAnswer> _questionAnswers;
         [DataMember]
-        public QuestionType QuestionType { get; set; }
+        public QuestionType QuestionType
+        {
+            get { return _questionType; }
+            set
+            {
+                if (!ReferenceEquals(_questionType, value))
+                {
+                    if (_questionType != null) { _questionType.Questions.Remove(this); }
+                    _questionType = value;
+                    if (value != null) { value.Questions.Add(this); }
+                }
+            }
+        }
+        private QuestionType _questionType;
         [DataMember]
         public int SetOrder { get { return _setOrder; } set { this.SetValue(ref _setOrder, value); } }
         private int _setOrder;
@@ -734,7 +854,20 @@ namespace CallBizDTO
         public string WaterMark { get { return _waterMark; } set { this.SetValue(ref _waterMark, value); } }
         private string _waterMark;
         [DataMember]
-        public idxQuestion idxQuestion { get; set; }
+        public idxQuestion idxQuestion
+        {
+            get { return _idxQuestion; }
+            set
+            {
+                if (!ReferenceEquals(_idxQuestion, value))
+                {
+                    if (_idxQuestion != null) { _idxQuestion.Questions.Remove(this); }
+                    _idxQuestion = value;
+                    if (value != null) { value.Questions.Add(this); }
+                }
+            }
+        }
+        private idxQuestion _idxQuestion;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -757,12 +890,38 @@ namespace CallBizDTO
         public string MoreInfo { get { return _moreInfo; } set { this.SetValue(ref _moreInfo, value); } }
         private string _moreInfo;
         [DataMember]
-        public Question NextQuestion { get; set; }
+        public Question NextQuestion
+        {
+            get { return _nextQuestion; }
+            set
+            {
+                if (!ReferenceEquals(_nextQuestion, value))
+                {
+                    if (_nextQuestion != null) { _nextQuestion.NextQuestionAnswers.Remove(this); }
+                    _nextQuestion = value;
+                    if (value != null) { value.NextQuestionAnswers.Add(this); }
+                }
+            }
+        }
+        private Question _nextQuestion;
         [DataMember]
         public int? NextQuestionID { get { return _nextQuestionID; } set { this.SetValue(ref _nextQuestionID, value); } }
         private int? _nextQuestionID;
         [DataMember]
-        public Question Question { get; set; }
+        public Question Question
+        {
+            get { return _question; }
+            set
+            {
+                if (!ReferenceEquals(_question, value))
+                {
+                    if (_question != null) { _question.QuestionAnswers.Remove(this); }
+                    _question = value;
+                    if (value != null) { value.QuestionAnswers.Add(this); }
+                }
+            }
+        }
+        private Question _question;
         [DataMember]
         public int? QuestionID { get { return _questionID; } set { this.SetValue(ref _questionID, value); } }
         private int? _questionID;
@@ -832,7 +991,20 @@ namespace CallBizDTO
         public bool? IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool? _isActive;
         [DataMember]
-        public Message Message { get; set; }
+        public Message Message
+        {
+            get { return _message; }
+            set
+            {
+                if (!ReferenceEquals(_message, value))
+                {
+                    if (_message != null) { _message.User_Message.Remove(this); }
+                    _message = value;
+                    if (value != null) { value.User_Message.Add(this); }
+                }
+            }
+        }
+        private Message _message;
         [DataMember]
         public int? MessageID { get { return _messageID; } set { this.SetValue(ref _messageID, value); } }
         private int? _messageID;
@@ -1053,7 +1225,20 @@ namespace CallBizDTO
         [DataMember]
         public Product Product { get; set; }
         [DataMember]
-        public Bundle Bundle { get; set; }
+        public Bundle Bundle
+        {
+            get { return _bundle; }
+            set
+            {
+                if (!ReferenceEquals(_bundle, value))
+                {
+                    if (_bundle != null) { _bundle.BundleProducts.Remove(this); }
+                    _bundle = value;
+                    if (value != null) { value.BundleProducts.Add(this); }
+                }
+            }
+        }
+        private Bundle _bundle;
         [DataMember]
         public int ProductID { get { return _productID; } set { this.SetValue(ref _productID, value); } }
         private int _productID;
@@ -1170,8 +1355,14 @@ namespace CallBizDTO
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
         [DataMember]
+        public string Answer { get { return _answer; } set { this.SetValue(ref _answer, value); } }
+        private string _answer;
+        [DataMember]
         public int? DepartmentID { get { return _departmentID; } set { this.SetValue(ref _departmentID, value); } }
         private int? _departmentID;
+        [DataMember]
+        public string IdentificationValue { get { return _identificationValue; } set { this.SetValue(ref _identificationValue, value); } }
+        private string _identificationValue;
         [DataMember]
         public bool? IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool? _isActive;
@@ -1288,7 +1479,20 @@ namespace CallBizDTO
         public int? MessageID { get { return _messageID; } set { this.SetValue(ref _messageID, value); } }
         private int? _messageID;
         [DataMember]
-        public MessagesQueue MessagesQueue { get; set; }
+        public MessagesQueue MessagesQueue
+        {
+            get { return _messagesQueue; }
+            set
+            {
+                if (!ReferenceEquals(_messagesQueue, value))
+                {
+                    if (_messagesQueue != null) { _messagesQueue.ContactMessagesQueues.Remove(this); }
+                    _messagesQueue = value;
+                    if (value != null) { value.ContactMessagesQueues.Add(this); }
+                }
+            }
+        }
+        private MessagesQueue _messagesQueue;
         [DataMember]
         public string SendTo { get { return _sendTo; } set { this.SetValue(ref _sendTo, value); } }
         private string _sendTo;
@@ -1704,7 +1908,20 @@ namespace CallBizDTO
         public DateTime? Added { get { return _added; } set { this.SetValue(ref _added, value); } }
         private DateTime? _added;
         [DataMember]
-        public Call Call { get; set; }
+        public Call Call
+        {
+            get { return _call; }
+            set
+            {
+                if (!ReferenceEquals(_call, value))
+                {
+                    if (_call != null) { _call.MessagesQueues.Remove(this); }
+                    _call = value;
+                    if (value != null) { value.MessagesQueues.Add(this); }
+                }
+            }
+        }
+        private Call _call;
         [DataMember]
         public int? CallID { get { return _callID; } set { this.SetValue(ref _callID, value); } }
         private int? _callID;
@@ -2277,7 +2494,20 @@ namespace CallBizDTO
         public string CC_Type { get { return _cC_Type; } set { this.SetValue(ref _cC_Type, value); } }
         private string _cC_Type;
         [DataMember]
-        public Customer Customer { get; set; }
+        public Customer Customer
+        {
+            get { return _customer; }
+            set
+            {
+                if (!ReferenceEquals(_customer, value))
+                {
+                    if (_customer != null) { _customer.CustomerPayWays.Remove(this); }
+                    _customer = value;
+                    if (value != null) { value.CustomerPayWays.Add(this); }
+                }
+            }
+        }
+        private Customer _customer;
         [DataMember]
         public bool? IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool? _isActive;
@@ -2641,7 +2871,20 @@ namespace CallBizDTO
         public int? AnswerID { get { return _answerID; } set { this.SetValue(ref _answerID, value); } }
         private int? _answerID;
         [DataMember]
-        public Call Call { get; set; }
+        public Call Call
+        {
+            get { return _call; }
+            set
+            {
+                if (!ReferenceEquals(_call, value))
+                {
+                    if (_call != null) { _call.CallSteps.Remove(this); }
+                    _call = value;
+                    if (value != null) { value.CallSteps.Add(this); }
+                }
+            }
+        }
+        private Call _call;
         [DataMember]
         public CallActionStatus CallActionStatus { get; set; }
         [DataMember]
