@@ -30,7 +30,7 @@ namespace DorvoFen.Tests
             EmergencyMessage[] procedures = service.GetEmergencyProcedureByDepartmentID(department);
             Assert.Equal(new[] { fire, flood }, procedures.Select(p => p.ID).ToArray());
             int keeper = service.SaveEmergncyContact(new EmergencyContact { FullName = "Keeper " + tag, Mobile = "0501", IsActive = true, EmergencyMessage = procedures[0] });
-            service.SaveEmergncyContact(new EmergencyContact { FullName = "Former " + tag, Mobile = "0502", IsActive = false, EmergencyMessage = procedures[0] });
+            service.SaveEmergncyContact(new EmergencyContact { FullName = "Former " + tag, Mobile = "0502", IsActive = false, EmergencyMessage = service.GetEmergencyProcedureByDepartmentID(department)[0] });
             Assert.Equal(0, service.SaveEmergncyContact(new EmergencyContact { FullName = "Nobody " + tag, IsActive = true }));
 
             procedures = service.GetEmergencyProcedureByDepartmentID(department);
