@@ -6,6 +6,8 @@ model.txt holds one block per entity: a line "Entity SetName", then one indented
 (a reference, its foreign key on this entity, Name + "ID" by default) or "Name *Entity[:FK]" (a
 collection, the foreign key on the other entity, that entity's reference key or this entity's name
 + "ID" by default). A type ending in "!" is kept out of the model (a member of the class only).
+A header "Entity SetName view" makes the entity a view: db/views/SetName.sql holds its SELECT, written into
+db/schema.sql as a view instead of a table.
 Run: python3 db/model.py
 """
 import os, re
@@ -18,8 +20,8 @@ for line in open(os.path.join(root, 'db', 'model.txt')):
     if not line.strip() or line.startswith('#'):
         continue
     if not line[0].isspace():
-        name, set_name = line.split()
-        cur = ents[name] = {'set': set_name, 'members': []}
+        name, set_name, *flags = line.split()
+        cur = ents[name] = {'set': set_name, 'members': [], 'view': 'view' in flags}
         order.append(name)
     else:
         m, t = line.split()
@@ -74,6 +76,7 @@ cs = ['// Self-tracking entities of the CallBizEntities model. Written by db/mod
 for e in order:
     cs += ['    [DataContract(IsReference = true)]',
            '    public partial class %s : IObjectWithChangeTracker' % e, '    {']
+    fixups = False
     for m, t in ents[e]['members']:
         field = '_' + m[0].lower() + m[1:]
         t = t.rstrip('!')
@@ -83,7 +86,16 @@ for e in order:
                    '        public %s %s { get { return %s ?? (%s = new %s()); } set { %s = value; } }' % (ct, m, field, field, ct, field),
                    '        private %s %s;' % (ct, field)]
         elif t[0] == '>':
-            cs += ['        [DataMember]', '        public %s %s { get; set; }' % (t[1:].partition(':')[0], m)]
+            inverse = next(a[3] for a in assocs if a[1] == e and a[4] == m)
+            if inverse:
+                # As the self-tracking entities did: a new reference puts this entity in the other's collection.
+                fixups = True
+                cs += ['        [DataMember]',
+                       '        public %s %s { get { return %s; } set { %s = value; if (value != null && !_deserializing && !value.%s.Contains(this)) value.%s.Add(this); } }'
+                       % (t[1:].partition(':')[0], m, field, field, inverse, inverse),
+                       '        private %s %s;' % (t[1:].partition(':')[0], field)]
+            else:
+                cs += ['        [DataMember]', '        public %s %s { get; set; }' % (t[1:].partition(':')[0], m)]
         else:
             cs += ['        [DataMember]',
                    '        public %s %s { get { return %s; } set { this.SetValue(ref %s, value); } }' % (t, m, field, field),
@@ -94,8 +106,12 @@ for e in order:
            '        private ObjectChangeTracker _changeTracker;',
            '',
            '        [OnDeserialized]',
-           '        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }',
+           '        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true;%s }' % (' _deserializing = false;' if fixups else ''),
            '    }', '']
+    if fixups:
+        cs[-4:-4] = ['        private bool _deserializing;',
+                     '        [OnDeserializing]',
+                     '        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }']
 cs[-1:] = ['}', '']
 open(os.path.join(root, 'src', 'CallBizDTO', 'Model1.cs'), 'w').write('\n'.join(cs))
 
@@ -147,7 +163,7 @@ open(os.path.join(root, 'src', 'CallBizDTO', 'Model1.csdl'), 'w').write('\n'.joi
 x = ['<?xml version="1.0" encoding="utf-8"?>',
      '<Schema Namespace="CallBizModel.Store" Alias="Self" Provider="System.Data.SQLite.EF6" ProviderManifestToken="data source=:memory:" xmlns="http://schemas.microsoft.com/ado/2009/11/edm/ssdl" xmlns:store="http://schemas.microsoft.com/ado/2007/12/edm/EntityStoreSchemaGenerator">',
      '  <EntityContainer Name="CallBizModelStoreContainer">']
-x += ['    <EntitySet Name="%s" EntityType="CallBizModel.Store.%s" store:Type="Tables" Table="%s" />' % (ents[e]['set'], e, ents[e]['set']) for e in order]
+x += ['    <EntitySet Name="%s" EntityType="CallBizModel.Store.%s" store:Type="%s" Table="%s" />' % (ents[e]['set'], e, 'Views' if ents[e]['view'] else 'Tables', ents[e]['set']) for e in order]
 for a in assocs:
     r = roles(a)
     x += ['    <AssociationSet Name="%s" Association="CallBizModel.Store.%s"><End Role="%s" EntitySet="%s" /><End Role="%s" EntitySet="%s" /></AssociationSet>'
@@ -179,11 +195,14 @@ open(os.path.join(root, 'src', 'CallBizDTO', 'Model1.msl'), 'w').write('\n'.join
 
 # Tables
 x = ['-- Tables of the entity model. Written by db/model.py from db/model.txt.', '']
-for e in order:
+for e in [e for e in order if not ents[e]['view']]:
     cols = ['    ID INTEGER PRIMARY KEY AUTOINCREMENT']
     cols += ['    "%s" %s%s' % (m, SQL[base(t)], '' if t.endswith('?') or t == 'string' else
              ' NOT NULL DEFAULT ' + ('CURRENT_TIMESTAMP' if base(t) == 'DateTime' else '0'))
              for m, t in scalars(e) if m != 'ID' and not t.endswith('!')]
     cols += ['    FOREIGN KEY ("%s") REFERENCES "%s"(ID)' % (a[2], ents[a[0]]['set']) for a in assocs if a[1] == e]
     x += ['CREATE TABLE "%s" (' % ents[e]['set'], ',\n'.join(cols), ');', '']
+for e in [e for e in order if ents[e]['view']]:
+    select = open(os.path.join(root, 'db', 'views', ents[e]['set'] + '.sql')).read().strip().rstrip(';')
+    x += ['CREATE VIEW "%s" AS' % ents[e]['set'], select + ';', '']
 open(os.path.join(root, 'db', 'schema.sql'), 'w').write('\n'.join(x))

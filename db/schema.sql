@@ -310,6 +310,7 @@ CREATE TABLE "DistributuionsDetails" (
     "DistributionID" INT,
     "FormID" INT NOT NULL DEFAULT 0,
     "IsActive" BIT NOT NULL DEFAULT 0,
+    "LastCallID" INT,
     FOREIGN KEY ("FormID") REFERENCES "Sheets"(ID),
     FOREIGN KEY ("DistributionID") REFERENCES "CustomerDistributions"(ID)
 );
@@ -354,6 +355,7 @@ CREATE TABLE "CustomerDistributions" (
     "DistributionValue" NVARCHAR,
     "IsActive" BIT,
     "IsOnline" BIT,
+    "IsSendEmptyEmail" BIT,
     "CustomerProductID" INT,
     FOREIGN KEY ("CustomerProductID") REFERENCES "CustomerProducts"(ID),
     FOREIGN KEY ("CustomerID") REFERENCES "Customers"(ID)
@@ -484,20 +486,6 @@ CREATE TABLE "CallTraces" (
     ID INTEGER PRIMARY KEY AUTOINCREMENT
 );
 
-CREATE TABLE "CallsReports" (
-    ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    "CallString" NVARCHAR,
-    "CustomerID" INT,
-    "DepartmentID" INT,
-    "HtmlString" NVARCHAR,
-    "IsNoBilling" BIT,
-    "SmsString" NVARCHAR,
-    "StartDate" DATETIME,
-    "TotalTime" DECIMAL(18,2) NOT NULL DEFAULT 0,
-    "UserName" NVARCHAR,
-    "CallTime" DECIMAL(18,2) NOT NULL DEFAULT 0
-);
-
 CREATE TABLE "MessagesQueues" (
     ID INTEGER PRIMARY KEY AUTOINCREMENT,
     "Added" DATETIME,
@@ -549,12 +537,6 @@ CREATE TABLE "Debits" (
     "ChargeNumber" INT NOT NULL DEFAULT 0,
     "Month" INT NOT NULL DEFAULT 0,
     "Year" INT NOT NULL DEFAULT 0
-);
-
-CREATE TABLE "CallsReportIsNotCloses" (
-    ID INTEGER PRIMARY KEY AUTOINCREMENT,
-    "CustomerID" INT,
-    "StartDate" DATETIME
 );
 
 CREATE TABLE "CallActionStatuses" (
@@ -869,3 +851,17 @@ CREATE TABLE "MeckanoTraceLogs" (
     "ResponseStatus" NVARCHAR,
     "Url" NVARCHAR
 );
+
+CREATE VIEW "CallsReports" AS
+SELECT c.ID, d.CustomerID, c.DepartmentID, c.StartDate, c.TotalTime, c.CallTime, c.IsNoBilling, u.Username AS UserName,
+       cd.CallString, cd.HtmlString, cd.SmsString
+FROM Calls c
+JOIN Departments d ON d.ID = c.DepartmentID
+LEFT JOIN Users u ON u.ID = c.UserID
+LEFT JOIN CallDescriptions cd ON cd.CallID = c.ID;
+
+CREATE VIEW "CallsReportIsNotCloses" AS
+SELECT c.ID, d.CustomerID, c.StartDate
+FROM Calls c
+JOIN Departments d ON d.ID = c.DepartmentID
+WHERE c.IsClose IS NOT 1;

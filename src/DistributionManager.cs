@@ -138,10 +138,11 @@ namespace DorvoFen
 
         #endregion
         /// <summary>
-        /// Empty; it does nothing when called.
+        /// The plain entry point of the distribution run; it runs StartDistributionProccessForExel.
         /// </summary>
         public void StartDistributionProccess ()
         {
+            StartDistributionProccessForExel();
         }
 
         /// <summary>
@@ -344,7 +345,7 @@ namespace DorvoFen
                                         // The Excel path goes under
                                         // ServicesTempFilesPath\{customer}, while the HTML path
                                         // goes under TempDistributionsFilesPath\{customer}.
-                                        pathExel = ServicesTempFilesPath + Path.DirectorySeparatorChar + dr.CustomerID + "\\Distribution_" + dr.CustomerID + "_" + FileName + ".xlsx";
+                                        pathExel = ServicesTempFilesPath + Path.DirectorySeparatorChar + dr.CustomerID + Path.DirectorySeparatorChar + "Distribution_" + dr.CustomerID + "_" + FileName + ".xlsx";
                                         //get all the calles into html
                                         if (FromToCall.Count > 0)
                                         {
@@ -353,11 +354,11 @@ namespace DorvoFen
                                             // "12_40_<stamp>___FromCall-100_ToCall-130.htm".
                                             // FileName is rebuilt for each form, so only the last
                                             // form's timestamp is kept.
-                                            FileName = TempDistributionsFilesPath + Path.DirectorySeparatorChar + dr.CustomerID + "\\" + dr.CustomerID + "_" + dr.ID + "_" + FileName + "___FromCall-" + FromToCall[0].ToString() + "_ToCall-" + FromToCall[FromToCall.Count - 1].ToString() + ".htm";
+                                            FileName = TempDistributionsFilesPath + Path.DirectorySeparatorChar + dr.CustomerID + Path.DirectorySeparatorChar + dr.CustomerID + "_" + dr.ID + "_" + FileName + "___FromCall-" + FromToCall[0].ToString() + "_ToCall-" + FromToCall[FromToCall.Count - 1].ToString() + ".htm";
                                         }
                                         else
                                         {
-                                            FileName = TempDistributionsFilesPath + Path.DirectorySeparatorChar + dr.CustomerID + "\\" + dr.CustomerID + "_" + dr.ID + "_" + FileName + ".htm";
+                                            FileName = TempDistributionsFilesPath + Path.DirectorySeparatorChar + dr.CustomerID + Path.DirectorySeparatorChar + dr.CustomerID + "_" + dr.ID + "_" + FileName + ".htm";
                                         }
                                         StringBuilder szRes = new StringBuilder();
                                         for (int i3 = 0; i3 < lstFromToCall.Count; i3++)//p_level3_2 - calls
@@ -675,7 +676,8 @@ namespace DorvoFen
                     {
                         // The contact row is reloaded in a new context, so its status update is
                         // saved on its own.
-                        var item = ent.ContactMessagesQueues.SingleOrDefault(p=>p.ID== msg.ContactMessagesQueues[0].ID);
+                        int contactID = msg.ContactMessagesQueues[0].ID;
+                        var item = ent.ContactMessagesQueues.SingleOrDefault(p=>p.ID== contactID);
                         try
                         {
                             System.Messaging.Message mMailer = new System.Messaging.Message(qm);

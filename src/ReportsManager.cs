@@ -295,7 +295,7 @@ namespace DorvoFen
 
                 // fromCall and toCall are 0 here. The call list and the customer ID select the
                 // rows.
-                var Exele_string_status = CreateExcelNew(path_excel, CurrentCustomer.ID, null, 0, 0, calls_in_exel);
+                var Exele_string_status = CreateExcelNew(path_excel, CurrentCustomer.ID, ServicesTempFilesPath, 0, 0, calls_in_exel);
 
 
                 // The Excel path is appended after '#' only when the workbook reported a non-empty

@@ -11,7 +11,8 @@ namespace CallBizDTO
         public DateTime? Created { get { return _created; } set { this.SetValue(ref _created, value); } }
         private DateTime? _created;
         [DataMember]
-        public Sheet Form { get; set; }
+        public Sheet Form { get { return _form; } set { _form = value; if (value != null && !_deserializing && !value.CallScripts.Contains(this)) value.CallScripts.Add(this); } }
+        private Sheet _form;
         [DataMember]
         public int FormID { get { return _formID; } set { this.SetValue(ref _formID, value); } }
         private int _formID;
@@ -29,8 +30,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -94,7 +98,8 @@ namespace CallBizDTO
     public partial class Category : IObjectWithChangeTracker
     {
         [DataMember]
-        public Department Department { get; set; }
+        public Department Department { get { return _department; } set { _department = value; if (value != null && !_deserializing && !value.Categories.Contains(this)) value.Categories.Add(this); } }
+        private Department _department;
         [DataMember]
         public int? DepartmentID { get { return _departmentID; } set { this.SetValue(ref _departmentID, value); } }
         private int? _departmentID;
@@ -142,8 +147,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -225,7 +233,8 @@ namespace CallBizDTO
         public TrackableCollection<ContactAvailability> ContactAvailabilities { get { return _contactAvailabilities ?? (_contactAvailabilities = new TrackableCollection<ContactAvailability>()); } set { _contactAvailabilities = value; } }
         private TrackableCollection<ContactAvailability> _contactAvailabilities;
         [DataMember]
-        public Department Department { get; set; }
+        public Department Department { get { return _department; } set { _department = value; if (value != null && !_deserializing && !value.Contacts.Contains(this)) value.Contacts.Add(this); } }
+        private Department _department;
         [DataMember]
         public int? DepartmentID { get { return _departmentID; } set { this.SetValue(ref _departmentID, value); } }
         private int? _departmentID;
@@ -261,8 +270,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -434,7 +446,8 @@ namespace CallBizDTO
         public TrackableCollection<Contact> Contacts { get { return _contacts ?? (_contacts = new TrackableCollection<Contact>()); } set { _contacts = value; } }
         private TrackableCollection<Contact> _contacts;
         [DataMember]
-        public Customer Customer { get; set; }
+        public Customer Customer { get { return _customer; } set { _customer = value; if (value != null && !_deserializing && !value.Departments.Contains(this)) value.Departments.Add(this); } }
+        private Customer _customer;
         [DataMember]
         public int CustomerID { get { return _customerID; } set { this.SetValue(ref _customerID, value); } }
         private int _customerID;
@@ -485,15 +498,19 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
     public partial class EmergencyContact : IObjectWithChangeTracker
     {
         [DataMember]
-        public EmergencyMessage EmergencyMessage { get; set; }
+        public EmergencyMessage EmergencyMessage { get { return _emergencyMessage; } set { _emergencyMessage = value; if (value != null && !_deserializing && !value.EmergencyContacts.Contains(this)) value.EmergencyContacts.Add(this); } }
+        private EmergencyMessage _emergencyMessage;
         [DataMember]
         public string FullName { get { return _fullName; } set { this.SetValue(ref _fullName, value); } }
         private string _fullName;
@@ -523,8 +540,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -569,7 +589,8 @@ namespace CallBizDTO
         public TrackableCollection<CallScript> CallScripts { get { return _callScripts ?? (_callScripts = new TrackableCollection<CallScript>()); } set { _callScripts = value; } }
         private TrackableCollection<CallScript> _callScripts;
         [DataMember]
-        public Category Category { get; set; }
+        public Category Category { get { return _category; } set { _category = value; if (value != null && !_deserializing && !value.Forms.Contains(this)) value.Forms.Add(this); } }
+        private Category _category;
         [DataMember]
         public int? CategoryID { get { return _categoryID; } set { this.SetValue(ref _categoryID, value); } }
         private int? _categoryID;
@@ -599,8 +620,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -682,7 +706,8 @@ namespace CallBizDTO
     public partial class Question : IObjectWithChangeTracker
     {
         [DataMember]
-        public CallScript CallScript { get; set; }
+        public CallScript CallScript { get { return _callScript; } set { _callScript = value; if (value != null && !_deserializing && !value.Questions.Contains(this)) value.Questions.Add(this); } }
+        private CallScript _callScript;
         [DataMember]
         public int? CallScriptID { get { return _callScriptID; } set { this.SetValue(ref _callScriptID, value); } }
         private int? _callScriptID;
@@ -714,7 +739,8 @@ namespace CallBizDTO
         public TrackableCollection<QuestionAnswer> QuestionAnswers { get { return _questionAnswers ?? (_questionAnswers = new TrackableCollection<QuestionAnswer>()); } set { _questionAnswers = value; } }
         private TrackableCollection<QuestionAnswer> _questionAnswers;
         [DataMember]
-        public QuestionType QuestionType { get; set; }
+        public QuestionType QuestionType { get { return _questionType; } set { _questionType = value; if (value != null && !_deserializing && !value.Questions.Contains(this)) value.Questions.Add(this); } }
+        private QuestionType _questionType;
         [DataMember]
         public int SetOrder { get { return _setOrder; } set { this.SetValue(ref _setOrder, value); } }
         private int _setOrder;
@@ -731,14 +757,18 @@ namespace CallBizDTO
         public string WaterMark { get { return _waterMark; } set { this.SetValue(ref _waterMark, value); } }
         private string _waterMark;
         [DataMember]
-        public idxQuestion idxQuestion { get; set; }
+        public idxQuestion idxQuestion { get { return _idxQuestion; } set { _idxQuestion = value; if (value != null && !_deserializing && !value.Questions.Contains(this)) value.Questions.Add(this); } }
+        private idxQuestion _idxQuestion;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -751,12 +781,14 @@ namespace CallBizDTO
         public string MoreInfo { get { return _moreInfo; } set { this.SetValue(ref _moreInfo, value); } }
         private string _moreInfo;
         [DataMember]
-        public Question NextQuestion { get; set; }
+        public Question NextQuestion { get { return _nextQuestion; } set { _nextQuestion = value; if (value != null && !_deserializing && !value.NextQuestionAnswers.Contains(this)) value.NextQuestionAnswers.Add(this); } }
+        private Question _nextQuestion;
         [DataMember]
         public int? NextQuestionID { get { return _nextQuestionID; } set { this.SetValue(ref _nextQuestionID, value); } }
         private int? _nextQuestionID;
         [DataMember]
-        public Question Question { get; set; }
+        public Question Question { get { return _question; } set { _question = value; if (value != null && !_deserializing && !value.QuestionAnswers.Contains(this)) value.QuestionAnswers.Add(this); } }
+        private Question _question;
         [DataMember]
         public int? QuestionID { get { return _questionID; } set { this.SetValue(ref _questionID, value); } }
         private int? _questionID;
@@ -773,8 +805,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -826,7 +861,8 @@ namespace CallBizDTO
         public bool? IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool? _isActive;
         [DataMember]
-        public Message Message { get; set; }
+        public Message Message { get { return _message; } set { _message = value; if (value != null && !_deserializing && !value.User_Message.Contains(this)) value.User_Message.Add(this); } }
+        private Message _message;
         [DataMember]
         public int? MessageID { get { return _messageID; } set { this.SetValue(ref _messageID, value); } }
         private int? _messageID;
@@ -840,8 +876,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -1032,7 +1071,8 @@ namespace CallBizDTO
         [DataMember]
         public Product Product { get; set; }
         [DataMember]
-        public Bundle Bundle { get; set; }
+        public Bundle Bundle { get { return _bundle; } set { _bundle = value; if (value != null && !_deserializing && !value.BundleProducts.Contains(this)) value.BundleProducts.Add(this); } }
+        private Bundle _bundle;
         [DataMember]
         public int ProductID { get { return _productID; } set { this.SetValue(ref _productID, value); } }
         private int _productID;
@@ -1041,8 +1081,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -1081,6 +1124,9 @@ namespace CallBizDTO
         [DataMember]
         public bool IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool _isActive;
+        [DataMember]
+        public int? LastCallID { get { return _lastCallID; } set { this.SetValue(ref _lastCallID, value); } }
+        private int? _lastCallID;
         [DataMember]
         public Sheet Form { get; set; }
 
@@ -1215,6 +1261,9 @@ namespace CallBizDTO
         public bool? IsOnline { get { return _isOnline; } set { this.SetValue(ref _isOnline, value); } }
         private bool? _isOnline;
         [DataMember]
+        public bool? IsSendEmptyEmail { get { return _isSendEmptyEmail; } set { this.SetValue(ref _isSendEmptyEmail, value); } }
+        private bool? _isSendEmptyEmail;
+        [DataMember]
         public TrackableCollection<DistributuionsDetail> DistributuionsDetails { get { return _distributuionsDetails ?? (_distributuionsDetails = new TrackableCollection<DistributuionsDetail>()); } set { _distributuionsDetails = value; } }
         private TrackableCollection<DistributuionsDetail> _distributuionsDetails;
         [DataMember]
@@ -1258,7 +1307,8 @@ namespace CallBizDTO
         public int? MessageID { get { return _messageID; } set { this.SetValue(ref _messageID, value); } }
         private int? _messageID;
         [DataMember]
-        public MessagesQueue MessagesQueue { get; set; }
+        public MessagesQueue MessagesQueue { get { return _messagesQueue; } set { _messagesQueue = value; if (value != null && !_deserializing && !value.ContactMessagesQueues.Contains(this)) value.ContactMessagesQueues.Add(this); } }
+        private MessagesQueue _messagesQueue;
         [DataMember]
         public string SendTo { get { return _sendTo; } set { this.SetValue(ref _sendTo, value); } }
         private string _sendTo;
@@ -1276,8 +1326,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -1674,7 +1727,8 @@ namespace CallBizDTO
         public DateTime? Added { get { return _added; } set { this.SetValue(ref _added, value); } }
         private DateTime? _added;
         [DataMember]
-        public Call Call { get; set; }
+        public Call Call { get { return _call; } set { _call = value; if (value != null && !_deserializing && !value.MessagesQueues.Contains(this)) value.MessagesQueues.Add(this); } }
+        private Call _call;
         [DataMember]
         public int? CallID { get { return _callID; } set { this.SetValue(ref _callID, value); } }
         private int? _callID;
@@ -1714,8 +1768,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -2241,7 +2298,8 @@ namespace CallBizDTO
         public string CC_Type { get { return _cC_Type; } set { this.SetValue(ref _cC_Type, value); } }
         private string _cC_Type;
         [DataMember]
-        public Customer Customer { get; set; }
+        public Customer Customer { get { return _customer; } set { _customer = value; if (value != null && !_deserializing && !value.CustomerPayWays.Contains(this)) value.CustomerPayWays.Add(this); } }
+        private Customer _customer;
         [DataMember]
         public bool? IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool? _isActive;
@@ -2259,8 +2317,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
@@ -2584,7 +2645,8 @@ namespace CallBizDTO
         public int? AnswerID { get { return _answerID; } set { this.SetValue(ref _answerID, value); } }
         private int? _answerID;
         [DataMember]
-        public Call Call { get; set; }
+        public Call Call { get { return _call; } set { _call = value; if (value != null && !_deserializing && !value.CallSteps.Contains(this)) value.CallSteps.Add(this); } }
+        private Call _call;
         [DataMember]
         public CallActionStatus CallActionStatus { get; set; }
         [DataMember]
@@ -2649,8 +2711,11 @@ namespace CallBizDTO
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
         private ObjectChangeTracker _changeTracker;
 
+        private bool _deserializing;
+        [OnDeserializing]
+        public void OnDeserializingMethod(StreamingContext context) { _deserializing = true; }
         [OnDeserialized]
-        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; }
+        public void OnDeserializedMethod(StreamingContext context) { ChangeTracker.ChangeTrackingEnabled = true; _deserializing = false; }
     }
 
     [DataContract(IsReference = true)]
