@@ -1288,6 +1288,9 @@ namespace CallBizDTO
         public bool IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool _isActive;
         [DataMember]
+        public int? LastCallID { get { return _lastCallID; } set { this.SetValue(ref _lastCallID, value); } }
+        private int? _lastCallID;
+        [DataMember]
         public Sheet Form { get; set; }
 
         [DataMember]
@@ -1435,6 +1438,9 @@ namespace CallBizDTO
         [DataMember]
         public bool? IsOnline { get { return _isOnline; } set { this.SetValue(ref _isOnline, value); } }
         private bool? _isOnline;
+        [DataMember]
+        public bool? IsSendEmptyEmail { get { return _isSendEmptyEmail; } set { this.SetValue(ref _isSendEmptyEmail, value); } }
+        private bool? _isSendEmptyEmail;
         [DataMember]
         public TrackableCollection<DistributuionsDetail> DistributuionsDetails { get { return _distributuionsDetails ?? (_distributuionsDetails = new TrackableCollection<DistributuionsDetail>()); } set { _distributuionsDetails = value; } }
         private TrackableCollection<DistributuionsDetail> _distributuionsDetails;
