@@ -695,7 +695,10 @@ CREATE TABLE "CustomerDetectionCalls" (
 );
 
 CREATE TABLE "CustomerDetections" (
-    ID INTEGER PRIMARY KEY AUTOINCREMENT
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    "CustomerID" INT NOT NULL DEFAULT 0,
+    "FormID" INT NOT NULL DEFAULT 0,
+    "QuestionID" INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE "CustomerDistributionAnswers" (
@@ -751,6 +754,7 @@ CREATE TABLE "Calls" (
     "EndTime" DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
     "IsCallBack" BIT,
     "IsClose" BIT,
+    "IsDone" BIT,
     "IsMobile" BIT,
     "IsNoBilling" BIT,
     "IsNoDistribution" BIT,

@@ -108,13 +108,13 @@ namespace DorvoFen
                         decimal minutes = (totaltime - hour) * 60;
                         int totaltimeHour = (int)Math.Floor(hour);
                         int totaltimeMinutes = (int)Math.Floor(minutes);
-                        list[i].TotalTime = decimal.Parse(totaltimeHour + "." + totaltimeMinutes);
+                        list[i].TotalTime = decimal.Parse(totaltimeHour + "." + totaltimeMinutes.ToString("00"));
                         totaltime = list[i].CallTime;
                         hour = Math.Floor(totaltime);
                         minutes = (totaltime - hour) * 60;
                         totaltimeHour = (int)Math.Floor(hour);
                         totaltimeMinutes = (int)Math.Floor(minutes);
-                        list[i].CallTime = decimal.Parse(totaltimeHour + "." + totaltimeMinutes);
+                        list[i].CallTime = decimal.Parse(totaltimeHour + "." + totaltimeMinutes.ToString("00"));
 
                         // Each call is saved on its own. A row that throws is skipped by the empty
                         // catch and the loop goes on with the next one.

@@ -2320,6 +2320,15 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public int CustomerID { get { return _customerID; } set { this.SetValue(ref _customerID, value); } }
+        private int _customerID;
+        [DataMember]
+        public int FormID { get { return _formID; } set { this.SetValue(ref _formID, value); } }
+        private int _formID;
+        [DataMember]
+        public int QuestionID { get { return _questionID; } set { this.SetValue(ref _questionID, value); } }
+        private int _questionID;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }
@@ -2508,6 +2517,9 @@ namespace CallBizDTO
         [DataMember]
         public bool? IsClose { get { return _isClose; } set { this.SetValue(ref _isClose, value); } }
         private bool? _isClose;
+        [DataMember]
+        public bool? IsDone { get { return _isDone; } set { this.SetValue(ref _isDone, value); } }
+        private bool? _isDone;
         [DataMember]
         public bool? IsMobile { get { return _isMobile; } set { this.SetValue(ref _isMobile, value); } }
         private bool? _isMobile;

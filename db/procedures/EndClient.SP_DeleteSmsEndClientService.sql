@@ -1,0 +1,1 @@
+DELETE FROM EndClientSmsProfiles WHERE CustomerID = @CustomerID;

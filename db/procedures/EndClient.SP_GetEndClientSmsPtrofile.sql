@@ -1,0 +1,2 @@
+SELECT CustomerID, FormID, Message, SendAllMessages, SmsEndClientName
+FROM EndClientSmsProfiles WHERE CustomerID = @CustomerID ORDER BY ID;

@@ -1,0 +1,1 @@
+UPDATE Calls SET IsDone = @IsDone WHERE ID = @CallID;
