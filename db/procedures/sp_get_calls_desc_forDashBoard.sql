@@ -9,8 +9,8 @@ WHERE d.CustomerID = @CustomerID AND c.StartDate >= @StartDate AND c.StartDate <
 ORDER BY c.StartDate DESC;
 -- 2: the customer's calls today, in the last 7 days and this month.
 SELECT COUNT(CASE WHEN date(c.StartDate) = date('now', 'localtime') THEN 1 END) AS countD,
-       COUNT(CASE WHEN date(c.StartDate) >= date('now', 'localtime', '-6 days') THEN 1 END) AS countW,
-       COUNT(CASE WHEN date(c.StartDate) >= date('now', 'localtime', 'start of month') THEN 1 END) AS countM
+       COUNT(CASE WHEN date(c.StartDate) BETWEEN date('now', 'localtime', '-6 days') AND date('now', 'localtime') THEN 1 END) AS countW,
+       COUNT(CASE WHEN date(c.StartDate) BETWEEN date('now', 'localtime', 'start of month') AND date('now', 'localtime') THEN 1 END) AS countM
 FROM Calls c JOIN Departments d ON d.ID = c.DepartmentID
 WHERE d.CustomerID = @CustomerID;
 -- 3, 4, 5: calls per form today, in the last 7 days and this month.
@@ -20,11 +20,11 @@ WHERE d.CustomerID = @CustomerID AND date(c.StartDate) = date('now', 'localtime'
 GROUP BY s.FormID, f.Name;
 SELECT COUNT(DISTINCT s.CallID) AS countF, s.FormID, f.Name AS FormName
 FROM CallSteps s JOIN Calls c ON c.ID = s.CallID JOIN Departments d ON d.ID = c.DepartmentID JOIN Sheets f ON f.ID = s.FormID
-WHERE d.CustomerID = @CustomerID AND date(c.StartDate) >= date('now', 'localtime', '-6 days')
+WHERE d.CustomerID = @CustomerID AND date(c.StartDate) BETWEEN date('now', 'localtime', '-6 days') AND date('now', 'localtime')
 GROUP BY s.FormID, f.Name;
 SELECT COUNT(DISTINCT s.CallID) AS countF, s.FormID, f.Name AS FormName
 FROM CallSteps s JOIN Calls c ON c.ID = s.CallID JOIN Departments d ON d.ID = c.DepartmentID JOIN Sheets f ON f.ID = s.FormID
-WHERE d.CustomerID = @CustomerID AND date(c.StartDate) >= date('now', 'localtime', 'start of month')
+WHERE d.CustomerID = @CustomerID AND date(c.StartDate) BETWEEN date('now', 'localtime', 'start of month') AND date('now', 'localtime')
 GROUP BY s.FormID, f.Name;
 -- 6: the customer's calls per day in the range.
 SELECT CAST(strftime('%d', c.StartDate) AS INTEGER) AS day_id, date(c.StartDate) AS StartDate,
