@@ -692,7 +692,10 @@ CREATE TABLE "CustomerDetectionCalls" (
 );
 
 CREATE TABLE "CustomerDetections" (
-    ID INTEGER PRIMARY KEY AUTOINCREMENT
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    "CustomerID" INT NOT NULL DEFAULT 0,
+    "FormID" INT NOT NULL DEFAULT 0,
+    "QuestionID" INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE "CustomerDistributionAnswers" (
@@ -755,6 +758,7 @@ CREATE TABLE "Calls" (
     "EndTime" DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
     "IsCallBack" BIT,
     "IsClose" BIT,
+    "IsDone" BIT,
     "IsMobile" BIT,
     "IsNoBilling" BIT,
     "IsNoDistribution" BIT,
