@@ -125,31 +125,6 @@ def base(t):
 def facets(t):
     return ' Precision="18" Scale="2"' if base(t) == 'decimal' else ''
 
-# CSDL
-x = ['<?xml version="1.0" encoding="utf-8"?>',
-     '<Schema Namespace="CallBizModel" Alias="Self" xmlns="http://schemas.microsoft.com/ado/2009/11/edm" xmlns:annotation="http://schemas.microsoft.com/ado/2009/02/edm/annotation">',
-     '  <EntityContainer Name="CallBizEntities">']
-x += ['    <EntitySet Name="%s" EntityType="CallBizModel.%s" />' % (ents[e]['set'], e) for e in order]
-for a in assocs:
-    r = roles(a)
-    x += ['    <AssociationSet Name="%s" Association="CallBizModel.%s"><End Role="%s" EntitySet="%s" /><End Role="%s" EntitySet="%s" /></AssociationSet>'
-          % (assoc_name(a), assoc_name(a), r[0], ents[a[0]]['set'], r[1], ents[a[1]]['set'])]
-x += ['  </EntityContainer>']
-for e in order:
-    x += ['  <EntityType Name="%s">' % e, '    <Key><PropertyRef Name="ID" /></Key>']
-    for m, t in scalars(e):
-        if t.endswith('!'):
-            continue
-        ident = ' annotation:StoreGeneratedPattern="Identity"' if m == 'ID' else ''
-        x += ['    <Property Name="%s" Type="%s" Nullable="%s"%s%s />' % (m, EDM[base(t)], 'true' if t.endswith('?') or t == 'string' else 'false', facets(t), ident)]
-    for a in assocs:
-        r = roles(a)
-        if a[0] == e and a[3]:
-            x += ['    <NavigationProperty Name="%s" Relationship="CallBizModel.%s" FromRole="%s" ToRole="%s" />' % (a[3], assoc_name(a), r[0], r[1])]
-        if a[1] == e and a[4]:
-            x += ['    <NavigationProperty Name="%s" Relationship="CallBizModel.%s" FromRole="%s" ToRole="%s" />' % (a[4], assoc_name(a), r[1], r[0])]
-    x += ['  </EntityType>']
-
 def assoc_xml(a, ns):
     r = roles(a)
     optional = member(a[1], a[2]).endswith('?')
@@ -158,33 +133,39 @@ def assoc_xml(a, ns):
             '    <End Role="%s" Type="%s.%s" Multiplicity="*" />' % (r[1], ns, a[1]),
             '    <ReferentialConstraint><Principal Role="%s"><PropertyRef Name="ID" /></Principal><Dependent Role="%s"><PropertyRef Name="%s" /></Dependent></ReferentialConstraint>' % (r[0], r[1], a[2]),
             '  </Association>']
-for a in assocs:
-    x += assoc_xml(a, 'CallBizModel')
-x += ['</Schema>', '']
-open(os.path.join(root, 'src', 'CallBizDTO', 'Model1.csdl'), 'w').write('\n'.join(x))
 
-# SSDL
-x = ['<?xml version="1.0" encoding="utf-8"?>',
-     '<Schema Namespace="CallBizModel.Store" Alias="Self" Provider="System.Data.SQLite.EF6" ProviderManifestToken="data source=:memory:" xmlns="http://schemas.microsoft.com/ado/2009/11/edm/ssdl" xmlns:store="http://schemas.microsoft.com/ado/2007/12/edm/EntityStoreSchemaGenerator">',
-     '  <EntityContainer Name="CallBizModelStoreContainer">']
-x += ['    <EntitySet Name="%s" EntityType="CallBizModel.Store.%s" store:Type="%s" Table="%s" />' % (ents[e]['set'], e, 'Views' if ents[e]['view'] else 'Tables', ents[e]['set']) for e in order]
-for a in assocs:
-    r = roles(a)
-    x += ['    <AssociationSet Name="%s" Association="CallBizModel.Store.%s"><End Role="%s" EntitySet="%s" /><End Role="%s" EntitySet="%s" /></AssociationSet>'
-          % (assoc_name(a), assoc_name(a), r[0], ents[a[0]]['set'], r[1], ents[a[1]]['set'])]
-x += ['  </EntityContainer>']
-for e in order:
-    x += ['  <EntityType Name="%s">' % e, '    <Key><PropertyRef Name="ID" /></Key>']
-    for m, t in scalars(e):
-        if t.endswith('!'):
-            continue
-        ident = ' StoreGeneratedPattern="Identity"' if m == 'ID' else ''
-        x += ['    <Property Name="%s" Type="%s" Nullable="%s"%s%s />' % (m, STORE[base(t)], 'true' if t.endswith('?') or t == 'string' else 'false', facets(t), ident)]
-    x += ['  </EntityType>']
-for a in assocs:
-    x += assoc_xml(a, 'CallBizModel.Store')
-x += ['</Schema>', '']
-open(os.path.join(root, 'src', 'CallBizDTO', 'Model1.ssdl'), 'w').write('\n'.join(x))
+def schema(head, container, ns, set_attributes, types, ident, navigation):
+    """The conceptual (CSDL) or the store (SSDL) schema."""
+    x = ['<?xml version="1.0" encoding="utf-8"?>', head, '  <EntityContainer Name="%s">' % container]
+    x += ['    <EntitySet Name="%s" EntityType="%s.%s"%s />' % (ents[e]['set'], ns, e, set_attributes(e)) for e in order]
+    for a in assocs:
+        r = roles(a)
+        x += ['    <AssociationSet Name="%s" Association="%s.%s"><End Role="%s" EntitySet="%s" /><End Role="%s" EntitySet="%s" /></AssociationSet>'
+              % (assoc_name(a), ns, assoc_name(a), r[0], ents[a[0]]['set'], r[1], ents[a[1]]['set'])]
+    x += ['  </EntityContainer>']
+    for e in order:
+        x += ['  <EntityType Name="%s">' % e, '    <Key><PropertyRef Name="ID" /></Key>']
+        for m, t in scalars(e):
+            if not t.endswith('!'):
+                x += ['    <Property Name="%s" Type="%s" Nullable="%s"%s%s />' % (m, types[base(t)], 'true' if t.endswith('?') or t == 'string' else 'false', facets(t), ident if m == 'ID' else '')]
+        for a in assocs if navigation else []:
+            r = roles(a)
+            if a[0] == e and a[3]:
+                x += ['    <NavigationProperty Name="%s" Relationship="%s.%s" FromRole="%s" ToRole="%s" />' % (a[3], ns, assoc_name(a), r[0], r[1])]
+            if a[1] == e and a[4]:
+                x += ['    <NavigationProperty Name="%s" Relationship="%s.%s" FromRole="%s" ToRole="%s" />' % (a[4], ns, assoc_name(a), r[1], r[0])]
+        x += ['  </EntityType>']
+    for a in assocs:
+        x += assoc_xml(a, ns)
+    return '\n'.join(x + ['</Schema>', ''])
+
+open(os.path.join(root, 'src', 'CallBizDTO', 'Model1.csdl'), 'w').write(schema(
+    '<Schema Namespace="CallBizModel" Alias="Self" xmlns="http://schemas.microsoft.com/ado/2009/11/edm" xmlns:annotation="http://schemas.microsoft.com/ado/2009/02/edm/annotation">',
+    'CallBizEntities', 'CallBizModel', lambda e: '', EDM, ' annotation:StoreGeneratedPattern="Identity"', True))
+open(os.path.join(root, 'src', 'CallBizDTO', 'Model1.ssdl'), 'w').write(schema(
+    '<Schema Namespace="CallBizModel.Store" Alias="Self" Provider="System.Data.SQLite.EF6" ProviderManifestToken="data source=:memory:" xmlns="http://schemas.microsoft.com/ado/2009/11/edm/ssdl" xmlns:store="http://schemas.microsoft.com/ado/2007/12/edm/EntityStoreSchemaGenerator">',
+    'CallBizModelStoreContainer', 'CallBizModel.Store',
+    lambda e: ' store:Type="%s" Table="%s"' % ('Views' if ents[e]['view'] else 'Tables', ents[e]['set']), STORE, ' StoreGeneratedPattern="Identity"', False))
 
 # MSL
 x = ['<?xml version="1.0" encoding="utf-8"?>',
