@@ -695,7 +695,10 @@ CREATE TABLE "CustomerDetectionCalls" (
 );
 
 CREATE TABLE "CustomerDetections" (
-    ID INTEGER PRIMARY KEY AUTOINCREMENT
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    "CustomerID" INT NOT NULL DEFAULT 0,
+    "FormID" INT NOT NULL DEFAULT 0,
+    "QuestionID" INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE "CustomerDistributionAnswers" (

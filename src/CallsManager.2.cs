@@ -50,6 +50,7 @@ namespace DorvoFen
                     mq.ContactMessagesQueues = new CallBizDTO.TrackableCollection<ContactMessagesQueue>();
                 ContactMessagesQueue cqm = new ContactMessagesQueue();
                 cqm.MessagesQueue = mq;
+                mq.ContactMessagesQueues.Add(cqm);
                 cqm.Contact = new Contact();
                 cqm.Contact.Cellular = SendTo;
                 cqm.Contact.Phone = SendTo;
@@ -63,6 +64,8 @@ namespace DorvoFen
                     {
                         MessagesQueue msqNew = new MessagesQueue();
                         msqNew.Call = ChangedCall;
+                        ChangedCall.MessagesQueues.Add(msqNew);
+                        msqNew.CallID = ChangedCall.ID;
                         msqNew.Added = msq.Added;
                         msqNew.CustomerID = ChangedCall.Department.CustomerID;
                         msqNew.DistributionID = msq.DistributionID;
@@ -76,6 +79,7 @@ namespace DorvoFen
                             {                               
                                 ContactMessagesQueue cmqNew = new ContactMessagesQueue();
                                 cmqNew.MessagesQueue = msqNew;
+                                msqNew.ContactMessagesQueues.Add(cmqNew);
                                 cmqNew.Contact = cmq.Contact; 
                                 cmqNew.EmergencyContact = cmq.EmergencyContact;
                                 cmqNew.FreeContactID = cmq.FreeContactID;
@@ -333,6 +337,7 @@ namespace DorvoFen
 
         public void OnlineDistribution(int callid)
         {
+            sqlProviders.RawConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
             using (CallBizEntities Datas = new CallBizEntities())
             {
                 Company company = null;
@@ -442,6 +447,7 @@ namespace DorvoFen
                                 {
                                     ContactMessagesQueue CMQ = new ContactMessagesQueue();
                                     CMQ.MessagesQueue = MQ;
+                                    MQ.ContactMessagesQueues.Add(CMQ);
                                     CMQ.ContactType = (int)enumContactType.Free;
                                     CMQ.FreeContactID = item.ID;
                                     CMQ.SendTo = item.DistributionValue;
@@ -515,6 +521,7 @@ namespace DorvoFen
                                                         StatusDesc = httpWebResponse.StatusDescription;
                                                         Status = -2;
                                                     }
+                                                    httpWebResponse.Close();
                                                 }
                                                 else
                                                 {

@@ -129,6 +129,7 @@ namespace DorvoFen
                                                         {
                                                             ContactMessagesQueue msgContact = new ContactMessagesQueue();
                                                             msgContact.MessagesQueue = msq;
+                                                            msq.ContactMessagesQueues.Add(msgContact);
                                                             msgContact.ContactType = 5;//שליחה לכתובת חופשית
                                                             msgContact.FreeContactID = null;
                                                             msgContact.SendTo = customerDustributionAnswer.DistributionValue;

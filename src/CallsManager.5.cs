@@ -353,7 +353,7 @@ namespace DorvoFen
                 string templateFileName = "OnLineDistributionNew2022";
                 if (companyID == 2)
                 {
-                    templateFileName += "OnLineDistribution_Dradatro";
+                    templateFileName = "OnLineDistribution_Dradatro";
                 }
                 templateFileName += ".html";
 

@@ -209,6 +209,7 @@ namespace DorvoFen
                             {
                                 CallStep st = new CallStep();
                                 st.Call = call;
+                                call.CallSteps.Add(st);
                                 st.ActionID = step.ActionID;
                                 st.AnswerID = step.AnswerID;
                                 st.CallCenterID = step.CallCenterID;
@@ -243,6 +244,7 @@ namespace DorvoFen
                                 {
                                     MessagesQueue msgqueue = new MessagesQueue();
                                     msgqueue.Call = call;
+                                    call.MessagesQueues.Add(msgqueue);
                                     msgqueue.Added = queue.Added;
                                     // The customer is taken from the stored call's department, not
                                     // from the incoming queue, so every queue row belongs to the
@@ -258,6 +260,7 @@ namespace DorvoFen
                                         {
                                             ContactMessagesQueue cmq = new ContactMessagesQueue();
                                             cmq.MessagesQueue = msgqueue;
+                                            msgqueue.ContactMessagesQueues.Add(cmq);
                                             cmq.Contact = contactqueue.Contact;
                                             cmq.EmergencyContact = contactqueue.EmergencyContact;
                                             cmq.FreeContactID = contactqueue.FreeContactID;

@@ -362,7 +362,7 @@ namespace DorvoFen
             {
                 // A missing XmlFilesPath setting is swallowed and leaves no common parameters. A
                 // missing or malformed file at the built path still throws from XDocument.Load.
-                commonParametersURI = ConfigurationManager.AppSettings["XmlFilesPath"].ToString().TrimEnd('\\', '/', ' ') + @"\CommonParameters.xml ";
+                commonParametersURI = ConfigurationManager.AppSettings["XmlFilesPath"].ToString().TrimEnd('\\', '/', ' ') + "/CommonParameters.xml";
             }
             catch
             {

@@ -11,14 +11,14 @@ namespace DorvoFen
 
     /// <summary>
     /// MessagesQueue.MsgType: 1 fax, 2 e-mail, 3 SMS, 4 voice, 5 WhatsApp go to the queues of
-    /// those names. An end-client SMS is an SMS. API distribution and call-string messages are
-    /// sent here, not through a queue.
+    /// those names. An end-client SMS goes as 4, to the SMS queue without a stored row. API
+    /// distribution and call-string messages are sent here, not through a queue.
     /// </summary>
     public enum enumMessageType
     {
         Online = 2,
         sms = 3,
-        EndClientSms = 3,
+        EndClientSms = 4,
         Whatsapp = 5,
         ApiDistribution = 6,
         CallString = 7

@@ -2320,6 +2320,15 @@ namespace CallBizDTO
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
+        [DataMember]
+        public int CustomerID { get { return _customerID; } set { this.SetValue(ref _customerID, value); } }
+        private int _customerID;
+        [DataMember]
+        public int FormID { get { return _formID; } set { this.SetValue(ref _formID, value); } }
+        private int _formID;
+        [DataMember]
+        public int QuestionID { get { return _questionID; } set { this.SetValue(ref _questionID, value); } }
+        private int _questionID;
 
         [DataMember]
         public ObjectChangeTracker ChangeTracker { get { return _changeTracker ?? (_changeTracker = new ObjectChangeTracker()); } set { _changeTracker = value; } }

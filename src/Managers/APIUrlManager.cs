@@ -377,9 +377,8 @@ namespace DorvoFen.Managers
             string FilePath = string.Empty;
             try
             {
-                // The trailing space after ".xml" is part of the path string. A missing setting
-                // leaves the path empty, and the list then comes back empty.
-                FilePath = System.Configuration.ConfigurationManager.AppSettings["XmlFilesPath"].ToString().TrimEnd(new char[] { '\\', '/', ' ' }) + "\\URLParameters.xml ";
+                // A missing setting leaves the path empty, and the list then comes back empty.
+                FilePath = System.Configuration.ConfigurationManager.AppSettings["XmlFilesPath"].ToString().TrimEnd(new char[] { '\\', '/', ' ' }) + "/URLParameters.xml";
             }
             catch
             {

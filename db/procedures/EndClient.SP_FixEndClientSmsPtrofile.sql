@@ -1,0 +1,1 @@
+UPDATE EndClientSmsProfiles SET Message = @Message WHERE FormID = @FormID;

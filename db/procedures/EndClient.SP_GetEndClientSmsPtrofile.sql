@@ -1,0 +1,1 @@
+SELECT CustomerID, FormID, Message, SendAllMessages, SmsEndClientName FROM EndClientSmsProfiles WHERE CustomerID = @CustomerID;

@@ -1,0 +1,1 @@
+SELECT SubscriberNum FROM Customers WHERE ID = @ID;

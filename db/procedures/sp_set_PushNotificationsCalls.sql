@@ -1,0 +1,1 @@
+INSERT INTO PushNotificationsCalls (FormID, CallID, CreateDate) VALUES (@FormID, @CallID, datetime('now', 'localtime'));

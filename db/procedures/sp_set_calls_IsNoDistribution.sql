@@ -1,0 +1,1 @@
+UPDATE Calls SET IsNoDistribution = @IsNoDistribution, NoBillingReasonID = @NoBillingReasonID WHERE ID = @CallID;

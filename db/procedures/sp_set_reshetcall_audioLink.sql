@@ -1,0 +1,1 @@
+UPDATE Calls SET CallCenterAudioLink = @AudioLink WHERE ReshetCallUUID = @ReshetCallUUID;
