@@ -166,6 +166,7 @@ namespace DorvoFen.Tests
             call.ReshetCallUUID = "rec" + w.Tag;
             call.MessagesQueues.Add(Queue(2, "Note " + w.Tag, dana, ron));
             call.MessagesQueues.Add(Queue(3, "Sms " + w.Tag, dana));
+            fixture.Sql("INSERT INTO MessagesEmailDistribution (message_title, message_text, IsActive) VALUES ('News', @p0, 1); INSERT INTO BannerEmailDistribution (link_banner, IsActive) VALUES (@p1, 1)", "News " + w.Tag, "http://example.com/" + w.Tag);
             Assert.Equal(id, service.SaveCall2(call, true));
 
             Call saved = service.GetCallsByID2(id);
@@ -176,8 +177,9 @@ namespace DorvoFen.Tests
             Assert.Contains("Haifa" + w.Tag, description.SmsString);
             Assert.Contains("050-3334444", description.SmsString);
             Assert.Contains("Form" + w.Tag, description.CallString);
+            Assert.Contains("href='http://example.com/" + w.Tag + "'", description.HtmlOnlineString);
             Assert.Contains("Haifa" + w.Tag, description.HtmlOnlineString);
-            Assert.Contains("Call " + id, description.HtmlNewString);
+            Assert.Contains("News " + w.Tag, description.HtmlNewString);
             Assert.Contains("answered", description.HtmlString);
             Assert.StartsWith(w.Form + "^@^" + w.Script + "^@^", description.ExelString);
 
