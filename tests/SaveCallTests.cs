@@ -199,6 +199,8 @@ namespace DorvoFen.Tests
             Assert.Contains("call=" + id + "&form=" + w.Form + "&city=Haifa" + w.Tag, Assert.Single(StandIn("api-requests.log", w.Tag)));
             Assert.Equal(1, Count("APIDistributionLogs", "CallID = @p0 AND Status = 1 AND ResultCode = 200", id));
             Assert.Contains("972525556666", Assert.Single(StandIn("whatsapp-messages.log", "Haifa" + w.Tag)));
+            // The department and contacts sent with the call as they were are not written back.
+            Assert.Equal(1, Count("Departments d JOIN Contacts c ON c.DepartmentID = d.ID", "c.ID = @p0 AND d.Name = 'Desk' AND c.IsActive = 1", w.Contact));
             Assert.Equal(1, Count("PushNotificationsCalls", "CallID = @p0 AND FormID = @p1", id, w.Form));
             Assert.Equal("050-3334444", Assert.Single(service.GetEndClientDetectionDetails(w.Customer, "0503334444"), d => d.CallID == id).FreeAnswerDetails);
         }

@@ -42,7 +42,10 @@ namespace CallBizDTO
             set { _objectState = value; }
         }
 
-        [DataMember]
+        /// <summary>
+        /// Not sent over the wire: an entity is tracked again only once it is deserialized, so the
+        /// values set while it is read do not mark it Modified.
+        /// </summary>
         public bool ChangeTrackingEnabled { get; set; }
 
         /// <summary>
