@@ -63,6 +63,7 @@ namespace DorvoFen
                     {
                         MessagesQueue msqNew = new MessagesQueue();
                         msqNew.Call = ChangedCall;
+                        msqNew.CallID = ChangedCall.ID;
                         msqNew.Added = msq.Added;
                         msqNew.CustomerID = ChangedCall.Department.CustomerID;
                         msqNew.DistributionID = msq.DistributionID;
@@ -333,6 +334,7 @@ namespace DorvoFen
 
         public void OnlineDistribution(int callid)
         {
+            sqlProviders.RawConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
             using (CallBizEntities Datas = new CallBizEntities())
             {
                 Company company = null;
@@ -515,6 +517,7 @@ namespace DorvoFen
                                                         StatusDesc = httpWebResponse.StatusDescription;
                                                         Status = -2;
                                                     }
+                                                    httpWebResponse.Close();
                                                 }
                                                 else
                                                 {

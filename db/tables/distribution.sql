@@ -4,7 +4,7 @@ CREATE TABLE "MessagesEmailDistribution" (
     "message_title" NVARCHAR,
     "message_text" NVARCHAR,
     "IsActive" BIT NOT NULL DEFAULT 0,
-    "CreateDate" DATETIME NOT NULL
+    "CreateDate" DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
 -- A customer's API-distribution URL per form: base URL and parameter template (SP_GetAPIDistribution).
