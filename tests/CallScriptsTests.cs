@@ -61,7 +61,7 @@ namespace DorvoFen.Tests
             Assert.Equal(new[] { "Q1 " + tag, "Q2 " + tag }, service.GetAllQuestions(q1 - 1).Where(q => q.ID <= q2).Select(q => q.txtValue));
             Assert.Equal(new[] { "Q2 " + tag }, service.GetAllQuestions(q1).Where(q => q.ID <= q2).Select(q => q.txtValue));
             Assert.Equal(new[] { "A1 " + tag, "A2 " + tag }, service.GetAllAnswers(a1 - 1).Where(a => a.ID <= a2).Select(a => a.txtValue));
-            Assert.DoesNotContain(service.GetAllAnswers(0), a => a.txtValue == "");
+            Assert.Empty(service.GetAllAnswers(a2));
             QuestionType[] types = service.GetAllQuestionTypes();
             Assert.Contains(types, t => t.Name == "Date " + tag);
             Assert.DoesNotContain(types, t => t.Name.Trim() == "");

@@ -184,7 +184,7 @@ namespace DorvoFen.Tests
             Assert.Empty(service.GetListCustomerDistributionByQuestion(shop.Customer));
         }
 
-        [Fact(Skip = "Needs SaveCall's closing pipeline (call description and online distribution), worked on in branch i9")]
+        [Fact]
         public void DistributionByAnswerSendsTheCallToTheAddressOfTheAnswerGiven()
         {
             Shop shop = new Shop(db, "Route");
