@@ -8,6 +8,8 @@ collection, the foreign key on the other entity, that entity's reference key or 
 + "ID" by default). A type ending in "!" is kept out of the model (a member of the class only).
 A header "Entity SetName view" makes the entity a view: db/views/SetName.sql holds its SELECT, written into
 db/schema.sql as a view instead of a table.
+A header flag "unique:Column" makes Column unique in the table: a row inserted with a value that is
+already there replaces the row that holds it.
 Run: python3 db/model.py
 """
 import os, re
@@ -21,7 +23,7 @@ for line in open(os.path.join(root, 'db', 'model.txt')):
         continue
     if not line[0].isspace():
         name, set_name, *flags = line.split()
-        cur = ents[name] = {'set': set_name, 'members': [], 'view': 'view' in flags}
+        cur = ents[name] = {'set': set_name, 'members': [], 'view': 'view' in flags, 'flags': flags}
         order.append(name)
     else:
         m, t = line.split()
@@ -81,8 +83,11 @@ for e in order:
         t = t.rstrip('!')
         if t[0] == '*':
             ct = 'TrackableCollection<%s>' % t[1:].partition(':')[0]
+            # Fix-up: an item added to the collection gets this entity as its reference.
+            inverse = next((a[4] for a in assocs if a[0] == e and a[3] == m and a[4]), None)
+            fixup = ' if (value != null) { value.Fixup = item => item.%s = this; }' % inverse if inverse else ''
             cs += ['        [DataMember]',
-                   '        public %s %s { get { return %s ?? (%s = new %s()); } set { %s = value; } }' % (ct, m, field, field, ct, field),
+                   '        public %s %s { get { return %s ?? (%s = new %s()); } set { %s = value;%s } }' % (ct, m, field, m, ct, field, fixup),
                    '        private %s %s;' % (ct, field)]
         elif t[0] == '>':
             target = t[1:].partition(':')[0]
@@ -185,6 +190,7 @@ for e in [e for e in order if not ents[e]['view']]:
     cols += ['    "%s" %s%s' % (m, SQL[base(t)], '' if t.endswith('?') or t == 'string' else
              ' NOT NULL DEFAULT ' + ('CURRENT_TIMESTAMP' if base(t) == 'DateTime' else '0'))
              for m, t in scalars(e) if m != 'ID' and not t.endswith('!')]
+    cols += ['    UNIQUE ("%s") ON CONFLICT REPLACE' % f[len('unique:'):] for f in ents[e]['flags'] if f.startswith('unique:')]
     cols += ['    FOREIGN KEY ("%s") REFERENCES "%s"(ID)' % (a[2], ents[a[0]]['set']) for a in assocs if a[1] == e]
     x += ['CREATE TABLE "%s" (' % ents[e]['set'], ',\n'.join(cols), ');', '']
 for e in [e for e in order if ents[e]['view']]:

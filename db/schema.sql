@@ -729,7 +729,8 @@ CREATE TABLE "CallDescriptions" (
     "JsonString" NVARCHAR,
     "MsgSubject" NVARCHAR,
     "SmsString" NVARCHAR,
-    "XmlString" NVARCHAR
+    "XmlString" NVARCHAR,
+    UNIQUE ("CallID") ON CONFLICT REPLACE
 );
 
 CREATE TABLE "ApiErrorLogs" (

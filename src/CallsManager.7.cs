@@ -310,14 +310,14 @@ namespace DorvoFen
                     // value therefore means a free-text question, whose answer comes from
                     // FreeAnswerDetails instead of the answer lookup text.
                     int TypeID = FreeQuestions.SingleOrDefault(c => c == Step.QuestionAnswer.Question.TypeID);
-                    sb.AppendLine("<Question>" + Step.Question.idxQuestion.txtValue);
+                    sb.AppendLine("<Question>" + EscapeXmlText(Step.Question.idxQuestion.txtValue));
                     if (TypeID != 0)
                     {
-                        sb.AppendLine("<Answer>" + Step.FreeAnswerDetails + @"</Answer>");
+                        sb.AppendLine("<Answer>" + EscapeXmlText(Step.FreeAnswerDetails) + @"</Answer>");
                     }
                     else
                     {
-                        sb.AppendLine("<Answer>" + Step.QuestionAnswer.idxAnswer.txtValue + @"</Answer>");
+                        sb.AppendLine("<Answer>" + EscapeXmlText(Step.QuestionAnswer.idxAnswer.txtValue) + @"</Answer>");
                     }
 
                     sb.AppendLine(@"</Question>");

@@ -272,7 +272,7 @@ namespace DorvoFen
 
         /// <summary>
         /// Each branch covers one combination of StartDate and EndDate being set. StartTime and
-        /// EndTime must hold values, or reading them in the first branch throws.
+        /// EndTime must hold values, or reading them throws.
         /// </summary>
         private bool CheckDateTime(ContactAvailability ca)
         {
@@ -282,17 +282,16 @@ namespace DorvoFen
             {
                 return true;
             }
-            // From here on StartTime and EndTime are compared as full date-times against now, not
-            // as times of day.
-            if ((!ca.StartDate.HasValue && ca.EndDate.HasValue) && ((ca.EndDate.Value.Date <= DateTime.Now.Date) && (ca.StartTime <= DateTime.Now) && (ca.EndTime >= DateTime.Now)))
+            // With dates, today must also fall within them; an open end is no limit.
+            if ((!ca.StartDate.HasValue && ca.EndDate.HasValue) && ((ca.EndDate.Value.Date >= DateTime.Now.Date) && (ca.StartTime.Value.TimeOfDay <= DateTime.Now.TimeOfDay) && (ca.EndTime.Value.TimeOfDay >= DateTime.Now.TimeOfDay)))
             {
                 return true;
             }
-            if ((ca.StartDate.HasValue && !ca.EndDate.HasValue) && ((ca.StartDate.Value.Date >= DateTime.Now.Date) && (ca.StartTime <= DateTime.Now) && (ca.EndTime >= DateTime.Now)))
+            if ((ca.StartDate.HasValue && !ca.EndDate.HasValue) && ((ca.StartDate.Value.Date <= DateTime.Now.Date) && (ca.StartTime.Value.TimeOfDay <= DateTime.Now.TimeOfDay) && (ca.EndTime.Value.TimeOfDay >= DateTime.Now.TimeOfDay)))
             {
                 return true;
             }
-            if ((((ca.StartDate.HasValue && ca.EndDate.HasValue) && ((ca.StartDate.Value.Date >= DateTime.Now.Date) && (ca.EndDate.Value.Date <= DateTime.Now.Date))) && (ca.StartTime <= DateTime.Now)) && (ca.EndTime >= DateTime.Now))
+            if ((((ca.StartDate.HasValue && ca.EndDate.HasValue) && ((ca.StartDate.Value.Date <= DateTime.Now.Date) && (ca.EndDate.Value.Date >= DateTime.Now.Date))) && (ca.StartTime.Value.TimeOfDay <= DateTime.Now.TimeOfDay)) && (ca.EndTime.Value.TimeOfDay >= DateTime.Now.TimeOfDay))
             {
                 return true;
             }

@@ -799,7 +799,7 @@ namespace DorvoFen
                 }
 
                 // Delete tail cells (the "freed" region)
-                for (int c = row.LastCellNum - count; c < row.LastCellNum; c++)
+                for (int c = Math.Max(startCol, row.LastCellNum - count); c < row.LastCellNum; c++)
                 {
                     var cell = row.GetCell(c);
                     if (cell != null) row.RemoveCell(cell);

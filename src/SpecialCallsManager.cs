@@ -76,8 +76,8 @@ namespace DorvoFen
                 DateTime startTime = new DateTime();
                 using (CallBizEntities cbe = new CallBizEntities())
                 {
-                    // Selects unfinished past calls (CallType 1) that have this CallID.
-                    var callsDetails = cbe.SpecialCalls.Where(p => p.CallType == 1 && p.IsDone == false &&  p.CallID == 49340).ToList();
+                    // Selects unfinished past calls (CallType 1).
+                    var callsDetails = cbe.SpecialCalls.Where(p => p.CallType == 1 && p.IsDone == false).ToList();
                     for (int i = 0; i < callsDetails.Count; i++)
                     {
                         // startTime is filled through the ref argument. The same variable is

@@ -106,24 +106,21 @@ namespace DorvoFen
                            // leaves the earlier ones already deactivated.
                            context.SaveChanges();
                            context.AcceptAllChanges();
+                       }
 
-                           // Answer warnings are only reached inside the loop over question
-                           // warnings, so they are deactivated once for each question warning and
-                           // not at all when the question has none.
-                           for (int z = 0; z < callscript[i].Questions[j].QuestionAnswers.Count; z++)
+                       for (int z = 0; z < callscript[i].Questions[j].QuestionAnswers.Count; z++)
+                       {
+                           int qaid = callscript[i].Questions[j].QuestionAnswers[z].ID;
+                           Warning[] w2 = context.Warnings.Where(p => p.RelationType == 6 && p.RelationId == qaid).ToArray();
+                           for (int k = 0; k < w2.Length; k++)
                            {
-                               int qaid = callscript[i].Questions[j].QuestionAnswers[z].ID;
-                               Warning[] w2 = context.Warnings.Where(p => p.RelationType == 6 && p.RelationId == qaid).ToArray();
-                               for (int k = 0; k < w2.Length; k++)
-                               {
-                                   w2[k].IsActive = false;
-                                   w2[k].MarkAsModified();
-                                   context.Warnings.ApplyChanges(w2[k]);
-                                   context.SaveChanges();
-                                   context.AcceptAllChanges();
-                               }
-           
+                               w2[k].IsActive = false;
+                               w2[k].MarkAsModified();
+                               context.Warnings.ApplyChanges(w2[k]);
+                               context.SaveChanges();
+                               context.AcceptAllChanges();
                            }
+           
                        }
                    }
                }

@@ -291,6 +291,8 @@ namespace DorvoFen
                         contact.Phone = string.Empty;
                         contact.Cellular = string.Empty;
                         contact.Email = string.Empty;
+                        contact.Job = contactPosition;
+                        contact.Department = newDep;
                     }
                 }
             }

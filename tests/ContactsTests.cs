@@ -85,6 +85,29 @@ namespace DorvoFen.Tests
             Assert.Null(service.GetAllContactsForDashBoard(0, false));
         }
 
+        private static ContactAvailability Dated(int? fromDays, int? toDays)
+        {
+            ContactAvailability rule = Week(true, 0, 86399);
+            rule.StartDate = fromDays.HasValue ? DateTime.Today.AddDays(fromDays.Value) : (DateTime?)null;
+            rule.EndDate = toDays.HasValue ? DateTime.Today.AddDays(toDays.Value) : (DateTime?)null;
+            return rule;
+        }
+
+        [Fact]
+        public void DatedRulesMatchOnlyWithinTheirDates()
+        {
+            int[] ids = CustomerWithDepartment(fixture, tag);
+            Save(ids[1], "Hila", Dated(-7, 7));
+            Save(ids[1], "Ido", Dated(-14, -7));
+            Save(ids[1], "Lior", Dated(7, 14));
+            Save(ids[1], "Noa", Dated(-7, null));
+            Save(ids[1], "Omer", Dated(null, -7));
+
+            Assert.Equal(new[] { "Hila", "Noa" }, Names(service.GetAvailableContacts_ByDepartmentID(ids[1])));
+            Assert.Equal(new[] { "Hila", "Noa" }, Names(service.GetAvailableContacts_ToCustomer(ids[0])));
+            Assert.Equal(new[] { "Ido", "Lior", "Omer" }, Names(service.GetUnAvailableContacts_ToCustomer(ids[0])));
+        }
+
         [Fact]
         public void AvailabilityRulesOfTimeWindowInactiveRowsAndMixedRows()
         {

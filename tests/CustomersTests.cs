@@ -145,6 +145,22 @@ namespace DorvoFen.Tests
         }
 
         [Fact]
+        public void ConfigurationHoldsOnlyTheDefaultFormsCategory()
+        {
+            int[] t = Tree("Clinic");
+            int billing = Insert("INSERT INTO Categories (DepartmentID, Name, IsActive, IsDefault, OrderID) VALUES (@p0, 'Billing', 1, 0, 2)", t[1]);
+            int invoice = Insert("INSERT INTO Sheets (CategoryID, Name, IsActive, IsDefault, OrderID) VALUES (@p0, 'Invoice', 1, 1, 1)", billing);
+            Insert("INSERT INTO CallScripts (FormID, IsActive) VALUES (@p0, 1)", invoice);
+
+            Customer customer = service.GetCustomerDetailsAndCallScriptByDefault(t[0], 0);
+
+            Category category = Assert.Single(customer.Departments.Single().Categories);
+            Assert.Equal("Calls", category.Name);
+            Assert.Equal(new[] { t[2], t[3] }, category.Forms.Select(f => f.ID));
+            Assert.Equal(t[4], category.Forms[0].CallScripts.Single().ID);
+        }
+
+        [Fact]
         public void ConfigurationWithoutScriptOrDepartment()
         {
             int[] t = Tree("Bakery");

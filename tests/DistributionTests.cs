@@ -26,7 +26,7 @@ namespace DorvoFen.Tests
             Department = Id("INSERT INTO Departments (CustomerID, Name, IsActive) VALUES (@p0, 'Desk', 1)", Customer);
             Form = NewForm(name + " form");
             Script = Id("INSERT INTO CallScripts (FormID, IsActive) VALUES (@p0, 1)", Form);
-            db.Sql("INSERT OR IGNORE INTO QuestionTypes (ID, Name) VALUES (1, 'Choice'), (21, 'Free text'); INSERT OR IGNORE INTO idxAnswers (ID, txtValue) VALUES (27, 'Free answer')");
+            db.Sql("INSERT OR IGNORE INTO QuestionTypes (ID, Name) VALUES (1, 'Choice'), (21, 'Free text'); INSERT OR IGNORE INTO idxAnswers (ID, txtValue) VALUES (27, 'Free answer'); INSERT OR IGNORE INTO Companies (ID, DistributionName) VALUES (1, 'Company')");
             City = Question("City", 1);
             Note = Question("Note", 21);
             Haifa = Answer(City, "Haifa");
@@ -45,13 +45,13 @@ namespace DorvoFen.Tests
             return Id("INSERT INTO Sheets (CategoryID, Name, IsActive) VALUES (@p0, @p1, 1)", category, name);
         }
 
-        private int Question(string text, int type)
+        public int Question(string text, int type)
         {
             int value = Id("INSERT INTO idxQuestions (txtValue) VALUES (@p0)", text);
             return Id("INSERT INTO Questions (CallScriptID, ValueID, TypeID, IsActive) VALUES (@p0, @p1, @p2, 1)", Script, value, type);
         }
 
-        private int Answer(int question, string text)
+        public int Answer(int question, string text)
         {
             return Id("INSERT INTO QuestionAnswers (QuestionID, ValueID) VALUES (@p0, @p1)", question, Id("INSERT INTO idxAnswers (txtValue) VALUES (@p0)", text));
         }
@@ -266,6 +266,36 @@ namespace DorvoFen.Tests
             Assert.Contains("A three", html);
             Assert.DoesNotContain("A two", html);
             Assert.Equal(a3.ToString(), Shop.Rows(files[1]).Last()[0]);
+        }
+
+        [Fact]
+        public void BatchRunWorkbookHoldsEachFormsQuestionsOverTheCallsAnswers()
+        {
+            int email = Product(2);
+            Shop[] shops = { new Shop(db, "Three questions"), new Shop(db, "Ten questions") };
+            foreach (Shop shop in shops)
+            {
+                int[] more = Enumerable.Range(3, shop == shops[0] ? 1 : 8).Select(n => shop.Question("Q" + n, 21)).ToArray();
+                Call call = new Call { DepartmentID = shop.Department, UserID = shop.User, StartDate = DateTime.Now, EndTime = DateTime.Now, IsNoBilling = false, Remark = "0521234567" };
+                call = new Call { ID = service.SaveCall(call), DepartmentID = shop.Department, UserID = shop.User, StartDate = call.StartDate, EndTime = DateTime.Now, TotalTime = 0.1m, IsClose = true, IsNoBilling = false, Remark = "0521234567" };
+                call.CallSteps.Add(new CallStep { FormID = shop.Form, CallScriptID = shop.Script, QuestionID = shop.City, AnswerID = shop.Eilat, StepNumber = DateTime.Now });
+                int[] free = new[] { shop.Note }.Concat(more).ToArray();
+                for (int i = 0; i < free.Length; i++)
+                {
+                    call.CallSteps.Add(new CallStep { FormID = shop.Form, CallScriptID = shop.Script, QuestionID = free[i], AnswerID = shop.Answer(free[i], ""), FreeAnswerDetails = "A" + (i + 2), StepNumber = DateTime.Now });
+                }
+                service.SaveCall(call);
+                Distribute(shop, email, "columns@example.com", shop.Form);
+            }
+
+            Assert.True(service.StartDistributionProccessForExel());
+
+            List<QueueMessage> sent = Shop.Receive("EmailQueue", m => m.CustomerID == shops[0].Customer || m.CustomerID == shops[1].Customer);
+            string[][] three = Shop.Rows(Files(sent.Single(m => m.CustomerID == shops[0].Customer))[1]);
+            Assert.Equal(new[] { new[] { "City", "Note", "Q3" }, new[] { "Eilat", "A2", "A3" } }, three);
+            // Of ten columns, the workbook leaves out the fifth, seventh and eighth.
+            string[][] ten = Shop.Rows(Files(sent.Single(m => m.CustomerID == shops[1].Customer))[1]);
+            Assert.Equal(new[] { new[] { "City", "Note", "Q3", "Q4", "Q6", "Q9", "Q10" }, new[] { "Eilat", "A2", "A3", "A4", "A6", "A9", "A10" } }, ten);
         }
 
         [Fact]

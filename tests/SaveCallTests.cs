@@ -116,7 +116,8 @@ namespace DorvoFen.Tests
             return service.getcalldesc().Single(d => d.CallID == callId);
         }
 
-        private static List<QueueMessage> Received(string queue, int callId)
+        /// <summary>The messages of the call; with orphans, also those that name no call.</summary>
+        private static List<QueueMessage> Received(string queue, int callId, bool orphans = false)
         {
             MessageQueue messageQueue = new MessageQueue(@".\private$\" + queue) { Formatter = new XmlMessageFormatter(new[] { typeof(QueueMessage) }) };
             List<QueueMessage> mine = new List<QueueMessage>();
@@ -125,7 +126,7 @@ namespace DorvoFen.Tests
                 while (true)
                 {
                     QueueMessage body = (QueueMessage)messageQueue.Receive(TimeSpan.FromSeconds(1)).Body;
-                    if (body.CallID == callId)
+                    if (body.CallID == callId || orphans && (body.CallID ?? 0) == 0)
                     {
                         mine.Add(body);
                     }
@@ -188,10 +189,10 @@ namespace DorvoFen.Tests
             Assert.Contains(emails, m => m.SendTo == "online" + w.Tag + "@example.com" && m.isOnLine && m.MessageValue.Contains("Haifa" + w.Tag));
             Assert.Contains(emails, m => m.SendTo == "haifa" + w.Tag + "@example.com");
             Assert.DoesNotContain(emails, m => m.SendTo == "no-address");
-            List<QueueMessage> sms = Received("SmsQueue", id);
+            List<QueueMessage> sms = Received("SmsQueue", id, true);
             Assert.Contains(sms, m => m.SendTo == "527654321|Dana" && m.MessageValue == "Sms " + w.Tag);
             Assert.Contains(sms, m => m.SendTo == "521112222" && m.MessageValue.Contains("Haifa" + w.Tag));
-            Assert.Contains(sms, m => m.MessageType == 4 && m.SendTo == "503334444|Desk" && m.MessageValue == "Call " + id + " from Haifa" + w.Tag);
+            Assert.Single(sms, m => m.MessageType == 4 && m.SendTo == "503334444|Desk" && m.MessageValue == "Call " + id + " from Haifa" + w.Tag);
             Assert.Contains(Received("WhatsappQueue", id), m => m.SendTo == "523334444" && m.MessageValue.Contains("Haifa" + w.Tag));
             Assert.Equal(2, Count("ContactMessagesQueues c JOIN MessagesQueues m ON m.ID = c.MessageID", "m.CallID = @p0 AND m.MsgValue LIKE '%' || @p1 AND c.StatusID = 2", id, w.Tag));
             Assert.Equal(1, Count("ContactMessagesQueues c JOIN MessagesQueues m ON m.ID = c.MessageID", "m.CallID = @p0 AND c.SendTo = 'no-address' AND c.StatusID = 99", id));
@@ -203,6 +204,36 @@ namespace DorvoFen.Tests
             Assert.Equal(1, Count("Departments d JOIN Contacts c ON c.DepartmentID = d.ID", "c.ID = @p0 AND d.Name = 'Desk' AND c.IsActive = 1", w.Contact));
             Assert.Equal(1, Count("PushNotificationsCalls", "CallID = @p0 AND FormID = @p1", id, w.Form));
             Assert.Equal("050-3334444", Assert.Single(service.GetEndClientDetectionDetails(w.Customer, "0503334444"), d => d.CallID == id).FreeAnswerDetails);
+        }
+
+        [Fact]
+        public void CallDescribedWhileOpenKeepsOneDescriptionAndIsDistributedWhenClosed()
+        {
+            World w = Seed(true);
+            int id = service.SaveCall(NewCall(w, "", Answer(w, w.CityQ, w.Haifa, null)));
+            service.GenerateXmlStringToCallIsNotClose(id);
+            Call call = NewCall(w, "", Answer(w, w.PhoneQ, w.PhoneA, "050-7778888"));
+            call.ID = id;
+            call.IsClose = true;
+
+            Assert.Equal(id, service.SaveCall(call));
+
+            Assert.Contains("050-7778888", Description(id).SmsString);
+            Assert.Contains(Received("EmailQueue", id), m => m.SendTo == "online" + w.Tag + "@example.com" && m.MessageValue.Contains("050-7778888"));
+            Assert.True(service.GenerateXmlStringToCallTest(id));
+            Assert.Equal(1, Count("CallDescriptions", "CallID = @p0", id));
+        }
+
+        [Fact]
+        public void OpenCallDescriptionShowsAmpersandsAndAngleBrackets()
+        {
+            World w = Seed(false);
+            int fish = Id("INSERT INTO idxAnswers (txtValue) VALUES ('Fish & <chips>'); INSERT INTO QuestionAnswers (QuestionID, ValueID) VALUES (@p0, last_insert_rowid())", w.CityQ);
+            int id = service.SaveCall(NewCall(w, "", Answer(w, w.CityQ, fish, null)));
+
+            service.GenerateXmlStringToCallIsNotClose(id);
+
+            Assert.Contains("Fish & <chips>", Description(id).CallString);
         }
 
         [Fact]

@@ -11,8 +11,8 @@ namespace DorvoFen.Tests
 {
     /// <summary>
     /// Starts the service as the README does, on a new database, and hands out WCF clients. One
-    /// test run at a time holds the machine's service ports: a run waits for the lock folder, then
-    /// stops a host and stand-in server left by another checkout.
+    /// test run at a time holds the machine's service ports: a run waits for the lock folder. It
+    /// stops only what it started: its host and the stand-in server whose id start.sh wrote.
     /// </summary>
     public class ServiceFixture : IDisposable
     {
@@ -30,12 +30,10 @@ namespace DorvoFen.Tests
                 }
                 Thread.Sleep(1000);
             }
-            Run("pkill", "-f StandIn.exe");
-            Run("pkill", "-f Host.exe");
             // A test reads the service's message queues through the same provider as the host.
             Environment.SetEnvironmentVariable("MONO_MESSAGING_PROVIDER", "Mono.Messaging.RabbitMQ.RabbitMQMessagingProvider,Mono.Messaging.RabbitMQ");
             Directory.CreateDirectory(Path.Combine(Repo, "run"));
-            Run("rm", "-rf run/standin run/sms run/files run/listen");
+            Run("rm", "-rf run/standin run/standin.pid run/sms run/files");
             Run("bash", "db/create.sh run/callbiz.db");
             host = Process.Start(new ProcessStartInfo("bash", "start.sh") { WorkingDirectory = Repo, UseShellExecute = false });
             for (int i = 0; i < 240 && !Listening(); i++)
@@ -100,7 +98,11 @@ namespace DorvoFen.Tests
             {
                 host.Kill();
             }
-            Run("pkill", "-f StandIn.exe");
+            string standIn = Path.Combine(Repo, "run/standin.pid");
+            if (File.Exists(standIn))
+            {
+                Run("kill", File.ReadAllText(standIn).Trim());
+            }
             Directory.Delete(Lock);
         }
     }

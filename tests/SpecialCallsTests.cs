@@ -28,11 +28,12 @@ namespace DorvoFen.Tests
         [Fact]
         public void SpecialCallsTakeTheirTimesFromTheCallCentre()
         {
-            // Calls 1001, 1002 and 1004 are in stubs/EasyRunCalls.xml; 1004 has no end time.
+            // Calls 1001 to 1004 are in stubs/EasyRunCalls.xml; 1004 has no end time.
             service.SaveSpecialCall(new SpecialCall { CallType = 2, CallCenterID = 1001 });
             service.SaveSpecialCall(new SpecialCall { CallType = 2, CallCenterID = 987654 });
-            service.SaveSpecialCall(new SpecialCall { CallType = 1, CallCenterID = 1002, CallID = 49340 });
-            service.SaveSpecialCall(new SpecialCall { CallType = 1, CallCenterID = 1004, CallID = 49340 });
+            service.SaveSpecialCall(new SpecialCall { CallType = 1, CallCenterID = 1002, CallID = 7001 });
+            service.SaveSpecialCall(new SpecialCall { CallType = 1, CallCenterID = 1003, CallID = 7002 });
+            service.SaveSpecialCall(new SpecialCall { CallType = 1, CallCenterID = 1004, CallID = 7003 });
             const string times = "SELECT StartTime || ' ' || EndTime || ' ' || DurationTime || ' ' || IsDone FROM SpecialCalls WHERE CallCenterID = @p0";
             Assert.Equal("2024-03-01 10:00:00 2024-03-01 10:03:30 00:03:30 1", Row(times, 1001));
             Assert.Equal("0", Row("SELECT COUNT(*) FROM SpecialCalls WHERE CallCenterID = 987654"));
@@ -40,6 +41,7 @@ namespace DorvoFen.Tests
 
             Assert.True(service.SpecialCallProccess());
             Assert.Equal("2024-03-01 11:15:00 2024-03-01 11:27:45 00:12:45 1", Row(times, 1002));
+            Assert.Equal("2024-03-02 08:59:10 2024-03-02 09:00:05 00:00:55 1", Row(times, 1003));
             Assert.Equal("0", Row("SELECT COUNT(*) FROM SpecialCalls WHERE CallCenterID = 1004"));
 
             int on = Convert.ToInt32(fixture.Sql("INSERT INTO SpecialCallsStatus (IsActive) VALUES (1); SELECT last_insert_rowid()"));
@@ -56,8 +58,9 @@ namespace DorvoFen.Tests
             byte[] audio = { 0x49, 0x44, 0x33, 7, 8, 9 };
             File.WriteAllBytes(Path.Combine(ServiceFixture.Repo, "run/standin/recordings", name), audio);
 
-            Assert.Equal("http://127.0.0.1:18090/recordings/4242/" + name, service.DownLoadFileListen(4242, "http://127.0.0.1:18090/recordings/" + name));
-            Assert.Equal(audio, File.ReadAllBytes(Path.Combine(ServiceFixture.Repo, "run/listen/4242", name)));
+            string url = service.DownLoadFileListen(4242, "http://127.0.0.1:18090/recordings/" + name);
+            Assert.Equal("http://127.0.0.1:18090/listen/4242/" + name, url);
+            Assert.Equal(audio, new System.Net.WebClient().DownloadData(url));
             Assert.Equal("", service.DownLoadFileListen(4242, "http://127.0.0.1:18090/recordings/missing-" + name));
             Assert.Equal("", service.DownLoadFileListen(4242, "http://127.0.0.1:18090/recordings/notes.txt"));
 

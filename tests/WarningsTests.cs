@@ -54,16 +54,21 @@ namespace DorvoFen.Tests
             int q = service.SaveIdxQuestion(new idxQuestion { txtValue = "Which branch?" });
             Question question = new Question { ValueID = q, SetOrder = 1, IsActive = true };
             question.QuestionAnswers.Add(new QuestionAnswer { ValueID = service.SaveIdxAnswer(new idxAnswer { txtValue = "North" }) });
+            Question floor = new Question { ValueID = service.SaveIdxQuestion(new idxQuestion { txtValue = "Which floor?" }), SetOrder = 2, IsActive = true };
+            floor.QuestionAnswers.Add(new QuestionAnswer { ValueID = service.SaveIdxAnswer(new idxAnswer { txtValue = "Ground" }) });
             CallScript cs = new CallScript { FormID = formId };
             cs.Questions.Add(question);
+            cs.Questions.Add(floor);
             service.SaveCallScriptNew(cs, true, "ADD", customerId);
-            Question saved = service.GetCallScriptByFormID(formId).Questions.Single();
+            Question saved = service.GetCallScriptByFormID(formId).Questions.Single(s => s.ValueID == q);
+            Question savedFloor = service.GetCallScriptByFormID(formId).Questions.Single(s => s.ValueID != q);
             service.SaveMultiWarnings(new[]
             {
                 NewWarning(customerId, 2, departmentId, "Dept"),
                 NewWarning(customerId, 4, formId, "Form"),
                 NewWarning(customerId, 5, saved.ID, "Question"),
                 NewWarning(customerId, 6, saved.QuestionAnswers.Single().ID, "Answer"),
+                NewWarning(customerId, 6, savedFloor.QuestionAnswers.Single().ID, "Answer of a question without a warning"),
             });
 
             service.DeleteWarningByTypeAndID(4, formId);

@@ -63,7 +63,8 @@ namespace DorvoFen.Tests
         {
             string name = "Web " + CustomersTests.Number();
             WebCustomer human = SignUp(name + " human", 1);
-            human.HumanData = new Humen { opener = "Hello " + name, bFName = "First name " + name, bCompany = "Company " + name, bIU_Urgent = "Flood", bIU_Tel1 = "0501111111" };
+            human.HumanData = new Humen { opener = "Hello " + name, bFName = "First name " + name, bCompany = "Company " + name, bIU_Urgent = "Flood", bIU_Tel1 = "0501111111",
+                Contact_fullname1 = "Avi Levi", Contact_position1 = "CEO", Contact_fullname3 = "Rina Cohen", Contact_position3 = "CFO" };
             string expected = FreeSubscriberNumber();
 
             int humanID = service.SaveWebCustomer(human);
@@ -77,7 +78,7 @@ namespace DorvoFen.Tests
             Assert.Equal(new[] { "Hello ", "First name ", "Company " }.Select(q => q + name), questions.Select(q => q.idxQuestion.txtValue));
             Assert.True(questions[0].IsFirstQuestion);
             Assert.Equal(questions[1].ID, questions[0].QuestionAnswers.Single().NextQuestionID);
-            Assert.Equal("Noa", service.GetDepartmentContacts(department.ID).Single().FirsName);
+            Assert.Equal(new[] { "Avi Levi CEO", "Noa Levi ", "Rina Cohen CFO" }, service.GetDepartmentContacts(department.ID).Select(c => c.FirsName + " " + c.LastName + " " + c.Job).OrderBy(c => c));
             EmergencyMessage emergency = service.GetEmergencyProcedureByDepartmentID(department.ID).Single();
             Assert.Equal("Flood", emergency.Subject);
             Assert.Equal("0501111111", emergency.EmergencyContacts.Single().Phone);

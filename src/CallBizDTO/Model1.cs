@@ -35,7 +35,7 @@ namespace CallBizDTO
         public bool? IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool? _isActive;
         [DataMember]
-        public TrackableCollection<Question> Questions { get { return _questions ?? (_questions = new TrackableCollection<Question>()); } set { _questions = value; } }
+        public TrackableCollection<Question> Questions { get { return _questions ?? (Questions = new TrackableCollection<Question>()); } set { _questions = value; if (value != null) { value.Fixup = item => item.CallScript = this; } } }
         private TrackableCollection<Question> _questions;
 
         [DataMember]
@@ -53,7 +53,7 @@ namespace CallBizDTO
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
         [DataMember]
-        public TrackableCollection<CallScriptTemplateQuestion> CallScriptTemplateQuestions { get { return _callScriptTemplateQuestions ?? (_callScriptTemplateQuestions = new TrackableCollection<CallScriptTemplateQuestion>()); } set { _callScriptTemplateQuestions = value; } }
+        public TrackableCollection<CallScriptTemplateQuestion> CallScriptTemplateQuestions { get { return _callScriptTemplateQuestions ?? (CallScriptTemplateQuestions = new TrackableCollection<CallScriptTemplateQuestion>()); } set { _callScriptTemplateQuestions = value; } }
         private TrackableCollection<CallScriptTemplateQuestion> _callScriptTemplateQuestions;
 
         [DataMember]
@@ -89,7 +89,7 @@ namespace CallBizDTO
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
         [DataMember]
-        public TrackableCollection<CallScriptTemplateAnswer> CallScriptTemplateAnswers { get { return _callScriptTemplateAnswers ?? (_callScriptTemplateAnswers = new TrackableCollection<CallScriptTemplateAnswer>()); } set { _callScriptTemplateAnswers = value; } }
+        public TrackableCollection<CallScriptTemplateAnswer> CallScriptTemplateAnswers { get { return _callScriptTemplateAnswers ?? (CallScriptTemplateAnswers = new TrackableCollection<CallScriptTemplateAnswer>()); } set { _callScriptTemplateAnswers = value; } }
         private TrackableCollection<CallScriptTemplateAnswer> _callScriptTemplateAnswers;
         [DataMember]
         public int? CallScriptTemplateID { get { return _callScriptTemplateID; } set { this.SetValue(ref _callScriptTemplateID, value); } }
@@ -131,7 +131,7 @@ namespace CallBizDTO
         public DateTime? FileAddedDate { get { return _fileAddedDate; } set { this.SetValue(ref _fileAddedDate, value); } }
         private DateTime? _fileAddedDate;
         [DataMember]
-        public TrackableCollection<Sheet> Forms { get { return _forms ?? (_forms = new TrackableCollection<Sheet>()); } set { _forms = value; } }
+        public TrackableCollection<Sheet> Forms { get { return _forms ?? (Forms = new TrackableCollection<Sheet>()); } set { _forms = value; if (value != null) { value.Fixup = item => item.Category = this; } } }
         private TrackableCollection<Sheet> _forms;
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
@@ -161,7 +161,7 @@ namespace CallBizDTO
         public string SourceFilePath { get { return _sourceFilePath; } set { this.SetValue(ref _sourceFilePath, value); } }
         private string _sourceFilePath;
         [DataMember]
-        public TrackableCollection<WarningsByCategory> WarningsByCategories { get { return _warningsByCategories ?? (_warningsByCategories = new TrackableCollection<WarningsByCategory>()); } set { _warningsByCategories = value; } }
+        public TrackableCollection<WarningsByCategory> WarningsByCategories { get { return _warningsByCategories ?? (WarningsByCategories = new TrackableCollection<WarningsByCategory>()); } set { _warningsByCategories = value; } }
         private TrackableCollection<WarningsByCategory> _warningsByCategories;
 
         [DataMember]
@@ -251,7 +251,7 @@ namespace CallBizDTO
         public string Cellular { get { return _cellular; } set { this.SetValue(ref _cellular, value); } }
         private string _cellular;
         [DataMember]
-        public TrackableCollection<ContactAvailability> ContactAvailabilities { get { return _contactAvailabilities ?? (_contactAvailabilities = new TrackableCollection<ContactAvailability>()); } set { _contactAvailabilities = value; } }
+        public TrackableCollection<ContactAvailability> ContactAvailabilities { get { return _contactAvailabilities ?? (ContactAvailabilities = new TrackableCollection<ContactAvailability>()); } set { _contactAvailabilities = value; } }
         private TrackableCollection<ContactAvailability> _contactAvailabilities;
         [DataMember]
         public Department Department
@@ -344,13 +344,13 @@ namespace CallBizDTO
         public string CustomerManager { get { return _customerManager; } set { this.SetValue(ref _customerManager, value); } }
         private string _customerManager;
         [DataMember]
-        public TrackableCollection<CustomerProduct> CustomerProducts { get { return _customerProducts ?? (_customerProducts = new TrackableCollection<CustomerProduct>()); } set { _customerProducts = value; } }
+        public TrackableCollection<CustomerProduct> CustomerProducts { get { return _customerProducts ?? (CustomerProducts = new TrackableCollection<CustomerProduct>()); } set { _customerProducts = value; } }
         private TrackableCollection<CustomerProduct> _customerProducts;
         [DataMember]
         public bool? DefaultForBilling { get { return _defaultForBilling; } set { this.SetValue(ref _defaultForBilling, value); } }
         private bool? _defaultForBilling;
         [DataMember]
-        public TrackableCollection<Department> Departments { get { return _departments ?? (_departments = new TrackableCollection<Department>()); } set { _departments = value; } }
+        public TrackableCollection<Department> Departments { get { return _departments ?? (Departments = new TrackableCollection<Department>()); } set { _departments = value; if (value != null) { value.Fixup = item => item.Customer = this; } } }
         private TrackableCollection<Department> _departments;
         [DataMember]
         public string Description { get { return _description; } set { this.SetValue(ref _description, value); } }
@@ -434,10 +434,10 @@ namespace CallBizDTO
         public string Title { get { return _title; } set { this.SetValue(ref _title, value); } }
         private string _title;
         [DataMember]
-        public TrackableCollection<VipContact> VipContacts { get { return _vipContacts ?? (_vipContacts = new TrackableCollection<VipContact>()); } set { _vipContacts = value; } }
+        public TrackableCollection<VipContact> VipContacts { get { return _vipContacts ?? (VipContacts = new TrackableCollection<VipContact>()); } set { _vipContacts = value; } }
         private TrackableCollection<VipContact> _vipContacts;
         [DataMember]
-        public TrackableCollection<WarningsByCustomer> WarningsByCustomers { get { return _warningsByCustomers ?? (_warningsByCustomers = new TrackableCollection<WarningsByCustomer>()); } set { _warningsByCustomers = value; } }
+        public TrackableCollection<WarningsByCustomer> WarningsByCustomers { get { return _warningsByCustomers ?? (WarningsByCustomers = new TrackableCollection<WarningsByCustomer>()); } set { _warningsByCustomers = value; } }
         private TrackableCollection<WarningsByCustomer> _warningsByCustomers;
         [DataMember]
         public string WebSite { get { return _webSite; } set { this.SetValue(ref _webSite, value); } }
@@ -446,13 +446,13 @@ namespace CallBizDTO
         public int? ZipCode { get { return _zipCode; } set { this.SetValue(ref _zipCode, value); } }
         private int? _zipCode;
         [DataMember]
-        public TrackableCollection<CustomerPayWay> CustomerPayWays { get { return _customerPayWays ?? (_customerPayWays = new TrackableCollection<CustomerPayWay>()); } set { _customerPayWays = value; } }
+        public TrackableCollection<CustomerPayWay> CustomerPayWays { get { return _customerPayWays ?? (CustomerPayWays = new TrackableCollection<CustomerPayWay>()); } set { _customerPayWays = value; if (value != null) { value.Fixup = item => item.Customer = this; } } }
         private TrackableCollection<CustomerPayWay> _customerPayWays;
         [DataMember]
-        public TrackableCollection<CustomerDistribution> CustomerDistributions { get { return _customerDistributions ?? (_customerDistributions = new TrackableCollection<CustomerDistribution>()); } set { _customerDistributions = value; } }
+        public TrackableCollection<CustomerDistribution> CustomerDistributions { get { return _customerDistributions ?? (CustomerDistributions = new TrackableCollection<CustomerDistribution>()); } set { _customerDistributions = value; } }
         private TrackableCollection<CustomerDistribution> _customerDistributions;
         [DataMember]
-        public TrackableCollection<Warning> Warnings { get { return _warnings ?? (_warnings = new TrackableCollection<Warning>()); } set { _warnings = value; } }
+        public TrackableCollection<Warning> Warnings { get { return _warnings ?? (Warnings = new TrackableCollection<Warning>()); } set { _warnings = value; } }
         private TrackableCollection<Warning> _warnings;
 
         [DataMember]
@@ -470,10 +470,10 @@ namespace CallBizDTO
         public string AboutUs { get { return _aboutUs; } set { this.SetValue(ref _aboutUs, value); } }
         private string _aboutUs;
         [DataMember]
-        public TrackableCollection<Category> Categories { get { return _categories ?? (_categories = new TrackableCollection<Category>()); } set { _categories = value; } }
+        public TrackableCollection<Category> Categories { get { return _categories ?? (Categories = new TrackableCollection<Category>()); } set { _categories = value; if (value != null) { value.Fixup = item => item.Department = this; } } }
         private TrackableCollection<Category> _categories;
         [DataMember]
-        public TrackableCollection<Contact> Contacts { get { return _contacts ?? (_contacts = new TrackableCollection<Contact>()); } set { _contacts = value; } }
+        public TrackableCollection<Contact> Contacts { get { return _contacts ?? (Contacts = new TrackableCollection<Contact>()); } set { _contacts = value; if (value != null) { value.Fixup = item => item.Department = this; } } }
         private TrackableCollection<Contact> _contacts;
         [DataMember]
         public Customer Customer
@@ -494,13 +494,13 @@ namespace CallBizDTO
         public int CustomerID { get { return _customerID; } set { this.SetValue(ref _customerID, value); } }
         private int _customerID;
         [DataMember]
-        public TrackableCollection<DepartmentFile> DepartmentFiles { get { return _departmentFiles ?? (_departmentFiles = new TrackableCollection<DepartmentFile>()); } set { _departmentFiles = value; } }
+        public TrackableCollection<DepartmentFile> DepartmentFiles { get { return _departmentFiles ?? (DepartmentFiles = new TrackableCollection<DepartmentFile>()); } set { _departmentFiles = value; } }
         private TrackableCollection<DepartmentFile> _departmentFiles;
         [DataMember]
         public string Description { get { return _description; } set { this.SetValue(ref _description, value); } }
         private string _description;
         [DataMember]
-        public TrackableCollection<EmergencyMessage> EmergencyMessages { get { return _emergencyMessages ?? (_emergencyMessages = new TrackableCollection<EmergencyMessage>()); } set { _emergencyMessages = value; } }
+        public TrackableCollection<EmergencyMessage> EmergencyMessages { get { return _emergencyMessages ?? (EmergencyMessages = new TrackableCollection<EmergencyMessage>()); } set { _emergencyMessages = value; if (value != null) { value.Fixup = item => item.Department = this; } } }
         private TrackableCollection<EmergencyMessage> _emergencyMessages;
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
@@ -536,7 +536,7 @@ namespace CallBizDTO
         public string Profession { get { return _profession; } set { this.SetValue(ref _profession, value); } }
         private string _profession;
         [DataMember]
-        public TrackableCollection<WarningsByDepartment> WarningsByDepartments { get { return _warningsByDepartments ?? (_warningsByDepartments = new TrackableCollection<WarningsByDepartment>()); } set { _warningsByDepartments = value; } }
+        public TrackableCollection<WarningsByDepartment> WarningsByDepartments { get { return _warningsByDepartments ?? (WarningsByDepartments = new TrackableCollection<WarningsByDepartment>()); } set { _warningsByDepartments = value; } }
         private TrackableCollection<WarningsByDepartment> _warningsByDepartments;
 
         [DataMember]
@@ -620,7 +620,7 @@ namespace CallBizDTO
         public int? DepartmentID { get { return _departmentID; } set { this.SetValue(ref _departmentID, value); } }
         private int? _departmentID;
         [DataMember]
-        public TrackableCollection<EmergencyContact> EmergencyContacts { get { return _emergencyContacts ?? (_emergencyContacts = new TrackableCollection<EmergencyContact>()); } set { _emergencyContacts = value; } }
+        public TrackableCollection<EmergencyContact> EmergencyContacts { get { return _emergencyContacts ?? (EmergencyContacts = new TrackableCollection<EmergencyContact>()); } set { _emergencyContacts = value; if (value != null) { value.Fixup = item => item.EmergencyMessage = this; } } }
         private TrackableCollection<EmergencyContact> _emergencyContacts;
         [DataMember]
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
@@ -650,7 +650,7 @@ namespace CallBizDTO
     public partial class Sheet : IObjectWithChangeTracker
     {
         [DataMember]
-        public TrackableCollection<CallScript> CallScripts { get { return _callScripts ?? (_callScripts = new TrackableCollection<CallScript>()); } set { _callScripts = value; } }
+        public TrackableCollection<CallScript> CallScripts { get { return _callScripts ?? (CallScripts = new TrackableCollection<CallScript>()); } set { _callScripts = value; if (value != null) { value.Fixup = item => item.Form = this; } } }
         private TrackableCollection<CallScript> _callScripts;
         [DataMember]
         public Category Category
@@ -689,7 +689,7 @@ namespace CallBizDTO
         public int? OrderID { get { return _orderID; } set { this.SetValue(ref _orderID, value); } }
         private int? _orderID;
         [DataMember]
-        public TrackableCollection<WarningsByForm> WarningsByForms { get { return _warningsByForms ?? (_warningsByForms = new TrackableCollection<WarningsByForm>()); } set { _warningsByForms = value; } }
+        public TrackableCollection<WarningsByForm> WarningsByForms { get { return _warningsByForms ?? (WarningsByForms = new TrackableCollection<WarningsByForm>()); } set { _warningsByForms = value; } }
         private TrackableCollection<WarningsByForm> _warningsByForms;
 
         [DataMember]
@@ -728,7 +728,7 @@ namespace CallBizDTO
         public string txtValue { get { return _txtValue; } set { this.SetValue(ref _txtValue, value); } }
         private string _txtValue;
         [DataMember]
-        public TrackableCollection<Question> Questions { get { return _questions ?? (_questions = new TrackableCollection<Question>()); } set { _questions = value; } }
+        public TrackableCollection<Question> Questions { get { return _questions ?? (Questions = new TrackableCollection<Question>()); } set { _questions = value; if (value != null) { value.Fixup = item => item.idxQuestion = this; } } }
         private TrackableCollection<Question> _questions;
 
         [DataMember]
@@ -764,7 +764,7 @@ namespace CallBizDTO
         public string Subject { get { return _subject; } set { this.SetValue(ref _subject, value); } }
         private string _subject;
         [DataMember]
-        public TrackableCollection<User_Message> User_Message { get { return _user_Message ?? (_user_Message = new TrackableCollection<User_Message>()); } set { _user_Message = value; } }
+        public TrackableCollection<User_Message> User_Message { get { return _user_Message ?? (User_Message = new TrackableCollection<User_Message>()); } set { _user_Message = value; if (value != null) { value.Fixup = item => item.Message = this; } } }
         private TrackableCollection<User_Message> _user_Message;
 
         [DataMember]
@@ -818,10 +818,10 @@ namespace CallBizDTO
         public bool MoreInfoBefore { get { return _moreInfoBefore; } set { this.SetValue(ref _moreInfoBefore, value); } }
         private bool _moreInfoBefore;
         [DataMember]
-        public TrackableCollection<QuestionAnswer> NextQuestionAnswers { get { return _nextQuestionAnswers ?? (_nextQuestionAnswers = new TrackableCollection<QuestionAnswer>()); } set { _nextQuestionAnswers = value; } }
+        public TrackableCollection<QuestionAnswer> NextQuestionAnswers { get { return _nextQuestionAnswers ?? (NextQuestionAnswers = new TrackableCollection<QuestionAnswer>()); } set { _nextQuestionAnswers = value; if (value != null) { value.Fixup = item => item.NextQuestion = this; } } }
         private TrackableCollection<QuestionAnswer> _nextQuestionAnswers;
         [DataMember]
-        public TrackableCollection<QuestionAnswer> QuestionAnswers { get { return _questionAnswers ?? (_questionAnswers = new TrackableCollection<QuestionAnswer>()); } set { _questionAnswers = value; } }
+        public TrackableCollection<QuestionAnswer> QuestionAnswers { get { return _questionAnswers ?? (QuestionAnswers = new TrackableCollection<QuestionAnswer>()); } set { _questionAnswers = value; if (value != null) { value.Fixup = item => item.Question = this; } } }
         private TrackableCollection<QuestionAnswer> _questionAnswers;
         [DataMember]
         public QuestionType QuestionType
@@ -848,7 +848,7 @@ namespace CallBizDTO
         public int ValueID { get { return _valueID; } set { this.SetValue(ref _valueID, value); } }
         private int _valueID;
         [DataMember]
-        public TrackableCollection<WarningsByQuestion> WarningsByQuestions { get { return _warningsByQuestions ?? (_warningsByQuestions = new TrackableCollection<WarningsByQuestion>()); } set { _warningsByQuestions = value; } }
+        public TrackableCollection<WarningsByQuestion> WarningsByQuestions { get { return _warningsByQuestions ?? (WarningsByQuestions = new TrackableCollection<WarningsByQuestion>()); } set { _warningsByQuestions = value; } }
         private TrackableCollection<WarningsByQuestion> _warningsByQuestions;
         [DataMember]
         public string WaterMark { get { return _waterMark; } set { this.SetValue(ref _waterMark, value); } }
@@ -929,7 +929,7 @@ namespace CallBizDTO
         public int ValueID { get { return _valueID; } set { this.SetValue(ref _valueID, value); } }
         private int _valueID;
         [DataMember]
-        public TrackableCollection<WarningsByAnswer> WarningsByAnswers { get { return _warningsByAnswers ?? (_warningsByAnswers = new TrackableCollection<WarningsByAnswer>()); } set { _warningsByAnswers = value; } }
+        public TrackableCollection<WarningsByAnswer> WarningsByAnswers { get { return _warningsByAnswers ?? (WarningsByAnswers = new TrackableCollection<WarningsByAnswer>()); } set { _warningsByAnswers = value; } }
         private TrackableCollection<WarningsByAnswer> _warningsByAnswers;
         [DataMember]
         public idxAnswer idxAnswer { get; set; }
@@ -952,7 +952,7 @@ namespace CallBizDTO
         public string Name { get { return _name; } set { this.SetValue(ref _name, value); } }
         private string _name;
         [DataMember]
-        public TrackableCollection<Question> Questions { get { return _questions ?? (_questions = new TrackableCollection<Question>()); } set { _questions = value; } }
+        public TrackableCollection<Question> Questions { get { return _questions ?? (Questions = new TrackableCollection<Question>()); } set { _questions = value; if (value != null) { value.Fixup = item => item.QuestionType = this; } } }
         private TrackableCollection<Question> _questions;
 
         [DataMember]
@@ -1199,7 +1199,7 @@ namespace CallBizDTO
         public bool? IsActive { get { return _isActive; } set { this.SetValue(ref _isActive, value); } }
         private bool? _isActive;
         [DataMember]
-        public TrackableCollection<BundleProduct> BundleProducts { get { return _bundleProducts ?? (_bundleProducts = new TrackableCollection<BundleProduct>()); } set { _bundleProducts = value; } }
+        public TrackableCollection<BundleProduct> BundleProducts { get { return _bundleProducts ?? (BundleProducts = new TrackableCollection<BundleProduct>()); } set { _bundleProducts = value; if (value != null) { value.Fixup = item => item.Bundle = this; } } }
         private TrackableCollection<BundleProduct> _bundleProducts;
 
         [DataMember]
@@ -1442,7 +1442,7 @@ namespace CallBizDTO
         public bool? IsSendEmptyEmail { get { return _isSendEmptyEmail; } set { this.SetValue(ref _isSendEmptyEmail, value); } }
         private bool? _isSendEmptyEmail;
         [DataMember]
-        public TrackableCollection<DistributuionsDetail> DistributuionsDetails { get { return _distributuionsDetails ?? (_distributuionsDetails = new TrackableCollection<DistributuionsDetail>()); } set { _distributuionsDetails = value; } }
+        public TrackableCollection<DistributuionsDetail> DistributuionsDetails { get { return _distributuionsDetails ?? (DistributuionsDetails = new TrackableCollection<DistributuionsDetail>()); } set { _distributuionsDetails = value; } }
         private TrackableCollection<DistributuionsDetail> _distributuionsDetails;
         [DataMember]
         public int? CustomerProductID { get { return _customerProductID; } set { this.SetValue(ref _customerProductID, value); } }
@@ -1937,7 +1937,7 @@ namespace CallBizDTO
         public int? CallStepID { get { return _callStepID; } set { this.SetValue(ref _callStepID, value); } }
         private int? _callStepID;
         [DataMember]
-        public TrackableCollection<ContactMessagesQueue> ContactMessagesQueues { get { return _contactMessagesQueues ?? (_contactMessagesQueues = new TrackableCollection<ContactMessagesQueue>()); } set { _contactMessagesQueues = value; } }
+        public TrackableCollection<ContactMessagesQueue> ContactMessagesQueues { get { return _contactMessagesQueues ?? (ContactMessagesQueues = new TrackableCollection<ContactMessagesQueue>()); } set { _contactMessagesQueues = value; if (value != null) { value.Fixup = item => item.MessagesQueue = this; } } }
         private TrackableCollection<ContactMessagesQueue> _contactMessagesQueues;
         [DataMember]
         public int? CustomerID { get { return _customerID; } set { this.SetValue(ref _customerID, value); } }
@@ -2644,7 +2644,7 @@ namespace CallBizDTO
         public int ID { get { return _iD; } set { this.SetValue(ref _iD, value); } }
         private int _iD;
         [DataMember]
-        public TrackableCollection<CustomerDistributionAnswer> CustomerDistributionAnswers { get { return _customerDistributionAnswers ?? (_customerDistributionAnswers = new TrackableCollection<CustomerDistributionAnswer>()); } set { _customerDistributionAnswers = value; } }
+        public TrackableCollection<CustomerDistributionAnswer> CustomerDistributionAnswers { get { return _customerDistributionAnswers ?? (CustomerDistributionAnswers = new TrackableCollection<CustomerDistributionAnswer>()); } set { _customerDistributionAnswers = value; } }
         private TrackableCollection<CustomerDistributionAnswer> _customerDistributionAnswers;
         [DataMember]
         public int? CustomerID { get { return _customerID; } set { this.SetValue(ref _customerID, value); } }
@@ -2785,7 +2785,7 @@ namespace CallBizDTO
         public long? CallCenterID { get { return _callCenterID; } set { this.SetValue(ref _callCenterID, value); } }
         private long? _callCenterID;
         [DataMember]
-        public TrackableCollection<CallStep> CallSteps { get { return _callSteps ?? (_callSteps = new TrackableCollection<CallStep>()); } set { _callSteps = value; } }
+        public TrackableCollection<CallStep> CallSteps { get { return _callSteps ?? (CallSteps = new TrackableCollection<CallStep>()); } set { _callSteps = value; if (value != null) { value.Fixup = item => item.Call = this; } } }
         private TrackableCollection<CallStep> _callSteps;
         [DataMember]
         public decimal CallTime { get { return _callTime; } set { this.SetValue(ref _callTime, value); } }
@@ -2829,7 +2829,7 @@ namespace CallBizDTO
         public bool? IsUrgent { get { return _isUrgent; } set { this.SetValue(ref _isUrgent, value); } }
         private bool? _isUrgent;
         [DataMember]
-        public TrackableCollection<MessagesQueue> MessagesQueues { get { return _messagesQueues ?? (_messagesQueues = new TrackableCollection<MessagesQueue>()); } set { _messagesQueues = value; } }
+        public TrackableCollection<MessagesQueue> MessagesQueues { get { return _messagesQueues ?? (MessagesQueues = new TrackableCollection<MessagesQueue>()); } set { _messagesQueues = value; if (value != null) { value.Fixup = item => item.Call = this; } } }
         private TrackableCollection<MessagesQueue> _messagesQueues;
         [DataMember]
         public bool? NoBillingApprove { get { return _noBillingApprove; } set { this.SetValue(ref _noBillingApprove, value); } }
@@ -3026,7 +3026,7 @@ namespace CallBizDTO
         public string Username { get { return _username; } set { this.SetValue(ref _username, value); } }
         private string _username;
         [DataMember]
-        public TrackableCollection<UsersAgent> UsersAgents { get { return _usersAgents ?? (_usersAgents = new TrackableCollection<UsersAgent>()); } set { _usersAgents = value; } }
+        public TrackableCollection<UsersAgent> UsersAgents { get { return _usersAgents ?? (UsersAgents = new TrackableCollection<UsersAgent>()); } set { _usersAgents = value; } }
         private TrackableCollection<UsersAgent> _usersAgents;
 
         [DataMember]

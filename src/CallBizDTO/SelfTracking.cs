@@ -70,15 +70,22 @@ namespace CallBizDTO
 
     /// <summary>
     /// A navigation collection; an item that is already in it is not added again (the context's
-    /// relationship fix-up may have added it before the code does).
+    /// relationship fix-up may have added it before the code does). An item added is handed to
+    /// Fixup, which sets its reference to the collection's owner.
     /// </summary>
     public class TrackableCollection<T> : ObservableCollection<T>
     {
+        internal Action<T> Fixup;
+
         protected override void InsertItem(int index, T item)
         {
             if (!this.Contains(item))
             {
                 base.InsertItem(index, item);
+                if (Fixup != null)
+                {
+                    Fixup(item);
+                }
             }
         }
     }

@@ -4,6 +4,7 @@
 //   /pelecard/...   the Pelecard card gateway (services/ConvertToToken; declines unless told to approve)
 //   /api/...        customers' API-distribution URLs (any GET)
 //   /recordings/... call-recording downloads (files in <dataFolder>/recordings)
+//   /listen/...     recordings that the service copied for listening (<dataFolder>/listen/CUSTOMER/NAME.mp3)
 // Usage: mono StandIn.exe <port> <dataFolder> <meckanoToken>. It listens on http://127.0.0.1:<port>/
 // and records what it receives as JSON lines in <dataFolder>: meckano-entries.log,
 // whatsapp-messages.log, pelecard-requests.log, api-requests.log.
@@ -79,7 +80,8 @@ namespace StandIn
             if (path.StartsWith("/whatsapp/")) return Whatsapp(req, path.Split('/'));
             if (path.StartsWith("/pelecard/")) return Pelecard(req, path.Substring("/pelecard".Length));
             if (path.StartsWith("/api/")) return Api(req);
-            if (path.StartsWith("/recordings/")) return Recording(req, Uri.UnescapeDataString(path.Substring("/recordings/".Length)));
+            if (path.StartsWith("/recordings/")) return Recording(req, "recordings", Uri.UnescapeDataString(path.Substring("/recordings/".Length)));
+            if (path.StartsWith("/listen/")) return Listen(req, Uri.UnescapeDataString(path.Substring("/listen/".Length)).Split('/'));
             return Text(404, "not found");
         }
 
@@ -215,15 +217,23 @@ namespace StandIn
             return Json(200, new JObject { ["status"] = "received", ["id"] = id });
         }
 
-        // ---- call recordings: GET /recordings/NAME.mp3 from <dataFolder>/recordings ----
-        static Reply Recording(HttpListenerRequest req, string name)
+        // ---- call recordings: GET /recordings/NAME.mp3 from <dataFolder>/recordings (or another folder of it) ----
+        static Reply Recording(HttpListenerRequest req, string folder, string name)
         {
             bool plainName = name.EndsWith(".mp3", StringComparison.OrdinalIgnoreCase) && !name.Contains("..")
                 && name.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && name.IndexOfAny(new[] { '/', '\\' }) < 0;
-            string file = Path.Combine(dataFolder, "recordings", name);
+            string file = Path.Combine(dataFolder, folder, name);
             if (req.HttpMethod != "GET" || !plainName || !File.Exists(file))
                 return Text(404, "not found");
             return new Reply { Status = 200, ContentType = "audio/mpeg", Body = File.ReadAllBytes(file) };
+        }
+
+        // ---- copied recordings: GET /listen/CUSTOMER/NAME.mp3 from <dataFolder>/listen/CUSTOMER ----
+        static Reply Listen(HttpListenerRequest req, string[] parts)
+        {
+            if (parts.Length != 2 || parts[0].Length == 0 || !parts[0].All(char.IsDigit))
+                return Text(404, "not found");
+            return Recording(req, Path.Combine("listen", parts[0]), parts[1]);
         }
 
         // ---- helpers ----
