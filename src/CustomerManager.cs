@@ -84,23 +84,25 @@ namespace DorvoFen
             using (CallBizEntities dbContext = new CallBizEntities())
             {
                 // Query the database to get all matching customers.
+                IQueryable<Customer> customers = dbContext.Customers;
 
                 if ((companyID != string.Empty) && (companyID != null))
                 {
                     int company = Int32.Parse(companyID);
-                    retCustomersList = dbContext.Customers.Where(p => ((p.CompanyID.HasValue) ? p.CompanyID.Value : company) == company).ToList();
+                    customers = customers.Where(p => ((p.CompanyID.HasValue) ? p.CompanyID.Value : company) == company);
+                    retCustomersList = customers.ToList();
                 }
 
                 switch (SearchCode)
                 {
                     case 1:
-                        retCustomersList = dbContext.Customers.Where(p => p.Title.Contains(SearchParameter) && p.IsActive == isActive).ToList();
+                        retCustomersList = customers.Where(p => p.Title.Contains(SearchParameter) && p.IsActive == isActive).ToList();
                         break;
                     case 2:
-                        retCustomersList = dbContext.Customers.Where(p => p.IsActive == isActive && p.SubscriberNum.Contains(SearchParameter)).ToList();
+                        retCustomersList = customers.Where(p => p.IsActive == isActive && p.SubscriberNum.Contains(SearchParameter)).ToList();
                         break;
                     case 3:
-                        Department[] retDepartmentList = dbContext.Departments.Include("Customer").Where(p => p.Customer.IsActive == isActive && p.Description.Contains(SearchParameter) && p.IsActive == isActive).ToArray();
+                        Department[] retDepartmentList = dbContext.Departments.Include("Customer").Where(p => customers.Any(c => c.ID == p.CustomerID) && p.Customer.IsActive == isActive && p.Description.Contains(SearchParameter) && p.IsActive == isActive).ToArray();
                         foreach (Department currenDepartment in retDepartmentList)
                         {
                             retCustomersList.Add(currenDepartment.Customer);
@@ -122,7 +124,7 @@ namespace DorvoFen
         {
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                int retPriority = dbContext.PriorityCustomers.SingleOrDefault(p => p.CustomerID == customerID).PriorityCode;
+                int retPriority = dbContext.PriorityCustomers.Where(p => p.CustomerID == customerID).Select(p => p.PriorityCode).SingleOrDefault();
                 return retPriority;
             }
         }
@@ -241,6 +243,7 @@ namespace DorvoFen
             using (CallBizEntities dbContext = new CallBizEntities())
             {
                 Customer currentCustomer = dbContext.Customers.SingleOrDefault(p => p.SubscriberNum == Phone && p.IsActive == true);//phone number of the company
+                if (currentCustomer == null) { return null; }
                 return this.GetCustomerCallScripts_ByCustomerId(currentCustomer.ID);
             }
         }
@@ -327,11 +330,11 @@ namespace DorvoFen
                     {
                         Department d = new Department();
                         SetDepartment(ref customer, drDep, ref d);
-                        foreach (DataRow drCat in drCats.Rows)
+                        foreach (DataRow drCat in drCats.Select("DepartmentID=" + d.ID))
                         {
                             Category ct = new Category();
                             SetCategory(ref d, drCat, ref ct);
-                            foreach (DataRow drForm in drForms.Rows)
+                            foreach (DataRow drForm in drForms.Select("CategoryID=" + ct.ID))
                             {
                                 Sheet f = new Sheet();
                                 SetForm(ref ct, drForm, ref f);
@@ -677,6 +680,7 @@ namespace DorvoFen
             using (CallBizEntities dbEntities = new CallBizEntities())
             {
                 Customer customer = dbEntities.Customers.Where(i => i.ID == id && i.IsActive == true).SingleOrDefault();
+                if (customer == null) { return null; }
 
                 // set the customer warnings
                 TrackableCollection<WarningsByCustomer> trackcustomerWarningsList = new TrackableCollection<WarningsByCustomer>();

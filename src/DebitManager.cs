@@ -91,16 +91,18 @@ namespace DorvoFen
         /// </summary>
         public void deleteCharge(int Month, int Year)
         {
-            SQLiteConnection con = new SQLiteConnection(ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString);
-            SQLiteCommand com = new SQLiteCommand();
-            com.Connection = con;
-            com.CommandText = "Delete From Debits Where Month=@month and year=@year";
+            using (SQLiteConnection con = new SQLiteConnection(ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString))
+            using (SQLiteCommand com = new SQLiteCommand())
+            {
+                com.Connection = con;
+                com.CommandText = "Delete From Debits Where Month=@month and year=@year";
 
-            foreach (SqlParameter p in SetYearMontAndMonthParameters(Month, Year)) com.Parameters.AddWithValue(p.ParameterName, p.Value);
-            con.Open();
-            com.ExecuteNonQuery();
-            if (con.State == ConnectionState.Open)
-                con.Close();
+                foreach (SqlParameter p in SetYearMontAndMonthParameters(Month, Year)) com.Parameters.AddWithValue(p.ParameterName, p.Value);
+                con.Open();
+                com.ExecuteNonQuery();
+                if (con.State == ConnectionState.Open)
+                    con.Close();
+            }
 
         }
         /// <summary>

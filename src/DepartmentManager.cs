@@ -63,9 +63,10 @@ namespace DorvoFen
 
             using (CallBizEntities context = new CallBizEntities())
             {
-                // Throws on the loop below if no active department has this ID, because d would be
-                // null.
+                // Null when no active department has this ID.
                 Department d = context.Departments.Include("DepartmentFiles").SingleOrDefault(i => i.ID == DepartmentID && i.IsActive == true);
+                if (d == null)
+                    return null;
                 // The file collection is replaced with only active files, so inactive ones never
                 // reach the caller.
                 TrackableCollection<DepartmentFile> tcdf = new TrackableCollection<DepartmentFile>();

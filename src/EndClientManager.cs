@@ -135,10 +135,9 @@ namespace DorvoFen
                             CallStep callStep = null;
                             try
                             {
-                                // SingleOrDefault throws when more than one step answers this
-                                // question. The catch then leaves callStep null, so the
-                                // placeholder is blanked below.
-                                callStep = call.CallSteps.SingleOrDefault(
+                                // When more than one step answers this question, the last
+                                // one holds the answer that stands.
+                                callStep = call.CallSteps.LastOrDefault(
                                         p => p.EmergencyID == null
                                         && p.FormID != null
                                         && p.Question != null
@@ -164,9 +163,9 @@ namespace DorvoFen
                                         {
                                             foreach (var answer in callStep.Question.QuestionAnswers)
                                             {
-                                                // When the step has no chosen answer, the first
-                                                // answer that has text is used instead.
-                                                if (answer == callStep.QuestionAnswer || callStep.QuestionAnswer == null)
+                                                // Only the answer chosen in the step is used; a step
+                                                // with none leaves the value empty.
+                                                if (answer == callStep.QuestionAnswer)
                                                 {
                                                     if (answer.idxAnswer != null)
                                                     {
@@ -265,11 +264,11 @@ namespace DorvoFen
                 int startIndex = -1;
                 int endIndex = -1;
                 // Each pass removes the span from the first opening marker to the first closing
-                // marker, plus every other copy of that span. For example, "Hi <$Name$> ok"
+                // marker after it, plus every other copy of that span. For example, "Hi <$Name$> ok"
                 // becomes "Hi  ok", and "<$Name$>" is recorded for the template update.
                 if ((startIndex = result.IndexOf(FDelimiter)) > -1)
                 {
-                    if ((endIndex = result.IndexOf(LDelimiter)) > -1)
+                    if ((endIndex = result.IndexOf(LDelimiter, startIndex)) > -1)
                     {
                         endIndex += LDelimiter.Length;
                         var strGarbage = result.Substring(startIndex, endIndex - startIndex);
@@ -357,16 +356,10 @@ namespace DorvoFen
             var result = new List<KeyValuePair<int, string>>();
 
             //CommonParameters.xml
-            var commonParametersURI = string.Empty;
-            try
-            {
-                // A missing XmlFilesPath setting is swallowed and leaves no common parameters. A
-                // missing or malformed file at the built path still throws from XDocument.Load.
-                commonParametersURI = ConfigurationManager.AppSettings["XmlFilesPath"].ToString().TrimEnd('\\', '/', ' ') + "/CommonParameters.xml";
-            }
-            catch
-            {
-            }
+            // A missing XmlFilesPath setting throws here, as a missing or malformed file at the
+            // built path throws from XDocument.Load, so no placeholder is left to be stripped from
+            // the stored template.
+            var commonParametersURI = ConfigurationManager.AppSettings["XmlFilesPath"].ToString().TrimEnd('\\', '/', ' ') + "/CommonParameters.xml";
             if (!string.IsNullOrEmpty(commonParametersURI))
             {
                 XDocument xdocument = XDocument.Load(commonParametersURI);
@@ -455,7 +448,7 @@ namespace DorvoFen
                             try
                             {
                                 //phone
-                                if (IsPhoneType(question))
+                                if (IsPhoneType(question) && string.IsNullOrEmpty(result))
                                 {
                                     txtQuestion = question.idxQuestion.txtValue;
                                     result = GetValidPhoneNumber(txtQuestion, callSteps);

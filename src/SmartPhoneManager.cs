@@ -25,6 +25,7 @@ namespace DorvoFen
             // The connection string is read from configuration on every call. A missing
             // "SqlCallbiz" entry throws here, before any parameter is added.
             sqlProviders.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            parameters.Clear();
             parameters.Add("@DistributionID", DistributionID);
             // Returns every result set the procedure produces, as one DataSet.
             return sqlProviders.LoadFromSqlDataSet("sp_get_smartPhoneDetails", parameters);
@@ -46,6 +47,7 @@ namespace DorvoFen
         public DataSet SetSmartPhoneDetails(string type_action, string listDetails, int DistributionID, int user_id, string user_name, string user_first_name, string user_last_name, string user_password, int ContactID)
         {
             sqlProviders.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            parameters.Clear();
 
             // Parameter names must match the procedure's parameter names exactly, including the
             // "@" prefix.
@@ -71,6 +73,7 @@ namespace DorvoFen
         public DataTable GetContactForMobile(int CustomerID)
         {
             sqlProviders.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            parameters.Clear();
             parameters.Add("@CustomerID", CustomerID);
             // Only a single table is returned, so the procedure is expected to produce one result
             // set.
@@ -92,6 +95,7 @@ namespace DorvoFen
         public int SetContact(int DepartmentID, string FirsName, string LastName, string Phone, string Cellular, string Fax, string Job, string Email)
         {
             sqlProviders.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            parameters.Clear();
             parameters.Add("@DepartmentID", DepartmentID);
             parameters.Add("@FirsName", FirsName);
             parameters.Add("@LastName", LastName);

@@ -18,7 +18,7 @@ namespace DorvoFen
     /// </summary>
     public class TimeEntryManager
     {
-        private const string MECKANO_AUTH_KEY_VALUE = "YOUR_MECKANO_API_TOKEN";
+        private static readonly string MECKANO_AUTH_KEY_VALUE = ConfigurationManager.AppSettings["MeckanoToken"];
         private static readonly string MECKANO_URL = ConfigurationManager.AppSettings["MeckanoUrl"];
         private const string MECKANO_AUTH_KEY_NAME = "token";
 
@@ -497,13 +497,12 @@ namespace DorvoFen
 
 
                 AddTraceLog("Request ", "after", response.StatusCode.ToString(), "");
-                // The client is disposed only on success. On an exception it is left to the
-                // garbage collector.
                 client.Dispose();
                 return response;
             }
             catch (Exception ex)
             {
+                client.Dispose();
                 AddTraceLog("Meckano Request error", ex.Message, ex.StackTrace, "");
                 AddErrorLog("Meckano Request", ex.StackTrace, ex);
                 return null;

@@ -15,13 +15,15 @@ namespace DorvoFen
         {
             using (var context = new CallBizEntities())
             {
-                // SingleOrDefault returns null for a missing or inactive customer, and the loop
-                // below then throws on customer.Departments.
+                // SingleOrDefault returns null for a missing or inactive customer, and so does
+                // this method.
                 Customer customer = context.Customers
                                                 .Include("Departments")
                                                 .Include("VipContacts.Department")
                                                 .SingleOrDefault(p => p.ID == CustomerID
                                                                    && p.IsActive == true);
+                if (customer == null)
+                    return null;
 
                 // Only active departments are kept, and the VIP filter below is checked against
                 // this reduced list.

@@ -64,7 +64,7 @@ namespace DorvoFen
                 newCustomer.Title = lead.CustomerName;
                 newCustomer.Phone = lead.Phone; // המספר ממנו הגיעה שיחת הנינג מבחוץ. (לא בהכרח הטלפונים בחלק השדות יועצים או צור קשר)
                 newCustomer.IsActive = true;
-                newCustomer.SecureCode = "1234"; // סיסמת גישה
+                newCustomer.SecureCode = (BitConverter.ToUInt32(Guid.NewGuid().ToByteArray(), 0) % 9000 + 1000).ToString(); // סיסמת גישה
                 newCustomer.BizCodeID = 1;
                 newCustomer.StartService = DateTime.Now;
                 newCustomer.SubscriberNum = GetAvailablePhoneNumber();

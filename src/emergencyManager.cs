@@ -43,7 +43,7 @@ namespace DorvoFen
 
         public int SaveEmergncyProcedure(EmergencyMessage em)
         {
-            // A procedure needs a department and a non-blank subject; otherwise 99 is returned and
+            // A procedure needs a department and a non-blank subject; otherwise 0 is returned and
             // nothing is saved.
             if (em != null && em.DepartmentID != 0 && !string.IsNullOrWhiteSpace(em.Subject))
             {
@@ -55,7 +55,7 @@ namespace DorvoFen
                 }
             }
             else
-                return 99;
+                return 0;
 
 
 
@@ -91,11 +91,11 @@ namespace DorvoFen
                                select i).Count() > 0
                         select p;
 
-                Dictionary<DateTime, Call> d = new Dictionary<DateTime, Call>();
+                List<KeyValuePair<DateTime, Call>> d = new List<KeyValuePair<DateTime, Call>>();
                 foreach (var call in calls)
                 {
-                    // Keys are start times, so two calls starting at the same moment throw on Add.
-                    d.Add(call.StartDate, call);
+                    // Keys are start times; calls starting at the same moment are all kept.
+                    d.Add(new KeyValuePair<DateTime, Call>(call.StartDate, call));
                 }
 
                 var ordered = d.OrderBy(p => p.Key);
@@ -110,8 +110,8 @@ namespace DorvoFen
 
             using (CallBizEntities context = new CallBizEntities())
             {
-                // Only inactive contacts with this name are matched, across all departments.
-                if (context.EmergencyContacts.Count(p => p.FullName == EmergencyContactName && p.IsActive == false) > 0)
+                // Only active contacts with this name in this department's procedures are matched.
+                if (context.EmergencyContacts.Count(p => p.FullName == EmergencyContactName && p.IsActive == true && p.EmergencyMessage.DepartmentID == departmentID) > 0)
                     return true;
             }
             return false;

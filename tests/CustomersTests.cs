@@ -101,14 +101,13 @@ namespace DorvoFen.Tests
             Assert.Empty(forms[1].CallScripts);
             Assert.Equal(75, service.GetCustomerPriority(a[0]));
             Assert.Equal(100, service.GetCustomerPriority(b[0]));
+            Assert.Equal(0, service.GetCustomerPriority(Customer("No priority", Number())));
         }
 
         [Fact]
-        public void UnknownPhoneFailsWithTheServiceMessage()
+        public void UnknownPhoneFindsNoCustomer()
         {
-            FaultException fault = Assert.Throws<FaultException>(() => service.GetCustomerByPhone("no such number"));
-
-            Assert.StartsWith("שגיאה בקבלת נתוני לקוח לפי מספר טלפון", fault.Message);
+            Assert.Null(service.GetCustomerByPhone("no such number"));
         }
 
         [Fact]
@@ -223,6 +222,7 @@ namespace DorvoFen.Tests
             Customer("Active holder " + number, shared);
 
             Assert.Null(service.GetSingleCustomerDetails(gone));
+            Assert.Null(service.GetCustomerCallScripts_ByCustomerId(gone));
             Assert.Equal(gone, Assert.Single(service.SearchCustomerNotActive(1, "Closed shop " + number)).ID);
             Assert.Empty(service.SearchCustomer(1, "Closed shop " + number));
             Assert.Equal("0", service.GetSingleCustomerDetailsNotActive(gone).Description);
@@ -264,8 +264,11 @@ namespace DorvoFen.Tests
             Assert.Equal(kept, Assert.Single(service.GetDepartmentFilesByDepartmentID(department).DepartmentFiles).ID);
             Assert.Equal("Clinic", service.GetDepartmentDetails(department).Name);
 
-            FaultException fault = Assert.Throws<FaultException>(() => service.GetDepartmentFilesByDepartmentID(closed));
-            Assert.StartsWith("שגיאה בקבלת קבצי מחלקה", fault.Message);
+            Assert.Null(service.GetDepartmentFilesByDepartmentID(closed));
+            d = service.GetDepartmentFilesByDepartmentID(department);
+            d.IsActive = false;
+            Assert.Null(service.SaveDepartmentFiles(d));
+            Assert.Null(service.GetDepartmentDetails(department));
         }
 
         [Fact]
@@ -296,8 +299,7 @@ namespace DorvoFen.Tests
             Assert.False(other.IsVIP);
             Assert.StartsWith("About Kiosk", other.Description);
 
-            FaultException fault = Assert.Throws<FaultException>(() => service.GetVipContactsByCustomerID(-1));
-            Assert.StartsWith("שגיאה בקבלת אנשי VIP ללקוח", fault.Message);
+            Assert.Null(service.GetVipContactsByCustomerID(-1));
         }
     }
 }

@@ -24,8 +24,8 @@ namespace DorvoFen.Tests
             int department = ContactsTests.CustomerWithDepartment(fixture, tag)[1];
             int flood = service.SaveEmergncyProcedure(new EmergencyMessage { DepartmentID = department, Subject = "Flood", ProcedureDesc = "Close the valve", IsActive = true });
             int fire = service.SaveEmergncyProcedure(new EmergencyMessage { DepartmentID = department, Subject = "Fire", ProcedureDesc = "Call 102", IsActive = true });
-            Assert.Equal(99, service.SaveEmergncyProcedure(new EmergencyMessage { DepartmentID = department, Subject = " ", IsActive = true }));
-            Assert.Equal(99, service.SaveEmergncyProcedure(new EmergencyMessage { DepartmentID = 0, Subject = "No department", IsActive = true }));
+            Assert.Equal(0, service.SaveEmergncyProcedure(new EmergencyMessage { DepartmentID = department, Subject = " ", IsActive = true }));
+            Assert.Equal(0, service.SaveEmergncyProcedure(new EmergencyMessage { DepartmentID = 0, Subject = "No department", IsActive = true }));
 
             EmergencyMessage[] procedures = service.GetEmergencyProcedureByDepartmentID(department);
             Assert.Equal(new[] { fire, flood }, procedures.Select(p => p.ID).ToArray());
@@ -36,8 +36,9 @@ namespace DorvoFen.Tests
             procedures = service.GetEmergencyProcedureByDepartmentID(department);
             Assert.Equal(2, procedures.Length);
             Assert.Equal(new[] { keeper }, procedures[0].EmergencyContacts.Select(c => c.ID).ToArray());
-            Assert.True(service.CheckIfEmergencyContactAlreadyExist(department, "Former " + tag));
-            Assert.False(service.CheckIfEmergencyContactAlreadyExist(department, "Keeper " + tag));
+            Assert.True(service.CheckIfEmergencyContactAlreadyExist(department, "Keeper " + tag));
+            Assert.False(service.CheckIfEmergencyContactAlreadyExist(department, "Former " + tag));
+            Assert.False(service.CheckIfEmergencyContactAlreadyExist(ContactsTests.CustomerWithDepartment(fixture, tag + "b")[1], "Keeper " + tag));
             Assert.False(service.CheckIfEmergencyContactAlreadyExist(department, ""));
             Assert.False(service.CheckIfEmergencyContactAlreadyExist(0, "Former " + tag));
             Assert.Null(service.GetEmergencyProcedureByDepartmentID(0));
@@ -66,12 +67,13 @@ namespace DorvoFen.Tests
             };
             int later = call(department, 5, false);
             int earlier = call(department, 1, false);
+            int twin = call(department, 5, false);
             call(department, 3, true);
             call(closedDepartment, 2, false);
 
             Call[] calls = service.GetEmergencyCallsInTreatment().Where(c => c.Remark == tag).ToArray();
 
-            Assert.Equal(new[] { earlier, later }, calls.Select(c => c.ID).ToArray());
+            Assert.Equal(new[] { earlier, later, twin }, calls.Select(c => c.ID).ToArray());
             Assert.Equal(procedure, calls[0].CallSteps.Single(s => s.EmergencyID != null).EmergencyID);
         }
     }

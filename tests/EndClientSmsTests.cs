@@ -48,6 +48,22 @@ namespace DorvoFen.Tests
         }
 
         [Fact]
+        public void SmsTakesTheLastAnswerTheChosenAnswerAndTheFirstValidPhone()
+        {
+            CallSeed s = new CallSeed(db, "Sms again co", "Phone:23", "Mobile:23", "Name:21", "Size?=S|L");
+            Template(s, "Hi <$Name$>, size <$Size?$>.", true);
+            int id = service.SaveCall(s.Call(When, "Phone=050-1234567", "Mobile=0501234567", "Name=Dana", "Name=Dan", "Size?=L"));
+
+            Assert.Equal("Hi Dan, size L.", service.GetEndClientSmsViewMessageByID(id));
+            Call call = service.GetCallsByID2(id);
+            Assert.Equal("050-1234567", service.GetEndClientPhone(call));
+            CallStep size = call.CallSteps.Single(st => st.QuestionID == s.Question["Size?"]);
+            size.QuestionAnswer = null;
+            size.AnswerID = null;
+            Assert.Equal("Hi Dan, size .", service.GetEndClientSmsViewMessageByID2(call));
+        }
+
+        [Fact]
         public void SmsServiceStateFollowsTheCustomersTemplate()
         {
             CallSeed s = new CallSeed(db, "Sms state co", "Phone:23", "Name:21");

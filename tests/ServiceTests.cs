@@ -30,9 +30,9 @@ namespace DorvoFen.Tests
         [Fact]
         public void FailingOperationAnswersWithItsOwnMessage()
         {
-            FaultException fault = Assert.Throws<FaultException>(() => service.GetCustomerPriority(-5));
+            FaultException fault = Assert.Throws<FaultException>(() => service.SaveWebCustomer(new WebCustomer { BundleType = 3 }));
 
-            Assert.StartsWith("שגיאה בקבלת קדימות ללקוח", fault.Message);
+            Assert.StartsWith("שגיאה בשמירת לקוח", fault.Message);
         }
     }
 }

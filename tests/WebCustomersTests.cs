@@ -71,7 +71,8 @@ namespace DorvoFen.Tests
             Customer customer = service.GetSingleCustomerDetails(humanID);
             Assert.Equal(name + " human", customer.Title);
             Assert.Equal(expected, customer.SubscriberNum);
-            Assert.Equal("1234", customer.SecureCode);
+            Assert.Matches("^[0-9]{4}$", customer.SecureCode);
+            Assert.Equal(-1, service.WebLogin(int.Parse(expected), customer.SecureCode));
             Assert.Equal("052027", service.GetCustomerPayWay(humanID).CustomerPayWays.Single().CC_ExpirationDate);
             Department department = service.GetCustomerCallScripts_ByCustomerId(humanID).Departments.Single();
             Question[] questions = department.Categories.Single().Forms.Single().CallScripts.Single().Questions.ToArray();
@@ -88,6 +89,7 @@ namespace DorvoFen.Tests
             pasgo.PasgoData = new PayAsGo { bCompany = "Company " + name, bPhone = "Phone " + name, contactPerson = "Moshe", gender = "m" };
             int pasgoID = service.SaveWebCustomer(pasgo);
             Assert.NotEqual(expected, service.GetSingleCustomerDetails(pasgoID).SubscriberNum);
+            Assert.NotEqual(customer.SecureCode, service.GetSingleCustomerDetails(pasgoID).SecureCode);
             Category category = service.GetCustomersDetailsAndSetting_ByCustomerId(pasgoID).Single().Categories.Single();
             Assert.Contains("contactPerson: Moshe", category.Description);
             Question[] pasgoQuestions = service.GetCustomerCallScripts_ByCustomerId(pasgoID).Departments.Single().Categories.Single().Forms.Single().CallScripts.Single().Questions.ToArray();
