@@ -103,6 +103,7 @@ namespace DorvoFen
                         break;
                     case 3:
                         Department[] retDepartmentList = dbContext.Departments.Include("Customer").Where(p => customers.Any(c => c.ID == p.CustomerID) && p.Customer.IsActive == isActive && p.Description.Contains(SearchParameter) && p.IsActive == isActive).ToArray();
+                        retCustomersList.Clear();
                         foreach (Department currenDepartment in retDepartmentList)
                         {
                             retCustomersList.Add(currenDepartment.Customer);

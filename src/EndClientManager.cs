@@ -356,10 +356,16 @@ namespace DorvoFen
             var result = new List<KeyValuePair<int, string>>();
 
             //CommonParameters.xml
-            // A missing XmlFilesPath setting throws here, as a missing or malformed file at the
-            // built path throws from XDocument.Load, so no placeholder is left to be stripped from
-            // the stored template.
-            var commonParametersURI = ConfigurationManager.AppSettings["XmlFilesPath"].ToString().TrimEnd('\\', '/', ' ') + "/CommonParameters.xml";
+            var commonParametersURI = string.Empty;
+            try
+            {
+                // A missing XmlFilesPath setting is swallowed and leaves no common parameters. A
+                // missing or malformed file at the built path still throws from XDocument.Load.
+                commonParametersURI = ConfigurationManager.AppSettings["XmlFilesPath"].ToString().TrimEnd('\\', '/', ' ') + "/CommonParameters.xml";
+            }
+            catch
+            {
+            }
             if (!string.IsNullOrEmpty(commonParametersURI))
             {
                 XDocument xdocument = XDocument.Load(commonParametersURI);
