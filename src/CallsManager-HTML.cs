@@ -223,7 +223,7 @@ namespace DorvoFen
                             {
                                 FormStr = FormStr + @"</tbody></table></div></td></tr><tr><td style='height:8px;'></td></tr>";
                                 isActiveMail = true;
-                                FormsMail = Template_1.Replace("[FormName]", WebUtility.HtmlEncode(Item.Element("FormName").Value));
+                                FormsMail = FormsMail + Template_1.Replace("[FormName]", WebUtility.HtmlEncode(Item.Element("FormName").Value));
                                 FormsMail = FormsMail + Template_TableEmail_4;
                                 FormsMail = FormsMail + FormStr;
                             }
@@ -537,7 +537,7 @@ namespace DorvoFen
                     string Template_TableEmail_4_td_Frist = GetTemplate(OnlineHtml, 43, ref OnlineHtml);
                     string Template_TableEmail_5 = GetTemplate(OnlineHtml, 5, ref OnlineHtml);
                     string Template_TableEmail_6 = GetTemplate(OnlineHtml, 6, ref OnlineHtml);
-                    GetTemplate(OnlineHtml, 7, ref OnlineHtml);
+                    string Template_TableEmail_6_EmUserActionID = GetTemplate(OnlineHtml, 7, ref OnlineHtml);
                     string Template_TableEmail_8 = GetTemplate(OnlineHtml, 8, ref OnlineHtml);
                     string Template_TableEmail_8_1 = GetTemplate(OnlineHtml, 81, ref OnlineHtml);
                     string Template_TableEmail_8_2 = GetTemplate(OnlineHtml, 82, ref OnlineHtml);
@@ -671,7 +671,7 @@ namespace DorvoFen
                             if (FormStr.Trim() != "")
                             {
                                 isActiveMail = true;
-                                FormsMail = Template_1.Replace("[FormName]", WebUtility.HtmlEncode(Item.Element("FormName").Value));
+                                FormsMail = FormsMail + Template_1.Replace("[FormName]", WebUtility.HtmlEncode(Item.Element("FormName").Value));
                                 FormsMail = FormsMail + Template_TableEmail_4;
                                 FormsMail = FormsMail + FormStr;
                             }
@@ -752,7 +752,9 @@ namespace DorvoFen
                                 if (emergnc.Trim() != "")
                                 {
                                     emergncTable = emergncTable + Template_TableEmail_6.Replace("[EmergencyTitle]", Item.Element("EmergncyName").FirstNode.ToString());
+                                    emergncTable = emergncTable + Template_TableEmail_6_EmUserActionID;
                                     emergncTable = emergncTable + emergnc;
+                                    emergncTable = emergncTable + @"</tbody></table></div></td></tr><tr><td style='height:5px;'></td></tr>";
                                 }
                             }
                             if (emergncTable.Trim() != "")

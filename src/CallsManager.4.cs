@@ -259,14 +259,13 @@ namespace DorvoFen
                             i++;
                             int newQuestionFormId = Step.Question.CallScript.FormID;
                             // A new FormID element is opened each time the form changes between
-                            // consecutive steps, and the previous one is closed first. The first
-                            // step always opens one, because QuestionFormId starts at 0.
+                            // consecutive steps; the previous one was closed after its last step,
+                            // below. The first step always opens one, because QuestionFormId
+                            // starts at 0.
                             if (newQuestionFormId != QuestionFormId)
                             {
                                 if (QuestionFormId != 0)
                                 {
-
-                                    strbXml.AppendLine("</FormID>");
                                     // Resetting this makes the next non-blank answer write the new
                                     // form's name into the operator text.
                                     iFirstFormID = true;
@@ -330,10 +329,11 @@ namespace DorvoFen
                             strbXml.AppendLine("</StepTime>");
                             strbXml.AppendLine("</Step>");
 
+                            // i is already one past this step, so it indexes the next one.
                             if (
-                                callSteps.Length > (i) + 1
+                                callSteps.Length > i
                                 &&
-                                callSteps[i + 1].Question.CallScript.FormID != QuestionFormId
+                                callSteps[i].Question.CallScript.FormID != QuestionFormId
                                )
                             {
                                 strbXml.AppendLine("</FormID>");
@@ -395,8 +395,8 @@ namespace DorvoFen
                         #region Remark
 
                         string Remark = " ";
-                        // The "<Unknown>" remark is replaced by a single space.
-                        if (dbCall.Remark.ToString().Trim() != "<Unknown>")
+                        // A missing or "<Unknown>" remark is replaced by a single space.
+                        if (dbCall.Remark != null && dbCall.Remark.ToString().Trim() != "<Unknown>")
                         {
                             Remark = dbCall.Remark.ToString().Trim();
                         }
@@ -460,10 +460,10 @@ namespace DorvoFen
                             #region Critical Mail and Emergency Actions
                             strbXml.AppendLine("<EmergencyMessages>");
 
-                            // The second OrderBy replaces the first, so both arrays end up ordered
-                            // by step ID only.
-                            var callsEmergency = dbCall.CallSteps.Where(p => p.EmergencyMessage != null && p.Question == null).OrderBy(p => p.EmergencyID).OrderBy(p => p.ID).ToArray();
-                            var callsContacts = dbCall.CallSteps.Where(p => p.ContactID != null && p.Question == null).OrderBy(p => p.ContactID).OrderBy(p => p.ID).ToArray();
+                            // Both arrays are ordered by procedure (or contact) and then by step
+                            // ID, so each group's steps are next to each other.
+                            var callsEmergency = dbCall.CallSteps.Where(p => p.EmergencyMessage != null && p.Question == null).OrderBy(p => p.EmergencyID).ThenBy(p => p.ID).ToArray();
+                            var callsContacts = dbCall.CallSteps.Where(p => p.ContactID != null && p.Question == null).OrderBy(p => p.ContactID).ThenBy(p => p.ID).ToArray();
                             // Contact steps are appended after all emergency steps, so the two
                             // kinds form separate runs.
                             if (callsContacts != null)
@@ -587,7 +587,6 @@ namespace DorvoFen
                             var endClientManager = new EndClientManager();
                             var ViewMessageID = "";
                             var endClientMessage = endClientManager.GetEndClientSmsViewMessageByID(dbCall, ref ViewMessageID);
-                            endClientMessage = endClientMessage.Replace("<", "&lt;").Replace(">", "&gt;");
                             strbXml.AppendLine(string.Format("<enable>{0}</enable>", (!string.IsNullOrEmpty(ViewMessageID))));
                             strbXml.AppendLine(string.Format("<message>{0}</message>", EscapeXmlText(endClientMessage)));
                             strbXml.AppendLine("</SmsEndClient>");

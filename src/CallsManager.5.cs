@@ -109,6 +109,7 @@ namespace DorvoFen
 
                     foreach (XElement formId in xmlResponse.Descendants("FormID"))
                     {
+                        s2 = new StringBuilder();
                         var QuestList = formId.Descendants("Question").ToArray();
                         if (QuestList.Length > 0)
                         {
@@ -493,7 +494,7 @@ namespace DorvoFen
                             if (sectionQA.Trim() != "")
                             {
                                 isHaveData = true;
-                                sectionText = qaHeader.Replace("[FormName]", WebUtility.HtmlEncode(elemFormId.Element("FormName").Value));
+                                sectionText += qaHeader.Replace("[FormName]", WebUtility.HtmlEncode(elemFormId.Element("FormName").Value));
                                 sectionText += qaTitleRow;
                                 sectionText += sectionQA;
                             }                            

@@ -210,7 +210,7 @@ namespace DorvoFen
                             {
                                 SelectedAnswer += "</tbody></table></div></td></tr><tr><td style='height:8px;'></td></tr>";
                                 isText = true;
-                                formStr = HeadWorkerFormTable.Replace("[FormName]", WebUtility.HtmlEncode(formId.Element("FormName").Value));
+                                formStr += HeadWorkerFormTable.Replace("[FormName]", WebUtility.HtmlEncode(formId.Element("FormName").Value));
                                 formStr += HeadEmergencyFormTable;
                                 formStr += SelectedAnswer;
                             }
@@ -414,7 +414,7 @@ namespace DorvoFen
                 }
                 if (isText)
                 {
-                    int IIndex = body.IndexOf("</table>");
+                    int IIndex = body.LastIndexOf("</table>");
 
                     if (IIndex > -1)
                     {

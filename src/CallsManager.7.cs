@@ -255,6 +255,7 @@ namespace DorvoFen
                                                     .Include("CallSteps.QuestionAnswer.idxAnswer")
                                                     .Include("CallSteps.UsersAction")
                                                     .Include("CallSteps.EmergencyMessage")
+                                                    .Include("CallSteps.CallActionStatus")
                              where p.ID == CallID
                              select p).SingleOrDefault();
 
@@ -301,7 +302,7 @@ namespace DorvoFen
                         x = FormId;
 
                         sb.AppendLine(@"<FormID>" + x);
-                        sb.AppendLine(@"<FormName>" + Step.Question.CallScript.Form.Name + @"</FormName>");
+                        sb.AppendLine(@"<FormName>" + EscapeXmlText(Step.Question.CallScript.Form.Name) + @"</FormName>");
                     }
 
                     sb.AppendLine(@"<Step>" + i);
@@ -351,8 +352,8 @@ namespace DorvoFen
                     sb.AppendLine(@"<Step>" + i);
                     sb.AppendLine(@"<StepTime>" + Step.StepNumber);
                     sb.AppendLine(@"<UserActionID>" + Step.UsersAction.ID);
-                    sb.AppendLine(@"<UserActionName>" + Step.UsersAction.Name);
-                    sb.AppendLine(@"<UserActionRemark>" + Step.Remark + @"</UserActionRemark>");
+                    sb.AppendLine(@"<UserActionName>" + EscapeXmlText(Step.UsersAction.Name));
+                    sb.AppendLine(@"<UserActionRemark>" + EscapeXmlText(Step.Remark) + @"</UserActionRemark>");
                     sb.AppendLine(@"</UserActionName>");
                     sb.AppendLine(@"</UserActionID>");
                     sb.AppendLine(@"</StepTime>");
@@ -361,9 +362,9 @@ namespace DorvoFen
                 sb.AppendLine(@"</UserActions>");
 
                 sb.AppendLine(@"<EmergencyMessages>");
-                // The second OrderBy replaces the first, so these steps end up ordered by
-                // StepNumber alone. Grouping by EmergencyID below relies on that order.
-                var allEmergencyMessage = query.CallSteps.Where(p => p.EmergencyMessage != null && p.Question == null).OrderBy(p => p.EmergencyID).OrderBy(p => p.StepNumber).ToArray();
+                // Ordered by EmergencyID and then StepNumber, so each procedure's steps are next to
+                // each other. Grouping by EmergencyID below relies on that order.
+                var allEmergencyMessage = query.CallSteps.Where(p => p.EmergencyMessage != null && p.Question == null).OrderBy(p => p.EmergencyID).ThenBy(p => p.StepNumber).ToArray();
                 int y = 0;
                 int countEM = 0;
                 foreach (var Step in allEmergencyMessage)
@@ -378,13 +379,13 @@ namespace DorvoFen
                     {
                         y = emergencyId;
                         sb.AppendLine(@"<EmergncyID>" + y);
-                        sb.AppendLine(@"<EmergncyName>" + Step.EmergencyMessage.Subject);
+                        sb.AppendLine(@"<EmergncyName>" + EscapeXmlText(Step.EmergencyMessage.Subject));
                     }
 
                     sb.AppendLine(@"<Step>" + i);
                     sb.AppendLine(@"<StepTime>" + Step.StepNumber);
                     sb.AppendLine(@"<EmUserActionID>" + Step.UsersAction.ID);
-                    sb.AppendLine(@"<EmUserActionName>" + Step.UsersAction.Name + @"</EmUserActionName>");
+                    sb.AppendLine(@"<EmUserActionName>" + EscapeXmlText(Step.UsersAction.Name) + @"</EmUserActionName>");
 
                     //GetSmsSentTo
                     var query3 = (from p in db.MessagesQueues
@@ -392,12 +393,15 @@ namespace DorvoFen
                                   select p).SingleOrDefault();
                     if (query3 != null)
                     {
-                        sb.AppendLine(@"<EmUserActionRemark>" + query3.MsgValue + @"</EmUserActionRemark>");
+                        sb.AppendLine(@"<EmUserActionRemark>" + EscapeXmlText(query3.MsgValue) + @"</EmUserActionRemark>");
                     }
                     else
                     {
-                        sb.AppendLine(@"<EmUserActionRemark>" + Step.Remark + @"</EmUserActionRemark>");
+                        sb.AppendLine(@"<EmUserActionRemark>" + EscapeXmlText(Step.Remark) + @"</EmUserActionRemark>");
                     }
+                    sb.AppendLine(@"<EmUserActionStatus>" + EscapeXmlText(Step.CallActionStatus != null ? Step.CallActionStatus.Name : "") + @"</EmUserActionStatus>");
+                    sb.AppendLine(@"<EmUserActionSendTo>" + EscapeXmlText(Step.ActionSendTo) + @"</EmUserActionSendTo>");
+                    sb.AppendLine(@"<EmUserActionSendName>" + EscapeXmlText(Step.ActionSendName) + @"</EmUserActionSendName>");
 
                     sb.AppendLine(@"</EmUserActionID>");
                     sb.AppendLine(@"</StepTime>");
@@ -662,8 +666,8 @@ namespace DorvoFen
         private void SendEmailLocal(string body)
         {
             string mailHost = "mail.example";
-            string mailUser = "support@company.example";
-            string mailPass = "<smtp-password>";
+            string mailUser = ConfigurationManager.AppSettings["MailUser"];
+            string mailPass = ConfigurationManager.AppSettings["MailPassword"];
             string mailFrom = "support@company.example";
             string mailTo = "user1@company.example,user2@company.example,user3@company.example,user4@company.example";
 

@@ -212,9 +212,12 @@ namespace DorvoFen.Tests
             Shop shop = new Shop(db, "Api"), plain = new Shop(db, "NoApi");
             db.Sql("INSERT INTO APIDistributions (CustomerID, FormID, BasicURL, URLParameters) VALUES (@p0, @p1, 'http://127.0.0.1:18090/api/calls', @p2)", shop.Customer, shop.Form,
                 "?call={CallNumber}&form={FormNumber}&sub={SubscriberNum}&op={OperatorName}&phone={PhoneNumber}&{City}={}&{Note}={}");
-            int call = shop.Call(service, DateTime.Now, 0.2m, shop.Eilat, "ring back");
+            int call = shop.Call(service, DateTime.Now, 0.2m, shop.Eilat, "ring back & pay=now");
 
-            Assert.Equal("http://127.0.0.1:18090/api/calls?call=" + call + "&form=" + shop.Form + "&sub=S-Api&op=Dana Levi&phone=0521234567&City=Eilat&Note=ring back", service.GetAPIUrl(call));
+            Assert.Equal("http://127.0.0.1:18090/api/calls?call=" + call + "&form=" + shop.Form + "&sub=S-Api&op=Dana%20Levi&phone=0521234567&City=Eilat&Note=ring%20back%20%26%20pay%3Dnow", service.GetAPIUrl(call));
+            // A call that came with no caller number.
+            db.Sql("UPDATE Calls SET Remark = NULL WHERE ID = @p0", call);
+            Assert.Contains("&phone=&City=Eilat", service.GetAPIUrl(call));
             Assert.True(service.IsExistsApiDistribution(shop.Form, shop.Customer));
             Assert.False(service.IsExistsApiDistribution(shop.Form, plain.Customer));
             Assert.Equal("", service.GetAPIUrl(plain.Call(service, DateTime.Now, 0.2m, plain.Haifa, "none")));

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Messaging;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using CallBizDTO;
 using HelperCommon;
 using Xunit;
@@ -225,15 +227,44 @@ namespace DorvoFen.Tests
         }
 
         [Fact]
-        public void OpenCallDescriptionShowsAmpersandsAndAngleBrackets()
+        public void OpenCallDescriptionShowsEachStepAsEntered()
         {
             World w = Seed(false);
             int fish = Id("INSERT INTO idxAnswers (txtValue) VALUES ('Fish & <chips>'); INSERT INTO QuestionAnswers (QuestionID, ValueID) VALUES (@p0, last_insert_rowid())", w.CityQ);
-            int id = service.SaveCall(NewCall(w, "", Answer(w, w.CityQ, fish, null)));
+            int fire = Id("INSERT INTO EmergencyMessages (DepartmentID, Subject, IsActive) VALUES (@p0, 'Fire', 1)", w.Department);
+            CallStep note = new CallStep { ActionID = w.Dial, Remark = "Gate & <door>", StepNumber = DateTime.Now };
+            int id = service.SaveCall(NewCall(w, "", Answer(w, w.CityQ, fish, null), note, Dial(w, null, fire)));
 
             service.GenerateXmlStringToCallIsNotClose(id);
 
-            Assert.Contains("Fish & <chips>", Description(id).CallString);
+            string text = Description(id).CallString;
+            Assert.Contains("Fish & <chips>", text);
+            Assert.Contains("Gate & <door>", text);
+            // The procedure's step names whom it dialled.
+            Assert.Contains("052-7654321", text);
+        }
+
+        [Fact]
+        public void CallOfTwoFormsShowsEachFormOnceInEveryRendering()
+        {
+            World w = Seed(false);
+            int form = Id("INSERT INTO Sheets (Name, IsActive) VALUES (@p0, 1)", "Second" + w.Tag);
+            int script = Id("INSERT INTO CallScripts (FormID, IsActive) VALUES (@p0, 1)", form);
+            int colour = Id("INSERT INTO idxQuestions (txtValue) VALUES ('colour'); INSERT INTO Questions (CallScriptID, ValueID, TypeID, IsActive, SetOrder) VALUES (@p0, last_insert_rowid(), 1, 1, 1)", script);
+            int blue = Id("INSERT INTO idxAnswers (txtValue) VALUES (@p1); INSERT INTO QuestionAnswers (QuestionID, ValueID) VALUES (@p0, last_insert_rowid())", colour, "Blue" + w.Tag);
+            CallStep second = new CallStep { FormID = form, CallScriptID = script, QuestionID = colour, AnswerID = blue, StepNumber = DateTime.Now, Remark = "" };
+            // No caller number came with this call.
+            int id = service.SaveCall(NewCall(w, null, Answer(w, w.CityQ, w.Haifa, null), Answer(w, w.PhoneQ, w.PhoneA, "050-1112222"), second));
+
+            Assert.True(service.GenerateXmlStringToCallTest(id));
+
+            CallDescription description = Description(id);
+            Assert.Equal(2, XDocument.Parse(description.XmlString).Descendants("FormID").Count());
+            foreach (string html in new[] { description.HtmlString, description.HtmlNewString, description.HtmlOnlineString })
+            {
+                Assert.Single(Regex.Matches(html, "Haifa" + w.Tag));
+                Assert.Single(Regex.Matches(html, "Blue" + w.Tag));
+            }
         }
 
         [Fact]

@@ -193,13 +193,17 @@ namespace DorvoFen.Managers
                                 {
                                     // If the marker is missing, IndexOf returns -1 and the search
                                     // start throws; the outer catch then skips this question and
-                                    // leaves the template unchanged.
+                                    // leaves the template unchanged. With no empty slot after the
+                                    // marker, the answer is left out.
                                     int indexQuestion = finalUrl.IndexOf(findVariable);
                                     int indexAnswer = finalUrl.IndexOf(FDelimiter + LDelimiter, indexQuestion);
                                     StringBuilder sb = new StringBuilder(finalUrl);
-                                    // Newlines are trimmed from the ends only, so inner line
-                                    // breaks still reach the URL without escaping.
-                                    sb.Replace(FDelimiter + LDelimiter, valueAnswer.Trim(new char[] { '\r', '\n' }), indexAnswer, 2);
+                                    // Newlines are trimmed from the ends, and the answer is
+                                    // escaped as URL data.
+                                    if (indexAnswer > -1)
+                                    {
+                                        sb.Replace(FDelimiter + LDelimiter, Uri.EscapeDataString(valueAnswer.Trim(new char[] { '\r', '\n' })), indexAnswer, 2);
+                                    }
                                     finalUrl = sb.ToString();
                                 }
                             }
@@ -230,7 +234,7 @@ namespace DorvoFen.Managers
                                 break;
 
                             case GetURLParametersEnum.FormName:
-                                finalUrl = finalUrl.Replace(input, formName);
+                                finalUrl = finalUrl.Replace(input, Uri.EscapeDataString(formName ?? ""));
                                 break;
 
                             case GetURLParametersEnum.CallStartTime:
@@ -246,7 +250,7 @@ namespace DorvoFen.Managers
                                 break;
 
                             case GetURLParametersEnum.OperatorName:
-                                finalUrl = finalUrl.Replace(input, operatorName);
+                                finalUrl = finalUrl.Replace(input, Uri.EscapeDataString(operatorName));
                                 break;
 
                             case GetURLParametersEnum.CallTotalTime:
@@ -256,11 +260,11 @@ namespace DorvoFen.Managers
                             case GetURLParametersEnum.SubscriberNum:
                                 // The customer may be null here if no row matched, and then this
                                 // line throws.
-                                finalUrl = finalUrl.Replace(input, customer.SubscriberNum.ToString());
+                                finalUrl = finalUrl.Replace(input, Uri.EscapeDataString(customer.SubscriberNum ?? ""));
                                 break;
 
                             case GetURLParametersEnum.PhoneNumber:
-                                finalUrl = finalUrl.Replace(input, call.Remark.ToString());
+                                finalUrl = finalUrl.Replace(input, Uri.EscapeDataString(call.Remark ?? ""));
                                 break;
                         }
                     }
