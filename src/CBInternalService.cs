@@ -1035,6 +1035,7 @@ namespace DorvoFen
                         innerMessage = innerMessage + ";ex.InnerException=" + ex.InnerException.ToString();
                     p.Add("@mess_desc", "SaveCall 1 Error:CallID=" + CurrentCall.ID.ToString() + innerMessage);
                     sqlp.LoadFromSql("sp_set_logs", p);
+                    throw;
                 }
                 return CallId;
             }
@@ -1095,6 +1096,7 @@ namespace DorvoFen
                         innerMessage = innerMessage + ";ex.InnerException=" + ex.InnerException.ToString();
                     p.Add("@mess_desc", "SaveCall2 1 Error:CallID=" + CurrentCall.ID.ToString() + innerMessage);
                     sqlp.LoadFromSql("sp_set_logs", p);
+                    throw;
                 }
                 return CallId;
             }
@@ -1725,6 +1727,7 @@ namespace DorvoFen
             catch (Exception ex)
             {
                 EventLog.WriteEntry("BrimeNex-Source", "שגיאה בשמירת עדכון שליחת הודעה\n" + ex.Message + "\n" + ex.InnerException, EventLogEntryType.Error, 99);
+                throw;
             }
         }
 

@@ -396,7 +396,7 @@ namespace DorvoFen
                                 SetLog("API Distribution: CustomerDistributionID " + item.ID.ToString());
                             }
 
-                            CallDescription cd = Datas.CallDescriptions.Single(p => p.CallID == NewCall.ID);
+                            CallDescription cd = Datas.CallDescriptions.SingleOrDefault(p => p.CallID == NewCall.ID);
                             if (cd != null)
                             {
                                 if (item.CustomerProduct.ProductID == APIDistribution)
@@ -469,7 +469,7 @@ namespace DorvoFen
                                             }
                                             if (MQ.MsgValue.Length > 70)
                                             {
-                                                CMQ.SmsCount = MQ.MsgValue.Length / 70 + 1;
+                                                CMQ.SmsCount = (MQ.MsgValue.Length + 69) / 70;
                                             }
                                             else
                                             {
@@ -544,8 +544,11 @@ namespace DorvoFen
 
                                                         HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
                                                         int ResultCode2 = (int)httpWebResponse.StatusCode;
+                                                        httpWebResponse.Close();
 
                                                         SetLog("API Distribution: Secon Try Sending ResultCode2 " + ResultCode2.ToString());
+                                                        ResultCode = ResultCode2;
+                                                        Status = ResultCode == 200 ? 1 : -2;
                                                     }
                                                     catch (Exception ex2)
                                                     {
@@ -559,6 +562,7 @@ namespace DorvoFen
                                                     {
                                                         ResultCode = (int)httpWebResponse.StatusCode;
                                                         StatusDesc = httpWebResponse.StatusDescription;
+                                                        httpWebResponse.Close();
                                                     }
                                                     else
                                                     {

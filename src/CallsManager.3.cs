@@ -81,7 +81,7 @@ namespace DorvoFen
                             c.IsActive == true && c.FormID == formId).ToList())
                     {
                         CallStep step = null;
-                        step = NewCall.CallSteps.SingleOrDefault(p => p.QuestionID == customerDustributionQuestion.QuestionID);
+                        step = NewCall.CallSteps.LastOrDefault(p => p.QuestionID == customerDustributionQuestion.QuestionID);
                         if (step != null)
                         {
                             // Only question types 1, 2 and 3 take part.
@@ -106,10 +106,9 @@ namespace DorvoFen
                                                 if (customerDustributionAnswer != null &&
                                                       !string.IsNullOrEmpty(customerDustributionAnswer.DistributionValue))
                                                 {
-                                                    // Single throws if the call has no description row
-                                                    // or has more than one, so the null check after it
-                                                    // never sees null.
-                                                    CallDescription callDescription = context.CallDescriptions.Single(p => p.CallID == NewCall.ID);
+                                                    // A call with no description row has nothing to
+                                                    // send.
+                                                    CallDescription callDescription = context.CallDescriptions.SingleOrDefault(p => p.CallID == NewCall.ID);
 
                                                     if (callDescription != null)
                                                     {
@@ -216,6 +215,7 @@ namespace DorvoFen
         private void GenerateMessagesQueueFromCall(Call NewCall)
         {
             //גנרציה של תפוצה פנימית
+            int? lastFreeContactID = null;
 
             if (NewCall.MessagesQueues.Count > 0)
             {
@@ -303,10 +303,8 @@ namespace DorvoFen
                                                     msgContact.StatusDesc = "כתובת מייל לא חוקית";
                                                 }
                                                 break;
-                                            // For an emergency contact, voice (4) has no case
-                                            // here. SendTo stays as it was while the status
-                                            // remains 1.
                                             case 3: //sms
+                                            case 4: //voice
                                                 msgContact.SendTo = GetSendToValue(msgContact.EmergencyContact.Mobile, msq.MsgType);
                                                 if (string.IsNullOrWhiteSpace(msgContact.SendTo) || msgContact.SendTo.Length != 9)
                                                 {
@@ -322,16 +320,18 @@ namespace DorvoFen
                                     {
                                         msgContact.ContactType = (int)ContactType.FreeSendTo;              //שליחה לכתובת חופשית
                                         //create  FreeContactID  
-                                        using (CallBizEntities context = new CallBizEntities())
+                                        if (lastFreeContactID == null)
                                         {
-                                            // The free-contact ID is the count of existing rows
-                                            // with a non-zero FreeContactID, plus one. For
-                                            // example, 41 such rows gives 42. The count is read in
-                                            // its own context before anything is saved, so two
-                                            // contacts built before a save get the same number.
-                                            var next = context.ContactMessagesQueues.Count(p => p.FreeContactID != 0 && p.FreeContactID != null);
-                                            msgContact.FreeContactID = next + 1;
+                                            using (CallBizEntities context = new CallBizEntities())
+                                            {
+                                                // The free-contact IDs follow the count of existing
+                                                // rows with a non-zero FreeContactID. For example,
+                                                // with 41 such rows, the free contacts built here
+                                                // get 42, 43 and so on.
+                                                lastFreeContactID = context.ContactMessagesQueues.Count(p => p.FreeContactID != 0 && p.FreeContactID != null);
+                                            }
                                         }
+                                        msgContact.FreeContactID = ++lastFreeContactID;
 
 
                                         switch (msq.MsgType)
@@ -353,6 +353,7 @@ namespace DorvoFen
                                                 }
                                                 break;
                                             case 3: //sms
+                                            case 4: //voice
                                                 msgContact.SendTo = GetSendToValue(msgContact.SendTo, msq.MsgType);
                                                 if (string.IsNullOrWhiteSpace(msgContact.SendTo) || msgContact.SendTo.Length != 9)
                                                 {
@@ -365,12 +366,12 @@ namespace DorvoFen
                                 }
 
 
-                                // The SMS count uses 70-character segments. For example, 140
-                                // characters gives 140/70+1 = 3, and 141 also gives 3. A null
+                                // The SMS count uses 70-character segments, rounded up. For
+                                // example, 140 characters gives 2, and 141 gives 3. A null
                                 // MsgValue throws here.
                                 if (msq.MsgValue.Length > 70)
                                 {
-                                    msgContact.SmsCount = (msq.MsgValue.Length / 70) + 1;
+                                    msgContact.SmsCount = (msq.MsgValue.Length + 69) / 70;
                                 }
                                 else
                                 {
@@ -528,6 +529,7 @@ namespace DorvoFen
                             }
                             catch (Exception ex)
                             {
+                                MyMessageQ.Close();
                                 queueMsg.StatusID = 9; //status תקלה
                                 queueMsg.StatusDesc = "Failed To Add Queue" + '\n' + ex.Message;
                                 parameters = new ListDictionary();
@@ -587,9 +589,8 @@ namespace DorvoFen
                 case 3:// sms
                 case 4:// voice
                     SentToValue = SentToValue.Replace("-", "");
-                    // Input made only of spaces and dashes becomes empty at this point, and
-                    // indexing the first character then throws.
-                    if (SentToValue[0].ToString() == "0")
+                    // Input made only of spaces and dashes is empty at this point and stays empty.
+                    if (SentToValue.StartsWith("0"))
                     {
                         SentToValue = SentToValue.Remove(0, 1);
                     }

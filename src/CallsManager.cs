@@ -111,9 +111,9 @@ namespace DorvoFen
 
         /// <summary>
         /// Inserts a new call when its ID is 0. Otherwise it appends new steps and message queues
-        /// and, once the call is closed, fires alerts, notifications and distribution. Save
-        /// failures are logged and retried once, never thrown, and the method always returns
-        /// NewCall.ID.
+        /// and, once the call is closed, fires alerts, notifications and distribution. A failed
+        /// save is logged and retried once; when the retry fails too, the error is thrown. Otherwise
+        /// the method returns NewCall.ID.
         /// </summary>
         public int SaveCall(Call NewCall, bool smsEndClientFlag)
         {
@@ -159,8 +159,7 @@ namespace DorvoFen
                         parameters.Add("@mess_desc", "CallID=" + NewCall.ID + ";key_save=" + key_save + "Save First Call Catch:Message= " + exp1.Message + ",InnerException=" + exp1.InnerException);
                         sqlProviders.LoadFromSql("sp_set_logs", parameters);
                         // A failed first insert is tried once more with the same entity. If the
-                        // second attempt also fails, it is logged and not rethrown, so the caller
-                        // gets back whatever ID NewCall holds, possibly 0.
+                        // second attempt also fails, it is logged and rethrown.
                         try
                         {
                             context.Calls.ApplyChanges(NewCall);
@@ -176,6 +175,7 @@ namespace DorvoFen
                             parameters = new ListDictionary();
                             parameters.Add("@mess_desc", "CallID=" + NewCall.ID + ";key_save=" + key_save + "Save First Call After Catch Second:Message= " + exp2.Message + ",InnerException=" + exp2.InnerException);
                             sqlProviders.LoadFromSql("sp_set_logs", parameters);
+                            throw;
                         }
                     }
                 }
@@ -261,6 +261,7 @@ namespace DorvoFen
                                             cmq.Contact = contactqueue.Contact;
                                             cmq.EmergencyContact = contactqueue.EmergencyContact;
                                             cmq.FreeContactID = contactqueue.FreeContactID;
+                                            cmq.SendTo = contactqueue.SendTo;
                                             cmq.LastUpdate = contactqueue.LastUpdate;
                                         }
                                     }
@@ -302,6 +303,7 @@ namespace DorvoFen
                                 parameters = new ListDictionary();
                                 parameters.Add("@mess_desc", "CallID=" + NewCall.ID + ";key_save=" + key_save + "Save End After Catch Second Callsteps And Message Queue:Message= " + exp1.Message + ",InnerException=" + exp1.InnerException);
                                 sqlProviders.LoadFromSql("sp_set_logs", parameters);
+                                throw;
                             }
                         }
                         // The call is loaded again in this context, so the close fields below are
@@ -366,6 +368,7 @@ namespace DorvoFen
                                     parameters = new ListDictionary();
                                     parameters.Add("@mess_desc", "CallID=" + callForClose.ID + ";key_save=" + key_save + "Save temp1 IsClose End After Catch Second:Message= " + exp1.Message + ",InnerException=" + exp1.InnerException);
                                     sqlProviders.LoadFromSql("sp_set_logs", parameters);
+                                    throw;
                                 }
                             }
 
@@ -524,10 +527,9 @@ namespace DorvoFen
                                 bool isFreeType = this.IsFreeType(question);
                                 string ansTxt = string.Empty;
                                 int qAnswerID = 0;
-                                // SingleOrDefault throws if two steps carry the same QuestionID.
-                                // The outer catch then logs the error and stops recording every
-                                // remaining question for this call.
-                                CallStep cstep = call.CallSteps.SingleOrDefault(p => p.QuestionID == question.ID);
+                                // When two steps carry the same QuestionID (the question was asked
+                                // again), the last one is recorded.
+                                CallStep cstep = call.CallSteps.LastOrDefault(p => p.QuestionID == question.ID);
                                 if (cstep != null)
                                 {
                                     if (isFreeType)
@@ -540,13 +542,11 @@ namespace DorvoFen
                                         {
                                             foreach (QuestionAnswer qAns in cstep.Question.QuestionAnswers)
                                             {
-                                                // When the step has no chosen answer, this condition
-                                                // holds for the first answer, so that answer's ID
-                                                // and text are recorded. When there is a chosen
-                                                // answer, only that answer matches. qAnswerID keeps
-                                                // the last matching ID even when that answer has no
+                                                // Only the step's chosen answer matches, so a step
+                                                // with no chosen answer records nothing. qAnswerID
+                                                // keeps the matching ID even when that answer has no
                                                 // idxAnswer text.
-                                                if (qAns == cstep.QuestionAnswer || cstep.QuestionAnswer == null)
+                                                if (qAns.ID == cstep.AnswerID)
                                                 {
                                                     qAnswerID = qAns.ID;
                                                     if (qAns.idxAnswer != null)

@@ -103,7 +103,7 @@ namespace DorvoFen
                     CallDescription dt = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
                     if (dt != null)
                     {
-                        if (dt.CallString.StartsWith("Error") && !string.IsNullOrWhiteSpace(dt.CallString))
+                        if (dt.CallString.StartsWith("Error") || string.IsNullOrWhiteSpace(dt.CallString))
                         {
                         }
                         else

@@ -48,6 +48,7 @@ namespace DorvoFen
             }
             catch (Exception ex)
             {
+                throw;
             }
 
         }
@@ -195,6 +196,7 @@ namespace DorvoFen
                             }
                             catch
                             {
+                                MsgQueues.Close();
                                 mc.StatusID = 9;
                                 mc.StatusDesc = "Failed To Add Queue";
                             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Messaging;
+using System.ServiceModel;
 using CallBizDTO;
 using HelperCommon;
 using NPOI.XSSF.UserModel;
@@ -348,6 +349,9 @@ namespace DorvoFen.Tests
             contact.StatusDesc = "Sent";
             service.UpdateContacMessageStatus(contact);
             Assert.Equal("Sent", service.GetContacQueueMessageByID(queued.ContactQueueID).StatusDesc);
+            // A status that the database does not take is not reported as stored.
+            db.Sql("DELETE FROM ContactMessagesQueues WHERE ID = @p0", queued.ContactQueueID);
+            Assert.Throws<FaultException>(() => service.UpdateContacMessageStatus(contact));
             Assert.Null(service.GetContacQueueMessageByID(-1));
             Assert.Equal("", service.GetMessageQueueSystemType());
         }

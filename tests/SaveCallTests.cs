@@ -242,6 +242,8 @@ namespace DorvoFen.Tests
             World w = Seed(true);
             int id = service.SaveCall(NewCall(w, "", Answer(w, w.CityQ, w.Haifa, null), Answer(w, w.PhoneQ, w.PhoneA, "050-4445555")));
             Assert.DoesNotContain(service.getcalldesc(), d => d.CallID == id);
+            // Not described yet: online distribution has nothing to send.
+            Assert.True(service.AAATest(id));
 
             Assert.True(service.GenerateXmlStringToCallTest(id));
             Assert.Contains("050-4445555", Description(id).SmsString);
@@ -317,6 +319,81 @@ namespace DorvoFen.Tests
             Assert.Equal(2, Count("CallStepsErrs", "CallErrId = @p0 AND FormID = @p1", errId, w.Form));
             Assert.Equal(1, Count("MessagesQueueErrs", "CallErrId = @p0 AND MsgValue = @p1", errId, "Note " + w.Tag));
             Assert.Equal(1, Count("ContactMessagesQueueErrs", "CallErrId = @p0 AND ContactID = @p1", errId, w.Contact));
+        }
+
+        [Fact]
+        public void CallThatTheDatabaseRejectsIsCopiedToTheErrorTables()
+        {
+            World w = Seed(false);
+            int id = service.SaveCall(NewCall(w, "", Answer(w, w.CityQ, w.Haifa, null)));
+            fixture.Sql("CREATE TRIGGER reject_" + w.Tag + " BEFORE INSERT ON Calls WHEN NEW.Remark = '" + w.Tag + "' BEGIN SELECT RAISE(ABORT, 'rejected'); END;"
+                + "CREATE TRIGGER hold_" + w.Tag + " BEFORE UPDATE ON Calls WHEN OLD.ID = " + id + " BEGIN SELECT RAISE(ABORT, 'rejected'); END");
+            try
+            {
+                Assert.Equal(0, service.SaveCall(NewCall(w, w.Tag, Answer(w, w.CityQ, w.Haifa, null))));
+                Call call = NewCall(w, w.Tag + "-1", Answer(w, w.PhoneQ, w.PhoneA, "050-1110000"));
+                call.ID = id;
+                Assert.Equal(id, service.SaveCall(call));
+                call.Remark = w.Tag + "-2";
+                Assert.Equal(id, service.SaveCall2(call, false));
+            }
+            finally
+            {
+                fixture.Sql("DROP TRIGGER reject_" + w.Tag + "; DROP TRIGGER hold_" + w.Tag);
+            }
+
+            foreach (string remark in new[] { w.Tag, w.Tag + "-1", w.Tag + "-2" })
+            {
+                Assert.Equal(1, Count("CallsErrs e JOIN CallStepsErrs s ON s.CallErrId = e.ID", "e.Remark = @p0 AND e.DepartmentID = @p1", remark, w.Department));
+            }
+        }
+
+        [Fact]
+        public void ChoiceDetectionRecordsOnlyTheAnswerChosen()
+        {
+            World w = Seed(false);
+            fixture.Sql("INSERT INTO CustomerDetections (CustomerID, FormID, QuestionID) VALUES (@p0, @p1, @p2)", w.Customer, w.Form, w.CityQ);
+            int eilat = Id("INSERT INTO idxAnswers (txtValue) VALUES ('Eilat'); INSERT INTO QuestionAnswers (QuestionID, ValueID) VALUES (@p0, last_insert_rowid())", w.CityQ);
+            foreach (int? chosen in new int?[] { null, eilat })
+            {
+                int id = service.SaveCall(NewCall(w, "", Answer(w, w.PhoneQ, w.PhoneA, "050-2223333")));
+                Question city = new Question { ID = w.CityQ, TypeID = 1 };
+                city.QuestionAnswers.Add(new QuestionAnswer { ID = w.Haifa, idxAnswer = new idxAnswer { txtValue = "Haifa" } });
+                city.QuestionAnswers.Add(new QuestionAnswer { ID = eilat, idxAnswer = new idxAnswer { txtValue = "Eilat" } });
+                CallStep step = Answer(w, w.CityQ, 0, null);
+                step.AnswerID = chosen;
+                step.Question = city;
+                step.QuestionAnswer = city.QuestionAnswers.SingleOrDefault(a => a.ID == chosen);
+                Call call = NewCall(w, "0502223333", step);
+                call.ID = id;
+
+                service.SaveCall(call);
+
+                Assert.Equal(chosen == null ? "" : eilat + "|Eilat", fixture.Sql("SELECT COALESCE(group_concat(AnswerID || '|' || AnswerText), '') FROM CustomerDetectionCalls WHERE CallID = @p0", id));
+            }
+        }
+
+        [Fact]
+        public void NewRecipientsOfEmergencyContactsAndFreeAddressesGetTheirOwnAddresses()
+        {
+            World w = Seed(false);
+            int procedure = Id("INSERT INTO EmergencyMessages (DepartmentID, Subject, IsActive) VALUES (@p0, 'Fire', 1)", w.Department);
+            int keeper = Id("INSERT INTO EmergencyContacts (FullName, Mobile, IsActive, EmergencyMessageID) VALUES ('Keeper', '050-1112233', 1, @p0)", procedure);
+            int id = service.SaveCall(NewCall(w, "", Answer(w, w.CityQ, w.Haifa, null)));
+            Call call = NewCall(w, "", Answer(w, w.PhoneQ, w.PhoneA, "050-4440000"));
+            call.ID = id;
+            MessagesQueue voice = Queue(4, "Voice " + w.Tag);
+            voice.ContactMessagesQueues.Add(new ContactMessagesQueue { EmergencyContact = new EmergencyContact { ID = keeper, FullName = "Keeper", Mobile = "050-1112233" }.MarkAsUnchanged(), LastUpdate = DateTime.Now });
+            MessagesQueue mail = Queue(2, "Mail " + w.Tag);
+            mail.ContactMessagesQueues.Add(new ContactMessagesQueue { SendTo = "a" + w.Tag + "@example.com", LastUpdate = DateTime.Now });
+            mail.ContactMessagesQueues.Add(new ContactMessagesQueue { SendTo = "b" + w.Tag + "@example.com", LastUpdate = DateTime.Now });
+            call.MessagesQueues.Add(voice);
+            call.MessagesQueues.Add(mail);
+
+            Assert.Equal(id, service.SaveCall(call));
+
+            Assert.Equal(1, Count("ContactMessagesQueues", "EmergencyContactID = @p0 AND SendTo = '501112233' AND StatusID = 1", keeper));
+            Assert.Equal(2L, fixture.Sql("SELECT COUNT(DISTINCT c.FreeContactID) FROM ContactMessagesQueues c JOIN MessagesQueues m ON m.ID = c.MessageID WHERE m.CallID = @p0 AND c.SendTo LIKE '_' || @p1 || '@example.com'", id, w.Tag));
         }
     }
 }
