@@ -83,9 +83,7 @@ namespace DorvoFen
                 {
                     for (int questInx = 0; questInx < cs.Questions.Count; questInx++)
                     {
-                        // The second check always looks at the first question's SetOrder, whatever
-                        // the loop index.
-                        if (cs.Questions[questInx].IsActive == false || string.IsNullOrEmpty(cs.Questions[0].SetOrder.ToString()))
+                        if (cs.Questions[questInx].IsActive == false || string.IsNullOrEmpty(cs.Questions[questInx].SetOrder.ToString()))
                         {
                             //New question that not required
                             cs.Questions.RemoveAt(questInx);
@@ -187,8 +185,11 @@ namespace DorvoFen
         {
             using (CallBizEntities db = new CallBizEntities())
             {
-                // Throws when the form has no active script, or more than one.
+                // Throws when the form has more than one active script; with none there is
+                // nothing to delete.
                 CallScript cs = db.CallScripts.SingleOrDefault(p => p.FormID == FormID && p.IsActive == true);
+                if (cs == null)
+                    return;
                 cs.ChangeTracker.ChangeTrackingEnabled = true;
                 cs.IsActive = false;
                 cs.MarkAsModified();

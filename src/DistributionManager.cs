@@ -505,6 +505,7 @@ namespace DorvoFen
                                             strTempHtml = rdTempHtml.ReadToEnd();
                                         }
                                         catch { }
+                                        rdTempHtml.Close();
                                     }
                                     if (strTempHtml.Trim() != "")
                                     {
@@ -1006,8 +1007,9 @@ namespace DorvoFen
                     sqlProviders.SetLogsQueueService("-1", log_type, SqlProviders.EnuLogSource.Email.ToString(), "GreateExel 9;CustomerID=" + CustomerID.ToString(), "", "");
                     try
                     {
-                        // Close(true) saves changes again. After SaveAs this saves to pathExel.
-                        xlWorkBook.Close(true, misValue, misValue);
+                        // Closed without saving: SaveAs above already wrote the file, and a run
+                        // that wrote no cell leaves none.
+                        xlWorkBook.Close(false, misValue, misValue);
                     }
                     catch (Exception ex)
                     {
@@ -1279,7 +1281,7 @@ namespace DorvoFen
                         _FormName = "";
                         lastRowWrited = 0;
                         lastColumnCount = -1;
-                        DataTable qr_dtEx = dtEx.AsEnumerable().Where(row => row.Field<int>("FormID") == _FormID).OrderBy(row => row.Field<int>("CallScriptID")).OrderBy(row => row.Field<int>("CallID")).CopyToDataTable();
+                        DataTable qr_dtEx = dtEx.AsEnumerable().Where(row => row.Field<int>("FormID") == _FormID).OrderBy(row => row.Field<int>("CallScriptID")).ThenBy(row => row.Field<int>("CallID")).CopyToDataTable();
                         if (qr_dtEx.Rows.Count > 0)
                         {
                             isCallInserted = false;
@@ -1338,11 +1340,9 @@ namespace DorvoFen
                                 if (dataColumnCount > 0)
                                 {
                                     // A title row is written on the first row of a form
-                                    // (lastColumnCount == -1), or when the number of answers
-                                    // differs from the last title. A change of call script with
-                                    // the same answer count keeps the existing header. Both script
-                                    // branches test the same column-count condition.
-                                    if (lastColumnCount == -1 || (_callscriptid != _callscriptid2 && dataColumnCount != lastColumnCount) || (_callscriptid == _callscriptid2 && dataColumnCount != lastColumnCount))
+                                    // (lastColumnCount == -1), on a change of call script, or
+                                    // when the number of answers differs from the last title.
+                                    if (lastColumnCount == -1 || _callscriptid != _callscriptid2 || (_callscriptid == _callscriptid2 && dataColumnCount != lastColumnCount))
                                     {
                                         newCallTitle = true;
                                         lastColumnCount = dataColumnCount;

@@ -46,6 +46,8 @@ namespace DorvoFen
             }
             catch (Exception)
             {
+                // The caller reports the failure; calls not reached are tried again next run.
+                throw;
             }
         }
 

@@ -2,6 +2,7 @@ using CallBizDTO;
 using CallBizDTO.BLL.IO;
 using HelperCommon;
 using NPOI.SS.UserModel;
+using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
 using Newtonsoft.Json;
 using System;
@@ -184,11 +185,10 @@ namespace DorvoFen
                         int count_rows_data = callResultTable != null ? callResultTable.Rows.Count : 0;
                         if (count_rows_data > 0)
                         {
-                            // A new header is written only when the column count changes. Both
-                            // CallScriptID branches test the same count inequality, so a change of
-                            // CallScriptID with the same column count reuses the current header.
+                            // A new header is written when the CallScriptID or the column count
+                            // changes, so each script's answers sit under its own question texts.
                             if (lastCallScriptIDcount_rows_data == -1 ||
-                                (currentCallScriptID != prevCallScriptID && lastCallScriptIDcount_rows_data != count_rows_data) 
+                                currentCallScriptID != prevCallScriptID
                                 || (currentCallScriptID == prevCallScriptID && lastCallScriptIDcount_rows_data != count_rows_data))
                             {
                                 flagCallScriptIDcount_rows_data = true;
@@ -383,7 +383,7 @@ namespace DorvoFen
                         if (count_rows_data > 0)
                         {
                             if (lastCallScriptIDcount_rows_data == -1 ||
-                                (currentCallScriptID != prevCallScriptID && lastCallScriptIDcount_rows_data != count_rows_data)
+                                currentCallScriptID != prevCallScriptID
                                 || (currentCallScriptID == prevCallScriptID && lastCallScriptIDcount_rows_data != count_rows_data))
                             {
                                 flagCallScriptIDcount_rows_data = true;
@@ -592,13 +592,17 @@ namespace DorvoFen
             if (string.IsNullOrWhiteSpace(sheetName))
                 sheetName = "Sheet1";
 
+            // Characters that sheet names may not hold, such as '/' or ':', become spaces.
+            sheetName = WorkbookUtil.CreateSafeSheetName(sheetName);
+
             // existing sheet with same name -> reuse
             for (int i = 0; i < wb.NumberOfSheets; i++)
             {
                 var sh = wb.GetSheetAt(i);
                 // The match ignores "...", so two long form names that share their first 27
-                // characters go to the same sheet.
-                if (sh.SheetName.Replace("...", "") == sheetName.Replace("...", ""))
+                // characters match. Only a sheet that is still empty is reused, so an earlier
+                // form's rows are never written over.
+                if (sh.SheetName.Replace("...", "") == sheetName.Replace("...", "") && sh.PhysicalNumberOfRows == 0)
                 {
                     return sh;
                 }
@@ -608,10 +612,9 @@ namespace DorvoFen
             for (int i = 0; i < wb.NumberOfSheets; i++)
             {
                 var sh = wb.GetSheetAt(i);
-                // Any sheet whose name contains "Sheet" can be reused by renaming it. This
-                // includes a sheet for a form whose own name contains that word, which is then
-                // renamed to the new form.
-                if (sh.SheetName.IndexOf("Sheet", StringComparison.OrdinalIgnoreCase) != -1)
+                // An empty sheet whose name contains "Sheet", such as the placeholder, can be
+                // reused by renaming it. A form's filled sheet keeps its name and rows.
+                if (sh.SheetName.IndexOf("Sheet", StringComparison.OrdinalIgnoreCase) != -1 && sh.PhysicalNumberOfRows == 0)
                 {
                     try
                     {
@@ -628,8 +631,12 @@ namespace DorvoFen
                 }
             }
 
-            // otherwise create new
-            return wb.CreateSheet(sheetName);
+            // otherwise create new; a name an earlier form's sheet has gets a number, such as
+            // "Orders (2)"
+            string newName = sheetName;
+            for (int n = 2; wb.GetSheetIndex(newName) != -1; n++)
+                newName = sheetName.Substring(0, Math.Min(sheetName.Length, 25)) + " (" + n + ")";
+            return wb.CreateSheet(newName);
         }
 
         #endregion

@@ -447,7 +447,7 @@ namespace DorvoFen
                         // writes a header row.
                         LastRataRecord = -1;
 
-                        DataTable dt1 = dtEx.AsEnumerable().Where(row1 => row1.Field<int>("FormID") == FormID).OrderBy(row1 => row1.Field<int>("CallScriptID")).OrderBy(row1 => row1.Field<int>("CallID")).CopyToDataTable<DataRow>();
+                        DataTable dt1 = dtEx.AsEnumerable().Where(row1 => row1.Field<int>("FormID") == FormID).OrderBy(row1 => row1.Field<int>("CallScriptID")).ThenBy(row1 => row1.Field<int>("CallID")).CopyToDataTable<DataRow>();
 
                         if (dt1.Rows.Count > 0)
                         {
@@ -517,11 +517,11 @@ namespace DorvoFen
 
                                     var countCellHeader = dt.Rows.Count;
 
-                                    // Both branches that compare script IDs test the same count,
-                                    // so this reduces to "first call in the form, or the question
-                                    // count changed". Example: calls with 5, 5 and 7 questions
-                                    // give a header before the first and before the third only.
-                                    if (LastRataRecord == -1 || (rowCallScriptID != callScriptID && LastRataRecord != countCellHeader) || (rowCallScriptID == callScriptID && LastRataRecord != countCellHeader))
+                                    // A header is written for the first call in the form, a
+                                    // change of script, or a change of question count. Example:
+                                    // calls of one script with 5, 5 and 7 questions give a header
+                                    // before the first and before the third only.
+                                    if (LastRataRecord == -1 || rowCallScriptID != callScriptID || (rowCallScriptID == callScriptID && LastRataRecord != countCellHeader))
                                     {
                                         cond1 = true;
                                         LastRataRecord = countCellHeader;

@@ -69,8 +69,8 @@ namespace DorvoFen
         /// </summary>
         public void SpecialCallProccess()
         {
-            // Any exception ends the run without a trace. If SaveChanges is not reached, none of
-            // the changes from this run are stored.
+            // Any exception ends the run and goes to the caller. If SaveChanges is not reached,
+            // none of the changes from this run are stored.
             try
             {
                 DateTime startTime = new DateTime();
@@ -105,8 +105,9 @@ namespace DorvoFen
                     cbe.SaveChanges();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                throw;
             }
         }
 

@@ -30,9 +30,8 @@ namespace DorvoFen
 
        private bool ValidateWarning(Warning w)
        {
-           // The message is compared only against the empty string, so a null message passes this
-           // check.
-           if (w.CustomerID != 0 && w.Message != string.Empty && w.RelationId != 0 && w.RelationType != 0)
+           // A null or empty message fails this check.
+           if (w.CustomerID != 0 && !string.IsNullOrEmpty(w.Message) && w.RelationId != 0 && w.RelationType != 0)
                return true;
 
            return false;

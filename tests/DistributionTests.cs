@@ -68,13 +68,14 @@ namespace DorvoFen.Tests
         /// <summary>
         /// The description the closing pipeline keeps: HTML, SMS text and the Excel data
         /// "FormID^@^CallScriptID^@^json", whose columns 5, 7, 8 and 9 the workbooks leave out.
+        /// The form and script default to the shop's own; questions are named question + number.
         /// </summary>
-        public void Describe(int call, string text, string city, string note)
+        public void Describe(int call, string text, string city, string note, int form = 0, int script = 0, string question = "Q")
         {
             string[] cells = { call.ToString(), "date", "time", "Dana Levi", "-", city, "-", "-", "-", note };
-            string json = "[" + string.Join(",", cells.Select((c, i) => "{\"ID\":" + (i + 1) + ",\"QuestionText\":\"Q" + (i + 1) + "\",\"CallDetails\":\"" + c + "\"}")) + "]";
+            string json = "[" + string.Join(",", cells.Select((c, i) => "{\"ID\":" + (i + 1) + ",\"QuestionText\":\"" + question + (i + 1) + "\",\"CallDetails\":\"" + c + "\"}")) + "]";
             db.Sql("INSERT INTO CallDescriptions (CallID, CustomerID, DepartmentID, HtmlString, SmsString, CallString, ExelString) VALUES (@p0, @p1, @p2, @p3, @p3, @p3, @p4)",
-                call, Customer, Department, "<p>" + text + "</p>", Form + "^@^" + Script + "^@^" + json);
+                call, Customer, Department, "<p>" + text + "</p>", (form == 0 ? Form : form) + "^@^" + (script == 0 ? Script : script) + "^@^" + json);
         }
 
         public static List<QueueMessage> Receive(string queue, Func<QueueMessage, bool> mine)
@@ -104,6 +105,17 @@ namespace DorvoFen.Tests
             {
                 var sheet = new XSSFWorkbook(file).GetSheetAt(0);
                 return Enumerable.Range(0, sheet.LastRowNum + 1).Select(r => sheet.GetRow(r).Cells.Select(c => c.StringCellValue).ToArray()).ToArray();
+            }
+        }
+
+        /// <summary>Each sheet's name followed by the first cell of each of its rows.</summary>
+        public static string[][] FirstCells(string workbook)
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(ServiceFixture.Repo, workbook)))
+            {
+                var book = new XSSFWorkbook(file);
+                return Enumerable.Range(0, book.NumberOfSheets).Select(book.GetSheetAt)
+                    .Select(s => new[] { s.SheetName }.Concat(Enumerable.Range(0, s.LastRowNum + 1).Select(r => s.GetRow(r).GetCell(0).StringCellValue)).ToArray()).ToArray();
             }
         }
     }
@@ -296,6 +308,27 @@ namespace DorvoFen.Tests
             // Of ten columns, the workbook leaves out the fifth, seventh and eighth.
             string[][] ten = Shop.Rows(Files(sent.Single(m => m.CustomerID == shops[1].Customer))[1]);
             Assert.Equal(new[] { new[] { "City", "Note", "Q3", "Q4", "Q6", "Q9", "Q10" }, new[] { "Eilat", "A2", "A3", "A4", "A6", "A9", "A10" } }, ten);
+        }
+
+        [Fact]
+        public void BatchRunWorkbookGivesEachFormItsOwnSheetAndEachScriptItsOwnHeader()
+        {
+            Shop shop = new Shop(db, "Time sheet");
+            int renewed = shop.Id("INSERT INTO CallScripts (FormID, IsActive) VALUES (@p0, 0)", shop.Form);
+            int[] forms = { shop.Form, shop.Form, shop.NewForm("Orders"), shop.NewForm("Orders"), shop.NewForm("In/out") };
+            int[] calls = forms.Select((f, i) => shop.Call(service, DateTime.Now, 0.1m, shop.Haifa, "n" + i)).ToArray();
+            for (int i = 0; i < calls.Length; i++)
+            {
+                shop.Describe(calls[i], "Call " + i, "Haifa", "n" + i, forms[i], i == 1 ? renewed : 0, i == 1 ? "T" : "Q");
+            }
+            Distribute(shop, Product(2), "sheets@time-sheet.example", shop.Form);
+
+            Assert.True(service.StartDistributionProccessForExel());
+
+            string[] files = Files(Shop.Receive("EmailQueue", m => m.CustomerID == shop.Customer).Single());
+            string[] c = calls.Select(i => i.ToString()).ToArray();
+            Assert.Equal(new[] { new[] { "Time sheet form", "Q1", c[0], "T1", c[1] }, new[] { "Orders", "Q1", c[2] }, new[] { "Orders (2)", "Q1", c[3] }, new[] { "In out", "Q1", c[4] } },
+                Shop.FirstCells(files[1]));
         }
 
         [Fact]

@@ -75,6 +75,9 @@ namespace DorvoFen.Tests
             shop.Describe(one, "Excel one", "Haifa", "first");
             shop.Describe(two, "Excel two", "Eilat", "second");
             shop.Describe(later, "Excel later", "Eilat", "later");
+            // A call of the form's renewed script, with as many questions, gets its own header.
+            int renewed = shop.Call(service, day.AddDays(3), 0.2m, shop.Haifa, "renewed");
+            shop.Describe(renewed, "Excel renewed", "Haifa", "renewed", 0, shop.Id("INSERT INTO CallScripts (FormID, IsActive) VALUES (@p0, 0)", shop.Form), "T");
 
             Assert.Equal(new[] { one, two }, Ids(service.GetCallForExel("", shop.Customer, day, end, 0)));
             Assert.Equal(new[] { two }, Ids(service.GetCallForExel("", shop.Customer, day, end, one)));
@@ -85,7 +88,7 @@ namespace DorvoFen.Tests
 
             List<CallsReport> report = service.GetCallReportByCustomerID(shop.Customer, day, day.AddDays(5));
             Customer customer = new Customer { ID = shop.Customer };
-            MessagesQueue package = service.GenerateMessageQueueToFaxAndMail(1, "boss@excel.example", new List<int> { one, later }, customer, report);
+            MessagesQueue package = service.GenerateMessageQueueToFaxAndMail(1, "boss@excel.example", new List<int> { one, later, renewed }, customer, report);
 
             Assert.StartsWith("File Path: run/files/CallReport/" + shop.Customer + "/", package.MsgValue);
             string[] files = package.MsgValue.Substring("File Path: ".Length).Split('#');
@@ -97,7 +100,8 @@ namespace DorvoFen.Tests
             Assert.Equal(new[] { "Q1", "Q2", "Q3", "Q4", "Q6", "Q10" }, rows[0]);
             Assert.Equal(new[] { one.ToString(), "date", "time", "Dana Levi", "Haifa", "first" }, rows[1]);
             Assert.Equal(new[] { later.ToString(), "date", "time", "Dana Levi", "Eilat", "later" }, rows[2]);
-            Assert.Equal(3, rows.Length);
+            Assert.Equal(new[] { "T1", renewed.ToString() }, new[] { rows[3][0], rows[4][0] });
+            Assert.Equal(5, rows.Length);
             ContactMessagesQueue to = package.ContactMessagesQueues.Single();
             Assert.Equal(new object[] { "boss@excel.example", 1, 4 }, new object[] { to.SendTo, to.StatusID, to.ContactType });
             Assert.False(Directory.Exists("/" + shop.Customer));
