@@ -1342,7 +1342,7 @@ namespace DorvoFen
                                     // A title row is written on the first row of a form
                                     // (lastColumnCount == -1), on a change of call script, or
                                     // when the number of answers differs from the last title.
-                                    if (lastColumnCount == -1 || _callscriptid != _callscriptid2 || (_callscriptid == _callscriptid2 && dataColumnCount != lastColumnCount))
+                                    if (lastColumnCount == -1 || _callscriptid != _callscriptid2 || dataColumnCount != lastColumnCount)
                                     {
                                         newCallTitle = true;
                                         lastColumnCount = dataColumnCount;

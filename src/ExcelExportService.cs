@@ -189,7 +189,7 @@ namespace DorvoFen
                             // changes, so each script's answers sit under its own question texts.
                             if (lastCallScriptIDcount_rows_data == -1 ||
                                 currentCallScriptID != prevCallScriptID
-                                || (currentCallScriptID == prevCallScriptID && lastCallScriptIDcount_rows_data != count_rows_data))
+                                || lastCallScriptIDcount_rows_data != count_rows_data)
                             {
                                 flagCallScriptIDcount_rows_data = true;
                                 lastCallScriptIDcount_rows_data = count_rows_data;
@@ -384,7 +384,7 @@ namespace DorvoFen
                         {
                             if (lastCallScriptIDcount_rows_data == -1 ||
                                 currentCallScriptID != prevCallScriptID
-                                || (currentCallScriptID == prevCallScriptID && lastCallScriptIDcount_rows_data != count_rows_data))
+                                || lastCallScriptIDcount_rows_data != count_rows_data)
                             {
                                 flagCallScriptIDcount_rows_data = true;
                                 lastCallScriptIDcount_rows_data = count_rows_data;

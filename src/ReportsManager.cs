@@ -521,7 +521,7 @@ namespace DorvoFen
                                     // change of script, or a change of question count. Example:
                                     // calls of one script with 5, 5 and 7 questions give a header
                                     // before the first and before the third only.
-                                    if (LastRataRecord == -1 || rowCallScriptID != callScriptID || (rowCallScriptID == callScriptID && LastRataRecord != countCellHeader))
+                                    if (LastRataRecord == -1 || rowCallScriptID != callScriptID || LastRataRecord != countCellHeader)
                                     {
                                         cond1 = true;
                                         LastRataRecord = countCellHeader;
