@@ -112,7 +112,7 @@ namespace DorvoFen
             {
                 // Only contacts with status 1 are queued, so a message saved again does not resend
                 // contacts that are already at 2 or 9.
-                if (req.StatusID == 1)
+                if (req.StatusID == (int)Enu_MsgState.New)
                 {
                     QueueMessage q = new QueueMessage();
 
@@ -149,7 +149,7 @@ namespace DorvoFen
 
                     q.SendTo = req.SendTo;
 
-                    q.StatusID = 2;
+                    q.StatusID = (int)Enu_MsgState.InQeque;
 
                     q.StatusDesc = "In Queue";
 
@@ -191,13 +191,13 @@ namespace DorvoFen
                                 MsgQueues.Send(ss, MessageQueueTransactionType.None);
                                 MsgQueues.Close();
 
-                                mc.StatusID = 2;
+                                mc.StatusID = (int)Enu_MsgState.InQeque;
                                 mc.StatusDesc = "In Queue";
                             }
                             catch
                             {
                                 MsgQueues.Close();
-                                mc.StatusID = 9;
+                                mc.StatusID = (int)Enu_MsgState.FailedToAdd;
                                 mc.StatusDesc = "Failed To Add Queue";
                             }
                             finally
