@@ -108,11 +108,11 @@ namespace DorvoFen
             if (msg.ContactMessagesQueues.Count == 0)
                 return;
             // Assign QueueMessages From MessageQueues
-            foreach (ContactMessagesQueue req in msg.ContactMessagesQueues)
+            foreach (ContactMessagesQueue contactMessage in msg.ContactMessagesQueues)
             {
                 // Only contacts with status 1 are queued, so a message saved again does not resend
                 // contacts that are already at 2 or 9.
-                if (req.StatusID == (int)Enu_MsgState.New)
+                if (contactMessage.StatusID == (int)Enu_MsgState.New)
                 {
                     QueueMessage q = new QueueMessage();
 
@@ -143,11 +143,11 @@ namespace DorvoFen
 
                     q.MessageValue = msg.MsgValue;
 
-                    q.ContactQueueID = req.ID;
+                    q.ContactQueueID = contactMessage.ID;
 
-                    q.ContactType = req.ContactType;
+                    q.ContactType = contactMessage.ContactType;
 
-                    q.SendTo = req.SendTo;
+                    q.SendTo = contactMessage.SendTo;
 
                     q.StatusID = (int)Enu_MsgState.InQeque;
 
@@ -178,17 +178,17 @@ namespace DorvoFen
                     {
                         using (CallBizEntities entity = new CallBizEntities())
                         {
-                            int mqcid = req.ID;
+                            int contactMessageID = contactMessage.ID;
                             // The row is reloaded in a new context so only its status fields are
                             // saved; if no row has this ID, mc is null and setting its status in
                             // the finally block throws.
-                            ContactMessagesQueue mc = entity.ContactMessagesQueues.SingleOrDefault(p => p.ID == mqcid);
+                            ContactMessagesQueue mc = entity.ContactMessagesQueues.SingleOrDefault(p => p.ID == contactMessageID);
                             try
                             {
                                 // Add Message TO Private Queues
-                                System.Messaging.Message ss = new System.Messaging.Message(q);
-                                ss.Label = mc.ID.ToString();
-                                MsgQueues.Send(ss, MessageQueueTransactionType.None);
+                                System.Messaging.Message message = new System.Messaging.Message(q);
+                                message.Label = mc.ID.ToString();
+                                MsgQueues.Send(message, MessageQueueTransactionType.None);
                                 MsgQueues.Close();
 
                                 mc.StatusID = (int)Enu_MsgState.InQeque;
