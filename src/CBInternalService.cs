@@ -1622,7 +1622,6 @@ namespace DorvoFen
             {
                 try
                 {
-                    string a = e.Message;
                     System.Diagnostics.EventLog.WriteEntry("BrimeNex-Source", "Distribution For Exel Proccess Fail.\n\n" + e.Message + "\n\n" + e.InnerException, EventLogEntryType.Error, 99);
                 }
                 catch (Exception)
@@ -1643,7 +1642,6 @@ namespace DorvoFen
             {
                 try
                 {
-                    string a = e.Message;
                     System.Diagnostics.EventLog.WriteEntry("BrimeNex-Source", "Distribution For Exel Monthly Proccess Fail.\n\n" + e.Message + "\n\n" + e.InnerException, EventLogEntryType.Error, 99);
                 }
                 catch (Exception)
