@@ -304,9 +304,7 @@ namespace DorvoFen.Managers
         public Call GetCallByID(int callId)
         {
             CallsManager callsManager = new CallsManager();
-            Call call = callsManager.GetCallsByID2(callId);
-
-            return call;
+            return callsManager.GetCallsByID2(callId);
         }
 
         /// <summary>
