@@ -25,7 +25,7 @@ namespace CallBizDTO.BLL.IO
                 string text = Str(value).Trim();
                 int number;
                 decimal fraction;
-                bool flag;
+                bool boolean;
                 if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
                 {
                     return number;
@@ -34,9 +34,9 @@ namespace CallBizDTO.BLL.IO
                 {
                     return (int)fraction;
                 }
-                if (bool.TryParse(text, out flag))
+                if (bool.TryParse(text, out boolean))
                 {
-                    return flag ? 1 : 0;
+                    return boolean ? 1 : 0;
                 }
                 return 0;
             }
@@ -80,10 +80,10 @@ namespace CallBizDTO.BLL.IO
             if (value is string || value is XNode)
             {
                 string text = Str(value).Trim();
-                bool flag;
-                if (bool.TryParse(text, out flag))
+                bool boolean;
+                if (bool.TryParse(text, out boolean))
                 {
-                    return flag;
+                    return boolean;
                 }
                 return Num(text) != 0;
             }
