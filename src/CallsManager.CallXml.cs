@@ -190,7 +190,7 @@ namespace DorvoFen
                     // expected to be non-null by the rendering step.
                     if (lastcompany == null)
                     {
-                        lastcompany = context.Companies.FirstOrDefault(c => c.ID == 1);
+                        lastcompany = context.Companies.FirstOrDefault(c => c.ID == DEFAULT_COMPANY);
                     }
 
 

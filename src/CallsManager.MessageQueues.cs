@@ -121,14 +121,14 @@ namespace DorvoFen
 
                                                         // Distribution by answer always sends email (type
                                                         // 2), so SendTo is checked as an email address.
-                                                        msq.MsgType = 2;
+                                                        msq.MsgType = (int)enumMessageType.Online;
                                                         // A description that is empty or starts with "Error"
                                                         // marks a failed build and is not sent.
                                                         if (!string.IsNullOrWhiteSpace(msq.MsgValue) && !msq.MsgValue.StartsWith("Error"))
                                                         {
                                                             ContactMessagesQueue msgContact = new ContactMessagesQueue();
                                                             msgContact.MessagesQueue = msq;
-                                                            msgContact.ContactType = 5;//שליחה לכתובת חופשית
+                                                            msgContact.ContactType = (int)ContactType.FreeSendTo;//שליחה לכתובת חופשית
                                                             msgContact.FreeContactID = null;
                                                             msgContact.SendTo = customerDustributionAnswer.DistributionValue;
                                                             msgContact.LastUpdate = System.DateTime.Now;
@@ -142,7 +142,7 @@ namespace DorvoFen
                                                             // did not already set 99.
                                                             if (msgContact.StatusID != 99)
                                                             {
-                                                                msgContact.StatusID = 1;
+                                                                msgContact.StatusID = (int)Enu_MsgState.New;
                                                                 msgContact.StatusDesc = "New";
                                                             }
 
@@ -229,7 +229,7 @@ namespace DorvoFen
                             {
                                 // Every new recipient starts as New (1). The validation below may
                                 // downgrade it to 99.
-                                msgContact.StatusID = 1;
+                                msgContact.StatusID = (int)Enu_MsgState.New;
                                 msgContact.StatusDesc = "New";
 
                                 //יש איש קשר
@@ -396,7 +396,7 @@ namespace DorvoFen
             {
                 // Only contacts with status 1 (New) are queued. Status 99 rows, which have an
                 // invalid recipient, are skipped and never reach MSMQ.
-                if (msgContact.StatusID == 1)
+                if (msgContact.StatusID == (int)Enu_MsgState.New)
                 {
                     QueueMessage qm = new QueueMessage();
                     qm.isOnLine = IsOnline;
@@ -461,7 +461,7 @@ namespace DorvoFen
                         qm.FreeContactID = null;
                     }
                     qm.SendTo = msgContact.SendTo;
-                    qm.StatusID = 2;//In Queue
+                    qm.StatusID = (int)Enu_MsgState.InQeque;//In Queue
                     qm.StatusDesc = "In Queue";
 
                     //תפוצה לקיו
@@ -524,13 +524,13 @@ namespace DorvoFen
                                 // only the log row records the mismatch.
                                 MyMessageQ.Send(MyMessage, MessageQueueTransactionType.None);
                                 MyMessageQ.Close();
-                                queueMsg.StatusID = 2; //statusInQueue
+                                queueMsg.StatusID = (int)Enu_MsgState.InQeque; //statusInQueue
                                 queueMsg.StatusDesc = "In Queue";
                             }
                             catch (Exception ex)
                             {
                                 MyMessageQ.Close();
-                                queueMsg.StatusID = 9; //status תקלה
+                                queueMsg.StatusID = (int)Enu_MsgState.FailedToAdd; //status תקלה
                                 queueMsg.StatusDesc = "Failed To Add Queue" + '\n' + ex.Message;
                                 parameters = new ListDictionary();
                                 parameters.Add("@mess_desc", "Alex test inmsg MyMessageQ.Send catch: " + "Message= " + ex.Message + ",InnerException=" + ex.InnerException);

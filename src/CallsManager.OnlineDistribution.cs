@@ -357,7 +357,7 @@ namespace DorvoFen
                 }
                 if (company == null)
                 {
-                    company = Datas.Companies.FirstOrDefault(c => c.ID == 1);
+                    company = Datas.Companies.FirstOrDefault(c => c.ID == DEFAULT_COMPANY);
                 }
                 if (CustomerDistributions != null && CustomerDistributions.Count > 0)
                 {
@@ -430,12 +430,12 @@ namespace DorvoFen
                                         MQ.MsgValue = cd.HtmlOnlineString;
                                         MQ.MsgType = (int)enumMessageType.Online;
                                         break;
-                                    case 53://API Distribution
+                                    case APIDistribution:
                                         APIUrlManager manager = new APIUrlManager();
                                         MQ.MsgValue = manager.GetAPIUrl(callid);
                                         MQ.MsgType = (int)enumMessageType.ApiDistribution;
                                         break;
-                                    case 61:
+                                    case WHATSAPP_DISTRIBUTION:
                                         MQ.MsgValue = cd.CallString;
                                         MQ.MsgType = (int)enumMessageType.CallString;
                                         break;
@@ -596,7 +596,7 @@ namespace DorvoFen
                                     {
                                         if (CMQ.StatusID != 99)
                                         {
-                                            CMQ.StatusID = 1;
+                                            CMQ.StatusID = (int)Enu_MsgState.New;
                                             CMQ.StatusDesc = "New";
                                         }
                                         Datas.MessagesQueues.ApplyChanges(MQ);
