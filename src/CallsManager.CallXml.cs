@@ -54,8 +54,7 @@ namespace DorvoFen
             parameters.Add("@StartDate", FromDateTime);
             parameters.Add("@EndDate", ToDateTime);
 
-            DataSet ds = new DataSet();
-            ds = sqlProviders.LoadFromSqlDataSet("sp_get_count_calls_forDashBoard", parameters);
+            DataSet ds = sqlProviders.LoadFromSqlDataSet("sp_get_count_calls_forDashBoard", parameters);
             if (ds.Tables.Count > 0)
             {
                 DataTable dt = ds.Tables[0];
@@ -677,9 +676,7 @@ namespace DorvoFen
                                 if (dsCQandA.Tables.Count == 2)
                                 {
 
-                                    StringBuilder strb = new StringBuilder();
-                                    strb.Append(JsonConvert.SerializeObject(dsCQandA.Tables[0]));
-                                    JsonString = strb.ToString();
+                                    JsonString = JsonConvert.SerializeObject(dsCQandA.Tables[0]);
 
                                     string vFormID = "";
                                     string vCallScriptID = "";
@@ -833,12 +830,10 @@ namespace DorvoFen
         /// </summary>
         public string GetCallDescriptionToSMS(string xml)
         {
-            string xmlStr = string.Empty;
-            xmlStr = xml;
             StringBuilder strb = new StringBuilder();
-            if (!string.IsNullOrWhiteSpace(xmlStr))
+            if (!string.IsNullOrWhiteSpace(xml))
             {
-                byte[] xmlBytes = System.Text.Encoding.UTF8.GetBytes(xmlStr);
+                byte[] xmlBytes = System.Text.Encoding.UTF8.GetBytes(xml);
                 MemoryStream memoryStream = new MemoryStream(xmlBytes);
                 XDocument xdAsset = XDocument.Load(memoryStream, LoadOptions.PreserveWhitespace);
 

@@ -29,7 +29,6 @@ namespace DorvoFen
         public CustomerCallsMessagesManager[] GetCallsMessagesByCustomerID(int CustomerID,  DateTime  FromDateTime, DateTime ToDateTime)
         {
             var results = new List<CustomerCallsMessagesManager>();
-            StringBuilder builder = new StringBuilder();
             // A zero ID returns null rather than an empty array, so callers must check for null.
             if (CustomerID == 0)
                 return null;
@@ -46,8 +45,6 @@ namespace DorvoFen
                     // one description lookup per call.
                     calls.AddRange(entities.Calls.Where(p => p.DepartmentID == dep.ID & p.StartDate >= FromDateTime & p.StartDate < ToDateTime).ToList());
                 }
-
-                List<CallDescription> details = new List<CallDescription>();
 
                 foreach (Call item in calls)
                 {
@@ -86,16 +83,12 @@ namespace DorvoFen
         public CustomerCallsMessagesManager[] GetCallsDescriptionByDepartmentID(int DepartmentID, DateTime FromDateTime, DateTime ToDateTime)
         {
             var results = new List<CustomerCallsMessagesManager>();
-            StringBuilder builder = new StringBuilder();
             if (DepartmentID == 0)
                 return null;
 
             using (CallBizEntities entities = new CallBizEntities())
             {
                 var Calls = entities.Calls.Where(p => p.DepartmentID == DepartmentID & p.StartDate >= FromDateTime & p.StartDate < ToDateTime).ToList();
-
-
-                List<CallDescription> details = new List<CallDescription>();
 
                 foreach (Call item in Calls)
                 {
@@ -127,7 +120,6 @@ namespace DorvoFen
         public CustomerCallsMessagesManager[] GetCallsDescriptionByCustomerID(int CustomerID, DateTime FromDateTime, DateTime ToDateTime)
         {
             var results = new List<CustomerCallsMessagesManager>();
-            StringBuilder builder = new StringBuilder();
             if (CustomerID == 0)
                 return null;
 
@@ -137,9 +129,7 @@ namespace DorvoFen
 
                 foreach (Department dep in Departments)
                 {
-                    List<Call> calls = new List<Call>();
-                    calls = entities.Calls.Where(p => p.DepartmentID == dep.ID & p.StartDate >= FromDateTime & p.StartDate < ToDateTime).ToList();
-                    List<CallDescription> details = new List<CallDescription>();
+                    List<Call> calls = entities.Calls.Where(p => p.DepartmentID == dep.ID & p.StartDate >= FromDateTime & p.StartDate < ToDateTime).ToList();
 
                     foreach (Call item in calls)
                     {
@@ -185,11 +175,6 @@ namespace DorvoFen
             var results = new List<CustomerCallsMessagesManager>();
             if (CustomerID == 0)
                 return null;
-            DateTime todaydate;
-
-            todaydate = DateTime.Now;
-            DateTime FormDate = new DateTime(todaydate.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0);
-
 
             HelperCommon.SqlProviders helper = new HelperCommon.SqlProviders();
             helper.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
@@ -203,8 +188,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 0)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[0];
+                DataTable dtCallsDetails = ds.Tables[0];
 
                 // Each row of the first result set becomes one call entry. The direct casts throw
                 // if CallID, DepartmentID, FormID, StartDate or EndTime come back as DBNull.
@@ -229,8 +213,7 @@ namespace DorvoFen
             // leaves its entries out and raises no error.
             if (ds.Tables.Count > 1)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[1];
+                DataTable dtCallsDetails = ds.Tables[1];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Adds one summary entry built from the first row of the second result set. It
@@ -251,8 +234,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 2)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[2];
+                DataTable dtCallsDetails = ds.Tables[2];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Per-form rows from the third result set are tagged with MessageDuration
@@ -277,8 +259,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 3)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[3];
+                DataTable dtCallsDetails = ds.Tables[3];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Rows from the fourth result set have the same shape as the third, tagged
@@ -302,8 +283,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 4)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[4];
+                DataTable dtCallsDetails = ds.Tables[4];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Rows from the fifth result set have the same shape again, tagged with -3030.
@@ -326,8 +306,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 5)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[5];
+                DataTable dtCallsDetails = ds.Tables[5];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Daily totals are tagged with -301301. CallID holds day_id,
@@ -361,11 +340,6 @@ namespace DorvoFen
             results.Add(new Dashbord("", "",0));
             if (CustomerID == 0)
                 return results.ToArray();
-            DateTime todaydate;
-
-            todaydate = DateTime.Now;
-            DateTime FormDate = new DateTime(todaydate.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0);
-
 
             HelperCommon.SqlProviders helper = new HelperCommon.SqlProviders();
             helper.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;

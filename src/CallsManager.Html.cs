@@ -24,11 +24,10 @@ namespace DorvoFen
             StringBuilder sb2 = new StringBuilder();
             var s2 = new StringBuilder();
             var s3 = new StringBuilder();
-            string requestBody = xml;
             StringBuilder sb = new StringBuilder();
-            if (!string.IsNullOrWhiteSpace(requestBody))
+            if (!string.IsNullOrWhiteSpace(xml))
             {
-                byte[] dataSbmit = Encoding.UTF8.GetBytes(requestBody);
+                byte[] dataSbmit = Encoding.UTF8.GetBytes(xml);
                 MemoryStream stream = new MemoryStream(dataSbmit);                
                 XDocument xmlResponse = XDocument.Load(stream, LoadOptions.PreserveWhitespace);
                 XElement elemCallID = xmlResponse.Element("CallID");
@@ -307,13 +306,12 @@ namespace DorvoFen
         }
         public string GetCallDescriptionToHtmlNew(string xml, ref string strSubject, int companyID)
         {
-            string requestBody = xml;
             string FullTemplate = "";
             bool isHaveData = false;
 
-            if (!string.IsNullOrWhiteSpace(requestBody))
+            if (!string.IsNullOrWhiteSpace(xml))
             {
-                byte[] dataSbmit = Encoding.UTF8.GetBytes(requestBody);
+                byte[] dataSbmit = Encoding.UTF8.GetBytes(xml);
                 MemoryStream stream = new MemoryStream(dataSbmit);
                 XDocument xmlResponse = XDocument.Load(stream, LoadOptions.PreserveWhitespace);
                 

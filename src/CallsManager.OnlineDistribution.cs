@@ -42,8 +42,7 @@ namespace DorvoFen
                 mq.MsgType = (int)enumMessageType.EndClientSms;
                 EndClientManager endClientManager = new EndClientManager();
                 string SendTo = "";
-                string MsgValue = endClientManager.GetEndClientSmsViewMessageByID(NewCall.ID, ref SendTo);
-                mq.MsgValue = MsgValue;
+                mq.MsgValue = endClientManager.GetEndClientSmsViewMessageByID(NewCall.ID, ref SendTo);
                 string smsEndClientName = GetSmsEndClientName(NewCall.Department.CustomerID);
                 // text message
                 if (mq.ContactMessagesQueues == null)

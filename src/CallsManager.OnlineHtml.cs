@@ -12,12 +12,11 @@ namespace DorvoFen
     {
         public string GetCallDescriptionToOnlineHtmlMotag(string xml ,ref string strSubject , int companyID)
         {
-            string xmlCallID = xml;
             string OnlineHtml = "";
             bool isActiveMail = false;
-            if (!string.IsNullOrWhiteSpace(xmlCallID))
+            if (!string.IsNullOrWhiteSpace(xml))
             {
-                var byteArray = Encoding.UTF8.GetBytes(xmlCallID);
+                var byteArray = Encoding.UTF8.GetBytes(xml);
                 var stream = new MemoryStream(byteArray);
                 XDocument doc = XDocument.Load(stream, LoadOptions.PreserveWhitespace);
                 XElement CallIDXElement = doc.Element("CallID");
@@ -462,12 +461,11 @@ namespace DorvoFen
          
         public string GetCallDescriptionToOnlineHtml(string xml ,ref string strSubject , int companyID)
         {
-            string xmlCallID = xml;
             string OnlineHtml = "";
             bool isActiveMail = false;
-            if (!string.IsNullOrWhiteSpace(xmlCallID))
+            if (!string.IsNullOrWhiteSpace(xml))
             {
-                var byteArray = Encoding.UTF8.GetBytes(xmlCallID);
+                var byteArray = Encoding.UTF8.GetBytes(xml);
                 var stream = new MemoryStream(byteArray);
                 XDocument doc = XDocument.Load(stream, LoadOptions.PreserveWhitespace);
                 XElement CallIDXElement = doc.Element("CallID");

@@ -64,15 +64,12 @@ namespace DorvoFen
             StringBuilder strBuilderQA = new StringBuilder();
             StringBuilder strBuilderEmergency = new StringBuilder();
             StringBuilder strBuilderUserActions = new StringBuilder();
-            string str = string.Empty;
-            str = xml;
-
             StringBuilder strBuilder = new StringBuilder();
 
             // A null or blank XML returns an empty string without parsing.
-            if (!string.IsNullOrWhiteSpace(str))
+            if (!string.IsNullOrWhiteSpace(xml))
             {
-                byte[] byteArray = Encoding.UTF8.GetBytes(str);
+                byte[] byteArray = Encoding.UTF8.GetBytes(xml);
                 MemoryStream stream = new MemoryStream(byteArray);
 
                 // PreserveWhitespace keeps the "\r\n" that AppendLine wrote after each value. A
@@ -678,10 +675,9 @@ namespace DorvoFen
                 client.Host = mailHost;
                 client.Credentials = new System.Net.NetworkCredential(mailUser, mailPass);
                 MailMessage message = new MailMessage();
-                string strTemp = mailTo;
                 // mailTo is a comma-separated list, and each entry is added as a separate
                 // recipient.
-                string[] strTemp2 = strTemp.Split(',');
+                string[] strTemp2 = mailTo.Split(',');
                 foreach (string temp in strTemp2)
                 {
                     message.To.Add(temp);

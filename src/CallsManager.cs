@@ -56,8 +56,7 @@ namespace DorvoFen
             {
                 // Returns null when no call has this ID. Only the department and customer are
                 // loaded with it.
-                Call call = context.Calls.Include("Department.Customer").Where(p => p.ID == CallID).SingleOrDefault();
-                return call;
+                return context.Calls.Include("Department.Customer").Where(p => p.ID == CallID).SingleOrDefault();
             }
         }
 
@@ -68,8 +67,7 @@ namespace DorvoFen
             {
                 // Same lookup as GetCallsByID, but it also loads the steps with their script,
                 // form, question, answer, action, emergency and status data.
-                Call call = context.Calls.Include("Department.Customer").Include("CallSteps.Question.CallScript.Form").Include("CallSteps.Question.idxQuestion").Include("CallSteps.QuestionAnswer.idxAnswer").Include("CallSteps.UsersAction").Include("CallSteps.EmergencyMessage").Include("CallSteps.CallActionStatus").Where(p => p.ID == CallID).SingleOrDefault();
-                return call;
+                return context.Calls.Include("Department.Customer").Include("CallSteps.Question.CallScript.Form").Include("CallSteps.Question.idxQuestion").Include("CallSteps.QuestionAnswer.idxAnswer").Include("CallSteps.UsersAction").Include("CallSteps.EmergencyMessage").Include("CallSteps.CallActionStatus").Where(p => p.ID == CallID).SingleOrDefault();
             }
         }
 
@@ -88,7 +86,6 @@ namespace DorvoFen
         /// </summary>
         private bool SetCustomerDetectionCall(int customerID, int departmentID, int callID, string phone, int formID, string formName, int callScriptID, int questionID, string questionText, int answerID, string answerText, string freeAnswerDetails)
         {
-            bool ret = false;
             SqlProviders helper = new SqlProviders();
             helper.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
 
@@ -105,8 +102,7 @@ namespace DorvoFen
             parameters.Add("@AnswerID", answerID);
             parameters.Add("@AnswerText", answerText);
             parameters.Add("@FreeAnswerDetails", freeAnswerDetails);
-            ret = helper.LoadFromSql("EndClient.SP_SetCustomerDetectionCall", parameters);
-            return ret;
+            return helper.LoadFromSql("EndClient.SP_SetCustomerDetectionCall", parameters);
         }
 
         /// <summary>
@@ -447,8 +443,7 @@ namespace DorvoFen
             ListDictionary parameters = new ListDictionary();
             parameters.Add("@CustomerID", customerID);
             parameters.Add("@FormID", FormID);
-            DataTable dt = sqlProviders.LoadFromSqlDataTable("EndClient.SP_GetCustomerDetection", parameters);
-            return dt;
+            return sqlProviders.LoadFromSqlDataTable("EndClient.SP_GetCustomerDetection", parameters);
         }
 
         private bool IsFreeType(Question question)
