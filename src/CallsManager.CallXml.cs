@@ -140,17 +140,17 @@ namespace DorvoFen
         /// <summary>
         /// Builds the call's XML record and its SMS text, operator text, three HTML renderings,
         /// subject line, Excel JSON and Q&amp;A JSON, then saves them as one CallDescription.
-        /// Returns true only when the operator text A is not empty. Errors are written through
+        /// Returns true only when the operator text is not empty. Errors are written through
         /// sp_set_logs, so the method does not throw them to the caller.
         /// </summary>
         bool GenerateXmlStringToCall(int CallID, bool smsEndClientFlag)
         {
-            string A = "";
+            string callString = "";
 
             using (CallBizEntities context = new CallBizEntities())
             {
 
-                string Q = string.Empty, notify = string.Empty, html = string.Empty;
+                string smsString = string.Empty, notify = string.Empty, html = string.Empty;
                 string FormName = string.Empty;
                 string callDescriptionHtmlOnlineString = string.Empty;
 
@@ -279,13 +279,13 @@ namespace DorvoFen
 
                             strbXml.AppendLine("<Step>" + QuestionStep);
                             strbXml.AppendLine("<StepTime>" + Step.StepNumber);
-                            var isFreeQuestion = FreeQuestions.SingleOrDefault(c => c == Step.QuestionAnswer.Question.TypeID);
+                            var freeTypeID = FreeQuestions.SingleOrDefault(c => c == Step.QuestionAnswer.Question.TypeID);
                             strbXml.AppendLine("<Question>" + EscapeXmlText(Step.Question.idxQuestion.txtValue));
                             var vAnswer = "";
                             // The free-text answer is used for free question types. It is also
                             // used for a call with a single type-1 step whose text passes
                             // IsReason. Otherwise the chosen answer's text is used.
-                            if (isFreeQuestion != 0 || (callSteps.Count() == 1 && Step.Question.TypeID == 1 && Step.FreeAnswerDetails != null && IsReason(Step.FreeAnswerDetails.Trim())))
+                            if (freeTypeID != 0 || (callSteps.Count() == 1 && Step.Question.TypeID == 1 && Step.FreeAnswerDetails != null && IsReason(Step.FreeAnswerDetails.Trim())))
                             {
                                 strbXml.AppendLine("<Answer>" + EscapeXmlText(Step.FreeAnswerDetails) + "</Answer>");
                                 vAnswer = Step.FreeAnswerDetails;
@@ -598,10 +598,10 @@ namespace DorvoFen
                         strbXml.AppendLine("</CallID>");
 
                         #region prepare Q and A 
-                        // Q is the SMS text, made of the non-blank answers one per line. A is the
-                        // operator text that decides the return value.
-                        Q = strbQA.ToString();
-                        A = strbCallString.ToString();
+                        // smsString is the SMS text, made of the non-blank answers one per line.
+                        // callString is the operator text that decides the return value.
+                        smsString = strbQA.ToString();
+                        callString = strbCallString.ToString();
                         #endregion prepare Q A Emergency
 
                         #region Xml Generat string
@@ -715,9 +715,9 @@ namespace DorvoFen
                             DepartmentID = dbCall.DepartmentID,
                             XmlString = xml,
 
-                            SmsString = Q,
+                            SmsString = smsString,
                             HtmlString = notify,
-                            CallString = A,
+                            CallString = callString,
                             HtmlNewString = html,
                             MsgSubject = callDescriptionMsgSubject,
 
@@ -747,7 +747,7 @@ namespace DorvoFen
                 }
 
             }
-            if (A != "")
+            if (callString != "")
             {
                 return true;
             }
@@ -839,9 +839,9 @@ namespace DorvoFen
 
                 // Because FormID elements nest inside one another, Descendants can return outer
                 // and inner FormIDs together.
-                int FormID = xdAsset.Descendants("FormID").Count();
+                int formCount = xdAsset.Descendants("FormID").Count();
                 int iForm = 0;
-                if (FormID > 0)
+                if (formCount > 0)
                 {
                     iForm++;
                     if (iForm > 1)
@@ -849,11 +849,11 @@ namespace DorvoFen
                         strb.AppendLine();
                     }
 
-                    foreach (XElement xdCallID in xdAsset.Descendants("FormID"))
+                    foreach (XElement xdForm in xdAsset.Descendants("FormID"))
                     {
                         // Descendants also reaches answers inside nested FormID elements, so a
                         // nested answer can be listed more than once.
-                        XElement[] xdAnswer = xdCallID.Descendants("Answer").ToArray();
+                        XElement[] xdAnswer = xdForm.Descendants("Answer").ToArray();
                         if (xdAnswer.Length > 0)
                         {
                             foreach (XElement xn in xdAnswer)
