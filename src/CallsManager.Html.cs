@@ -21,7 +21,7 @@ namespace DorvoFen
             bool isHaveData = false;
             bool isHaveData2 = false;
             
-            StringBuilder sb2 = new StringBuilder();
+            StringBuilder scriptSection = new StringBuilder();
             var s2 = new StringBuilder();
             var s3 = new StringBuilder();
             StringBuilder sb = new StringBuilder();
@@ -99,9 +99,9 @@ namespace DorvoFen
                 sb.AppendLine(@"<tbody id=""call" + xmlResponse.Element("CallID").FirstNode + @""" style=""display: block"">");
 
 
-                int formID = xmlResponse.Descendants("FormID").Count();
+                int formCount = xmlResponse.Descendants("FormID").Count();
                 int titleCount = 0;
-                if (formID > 0)
+                if (formCount > 0)
                 {
                     titleCount++;
                     s2 = new StringBuilder();                    
@@ -149,13 +149,13 @@ namespace DorvoFen
                         }
                         if (isHaveData2)
                         {
-                            sb2.AppendLine(s2.ToString());
+                            scriptSection.AppendLine(s2.ToString());
                         }
                     }
                 }
                 if (isHaveData2)
                 {
-                    sb.AppendLine(sb2.ToString());
+                    sb.AppendLine(scriptSection.ToString());
                 }
 
                 isHaveData2 = false;
@@ -171,9 +171,9 @@ namespace DorvoFen
                     s2.AppendLine("</td>");
                     s2.AppendLine(" </tr>");
 
-                    foreach (XElement formId in xmlResponse.Descendants("EmergncyID"))
+                    foreach (XElement emergencyElement in xmlResponse.Descendants("EmergncyID"))
                     {
-                        var QuestList2 = formId.Descendants("EmUserActionID").ToArray();
+                        var QuestList2 = emergencyElement.Descendants("EmUserActionID").ToArray();
                         s3 = new StringBuilder();
                         if (QuestList2.Length > 0)
                         {
@@ -201,7 +201,7 @@ namespace DorvoFen
                             s3.AppendLine("<tr>");
                             s3.AppendLine("<td class=\"CallSubSubject\" colspan=\"2\">");
 
-                            s3.AppendLine(formId.Element("EmergncyName").FirstNode.ToString());
+                            s3.AppendLine(emergencyElement.Element("EmergncyName").FirstNode.ToString());
                             s3.AppendLine("</td>");
                             s3.AppendLine("</tr>");
                             s3.AppendLine("<tr class=\"SubSubjectTitle\">");
@@ -461,8 +461,8 @@ namespace DorvoFen
 
                     #region 2. Call Script
 
-                    int formID = xmlResponse.Descendants("FormID").Count();                      
-                    if (formID > 0)
+                    int formCount = xmlResponse.Descendants("FormID").Count();                      
+                    if (formCount > 0)
                     {
                         foreach (XElement elemFormId in xmlResponse.Descendants("FormID"))
                         {
@@ -643,7 +643,7 @@ namespace DorvoFen
                     #region 6. SmsEndClientTitle
 
                     bool enable = false;
-                    string div_fa_fa_line_chart = string.Empty;
+                    string smsEndClientHtml = string.Empty;
                     IEnumerable<XElement> reportSmsDistributionEndClient = (from el in xmlResponse.Descendants("SmsEndClient")
                                                                             select el);
 
@@ -666,7 +666,7 @@ namespace DorvoFen
   
                                 string tmpHtml = "";
 
-                                div_fa_fa_line_chart = SmsEndClientTitle + SmsEndClientBody;
+                                smsEndClientHtml = SmsEndClientTitle + SmsEndClientBody;
 
                                 tmpHtml = SmsEndClientMessage;
                                 if (String.IsNullOrEmpty(_msgSmsDistributionEndClient))
@@ -678,12 +678,12 @@ namespace DorvoFen
                                 tmpHtml = tmpHtml.Replace("[A]", _msgSmsDistributionEndClient);
 
 
-                                div_fa_fa_line_chart += tmpHtml;
+                                smsEndClientHtml += tmpHtml;
                             }
                         }//end try
                         catch { }
                     }//end if
-                    FullTemplate = FullTemplate.Replace("[440]", div_fa_fa_line_chart);
+                    FullTemplate = FullTemplate.Replace("[440]", smsEndClientHtml);
                     #endregion
                 }
 
