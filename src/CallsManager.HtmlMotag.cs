@@ -28,7 +28,7 @@ namespace DorvoFen
 
                 var root = xdoc.Element("CallID");
                 var callDate = root.Element("CallDate");
-                var measurement = callDate.Element("TotalTime");
+                var totalTime = callDate.Element("TotalTime");
                 string subscriberNum = "";
                 try
                 {
@@ -80,24 +80,24 @@ namespace DorvoFen
                 if (body.Trim() != "")
                 {
                     string HeadWorkerFormTable = GetTemplate(body, 1, ref body);
-                    string QAForWorkerFormTable = GetTemplate(body, 2, ref body);
-                    string QAForWorkerFormTable_SelectedAnswer = GetTemplate(body, 22, ref body);
-                    string HeadEmergencyFormTable = GetTemplate(body, 3, ref body);
-                    string QATHeadForEmergencyFormTable = GetTemplate(body, 4, ref body);
-                    string QATHeadForEmergencyFormTable_one = GetTemplate(body, 41, ref body);
-                    string QATHeadForEmergencyFormTable_QuestionLast = GetTemplate(body, 42, ref body);
-                    string QATHeadForEmergencyFormTable_Question1 = GetTemplate(body, 43, ref body);
+                    string callDetail = GetTemplate(body, 2, ref body);
+                    string billingDetails = GetTemplate(body, 22, ref body);
+                    string qaTitleRow = GetTemplate(body, 3, ref body);
+                    string qaTopRow = GetTemplate(body, 4, ref body);
+                    string qaMiddleRow = GetTemplate(body, 41, ref body);
+                    string qaBottomRow = GetTemplate(body, 42, ref body);
+                    string qaOnlyRow = GetTemplate(body, 43, ref body);
                     string HeadCrem = GetTemplate(body, 5, ref body);
-                    string Crem_0 = GetTemplate(body, 6, ref body);
-                    string Crem_1 = GetTemplate(body, 7, ref body);
-                    string Crem_2 = GetTemplate(body, 8, ref body);
-                    string Crem_3 = GetTemplate(body, 81, ref body);
-                    string Crem_4 = GetTemplate(body, 82, ref body);
-                    string Crem_5 = GetTemplate(body, 83, ref body);
-                    string Crem_6 = GetTemplate(body, 84, ref body);
-                    string Crem_7 = GetTemplate(body, 85, ref body);
-                    string Crem_8 = GetTemplate(body, 86, ref body);
-                    string Crem_9 = GetTemplate(body, 87, ref body);
+                    string emHeader = GetTemplate(body, 6, ref body);
+                    string emHeaderSecondary = GetTemplate(body, 7, ref body);
+                    string emTopRow = GetTemplate(body, 8, ref body);
+                    string emBottomRow = GetTemplate(body, 81, ref body);
+                    string emMiddleRow = GetTemplate(body, 82, ref body);
+                    string emOnlyRow = GetTemplate(body, 83, ref body);
+                    string emActionRowTop = GetTemplate(body, 84, ref body);
+                    string emActionRowBottom = GetTemplate(body, 85, ref body);
+                    string emActionRowMiddle = GetTemplate(body, 86, ref body);
+                    string emActionRowOnly = GetTemplate(body, 87, ref body);
                     string HeadActionLocal = GetTemplate(body, 11, ref body);
                     string QAForWorkerActionLocal = GetTemplate(body, 12, ref body);
                     string TableQAForWorkerActionLocal0 = GetTemplate(body, 15, ref body);
@@ -112,7 +112,7 @@ namespace DorvoFen
                     string SmsEndClientEven = GetTemplate(body, 444, ref body);
 
                     string formStr = "";
-                    string hasmsStr = "";
+                    string emergencySection = "";
                     string endStr = "";
                     //clear startEnter
                     body = body.Replace("\r\n", "");
@@ -123,36 +123,36 @@ namespace DorvoFen
                         Remark = "שיחה מזוהה: " + Remark;
                     }
                     ClientCount = ClientCount == "0" ? "" : "פניות קודמות: " + ClientCount;
-                    QAForWorkerFormTable = QAForWorkerFormTable.Replace("[ClientPhoneNumber]", Remark + ",");
-                    QAForWorkerFormTable = QAForWorkerFormTable.Replace("[CountNumber]", ClientCount + ", ");
-                    QAForWorkerFormTable = QAForWorkerFormTable.Replace("[CallDate]", callDate.FirstNode.ToString());
-                    QAForWorkerFormTable = QAForWorkerFormTable.Replace("[CallID]", root.FirstNode.ToString());
-                    QAForWorkerFormTable = QAForWorkerFormTable.Replace("[TotalTime]", measurement.FirstNode.ToString());
-                    QAForWorkerFormTable = QAForWorkerFormTable.Replace("[SubscriberNum]", subscriberNum);
+                    callDetail = callDetail.Replace("[ClientPhoneNumber]", Remark + ",");
+                    callDetail = callDetail.Replace("[CountNumber]", ClientCount + ", ");
+                    callDetail = callDetail.Replace("[CallDate]", callDate.FirstNode.ToString());
+                    callDetail = callDetail.Replace("[CallID]", root.FirstNode.ToString());
+                    callDetail = callDetail.Replace("[TotalTime]", totalTime.FirstNode.ToString());
+                    callDetail = callDetail.Replace("[SubscriberNum]", subscriberNum);
 
                     try
                     {
                         if (root.Element("IsBilling").FirstNode.ToString().ToLower() == "true")
                         {
-                            isBilling = QAForWorkerFormTable_SelectedAnswer;
+                            isBilling = billingDetails;
                         }
                     }
                     catch
                     {
                     }
-                    QAForWorkerFormTable = QAForWorkerFormTable.Replace("[21]", isBilling);
+                    callDetail = callDetail.Replace("[21]", isBilling);
                     //clear startEnter
-                    QAForWorkerFormTable = QAForWorkerFormTable.Replace("\r\n", "").Replace(",,", ",").Replace(", ,", ",");
-                    body = body.Replace("[CallDetails]", QAForWorkerFormTable);
-                    string NameEquipment = string.Empty;
+                    callDetail = callDetail.Replace("\r\n", "").Replace(",,", ",").Replace(", ,", ",");
+                    body = body.Replace("[CallDetails]", callDetail);
+                    string formName = string.Empty;
                     foreach (var item in xdoc.Descendants("FormName"))
                     {
-                        NameEquipment = item.Value;
+                        formName = item.Value;
                         break;
                     }
-                    if (!string.IsNullOrEmpty(NameEquipment))
+                    if (!string.IsNullOrEmpty(formName))
                     {
-                        strSubject += ", " + NameEquipment;
+                        strSubject += ", " + formName;
                     }
                     else
                     {
@@ -169,8 +169,8 @@ namespace DorvoFen
                     strSubject += " תאריך:" + callDate.FirstNode;
                     #region דף שאלות לעובד
 
-                    var _IsForm_Variables = xdoc.Descendants("FormID").Count();
-                    if (_IsForm_Variables > 0)
+                    var formCount = xdoc.Descendants("FormID").Count();
+                    if (formCount > 0)
                     {
                         foreach (var formId in xdoc.Descendants("FormID"))
                         {
@@ -185,20 +185,20 @@ namespace DorvoFen
                                     {
                                         if (xquestionSelectOptional.Length == 1)
                                         {
-                                            question = QATHeadForEmergencyFormTable_Question1;
+                                            question = qaOnlyRow;
                                         }
                                         else if (q1 == 0)
                                         {
-                                            question = QATHeadForEmergencyFormTable;
+                                            question = qaTopRow;
                                         }
                                         else
                                         if (q1 == xquestionSelectOptional.Length - 1)
                                         {
-                                            question = QATHeadForEmergencyFormTable_QuestionLast;
+                                            question = qaBottomRow;
                                         }
                                         else
                                         {
-                                            question = QATHeadForEmergencyFormTable_one;
+                                            question = qaMiddleRow;
                                         }
                                         question = question.Replace("[A]", WebUtility.HtmlEncode(xquestionSelectOptional[q1].Element("Answer").Value.ToString()));
                                         question = question.Replace("[Q]", xquestionSelectOptional[q1].FirstNode.ToString());
@@ -211,7 +211,7 @@ namespace DorvoFen
                                 SelectedAnswer += "</tbody></table></div></td></tr><tr><td style='height:8px;'></td></tr>";
                                 isText = true;
                                 formStr += HeadWorkerFormTable.Replace("[FormName]", WebUtility.HtmlEncode(formId.Element("FormName").Value));
-                                formStr += HeadEmergencyFormTable;
+                                formStr += qaTitleRow;
                                 formStr += SelectedAnswer;
                             }
                         }
@@ -219,8 +219,8 @@ namespace DorvoFen
                     body = body.Replace("[9]", formStr);
                     #endregion
                     #region דף תשובות עובד - מקרה חרום
-                    var _EmID = xdoc.Descendants("EmergncyID").Count();
-                    if (_EmID > 0)
+                    var emergencyCount = xdoc.Descendants("EmergncyID").Count();
+                    if (emergencyCount > 0)
                     {
                         string QUserAction = "";
                         string AnswerUserAction = "";
@@ -240,20 +240,20 @@ namespace DorvoFen
                                         {
                                             if (xUserActionNameSelectOptional.Length == 1)
                                             {
-                                                tableQuestion0 = Crem_9;
+                                                tableQuestion0 = emActionRowOnly;
                                             }
                                             else if (m1 == 0)
                                             {
-                                                tableQuestion0 = Crem_6;
+                                                tableQuestion0 = emActionRowTop;
                                             }
                                             else
                                             if (m1 == xUserActionNameSelectOptional.Length - 1)
                                             {
-                                                tableQuestion0 = Crem_7;
+                                                tableQuestion0 = emActionRowBottom;
                                             }
                                             else
                                             {
-                                                tableQuestion0 = Crem_8;
+                                                tableQuestion0 = emActionRowMiddle;
                                             }
                                             tableQuestion0 = tableQuestion0.Replace("[Q]", WebUtility.HtmlEncode(xUserActionNameSelectOptional[m1].Element("EmUserActionName").Value.ToString()));
 
@@ -267,20 +267,20 @@ namespace DorvoFen
                                         {
                                             if (xUserActionNameSelectOptional.Length == 1)
                                             {
-                                                tableQuestion0 = Crem_5;
+                                                tableQuestion0 = emOnlyRow;
                                             }
                                             else if (m1 == 0)
                                             {
-                                                tableQuestion0 = Crem_2;
+                                                tableQuestion0 = emTopRow;
                                             }
                                             else
                                            if (m1 == xUserActionNameSelectOptional.Length - 1)
                                             {
-                                                tableQuestion0 = Crem_3;
+                                                tableQuestion0 = emBottomRow;
                                             }
                                             else
                                             {
-                                                tableQuestion0 = Crem_4;
+                                                tableQuestion0 = emMiddleRow;
                                             }
                                             tableQuestion0 = tableQuestion0.Replace("[Q]", WebUtility.HtmlEncode(xUserActionNameSelectOptional[m1].Element("EmUserActionName").Value));
                                             tableQuestion0 = tableQuestion0.Replace("[Remark1]", WebUtility.HtmlEncode(xUserActionNameSelectOptional[m1].Element("EmUserActionRemark").Value.ToString()));
@@ -291,8 +291,8 @@ namespace DorvoFen
                                 }
                                 if (AnswerUserAction.Trim() != "")
                                 {
-                                    QUserAction += Crem_0.Replace("[EmergencyTitle]", emergencyFormTable.Element("EmergncyName").FirstNode.ToString());
-                                    QUserAction += Crem_1;
+                                    QUserAction += emHeader.Replace("[EmergencyTitle]", emergencyFormTable.Element("EmergncyName").FirstNode.ToString());
+                                    QUserAction += emHeaderSecondary;
                                     QUserAction += AnswerUserAction;
                                     QUserAction += "</tbody></table></div></td></tr><tr><td style='height:8px;'></td></tr>";
                                 }
@@ -300,12 +300,12 @@ namespace DorvoFen
                             if (QUserAction.Trim() != "")
                             {
                                 isText = true;
-                                hasmsStr = HeadCrem;
-                                hasmsStr += QUserAction;
+                                emergencySection = HeadCrem;
+                                emergencySection += QUserAction;
                             }
                         }
                     }
-                    body = body.Replace("[10]", hasmsStr);
+                    body = body.Replace("[10]", emergencySection);
                     #endregion דף פעולות שבוצעו בשטח)
                     #region דף תשובות לפעולות בסיס
                     XElement[] _UserActionName = xdoc.Descendants("UserActionName").ToArray();
@@ -373,7 +373,7 @@ namespace DorvoFen
 
                     #region הודעה לנמען
                     bool isSmsEndClient = false;
-                    string isSmsEndClientBody = string.Empty;
+                    string smsEndClientHtml = string.Empty;
                     IEnumerable<XElement> xelementsSmsEndClient = xdoc.Descendants("SmsEndClient");
                     if (xelementsSmsEndClient.Count() > 0)
                     {
@@ -391,7 +391,7 @@ namespace DorvoFen
                                 catch
                                 {
                                 }
-                                isSmsEndClientBody = SmsEndClientHead + SmsEndClientA;
+                                smsEndClientHtml = SmsEndClientHead + SmsEndClientA;
                                 string SmsEndClientBody = SmsEndClientEven;
                                 if (String.IsNullOrEmpty(smsMessage))
                                 {
@@ -400,7 +400,7 @@ namespace DorvoFen
                                 smsMessage = WebUtility.HtmlEncode(smsMessage).Replace("\r", "").Replace("\n", "<br />");
                                 SmsEndClientBody = SmsEndClientBody.Replace("[A]", smsMessage);
 
-                                isSmsEndClientBody += SmsEndClientBody;
+                                smsEndClientHtml += SmsEndClientBody;
                             }
                         }
                         catch
@@ -409,7 +409,7 @@ namespace DorvoFen
                     }
                     //שליחה וקבלת הודעה לנמען פרטי השיחה
 
-                    body = body.Replace("[440]", isSmsEndClientBody);
+                    body = body.Replace("[440]", smsEndClientHtml);
                     #endregion
                 }
                 if (isText)
