@@ -39,11 +39,11 @@ namespace DorvoFen
 
                 XElement[] CountXElement = doc.Descendants("ClientCount").ToArray();
                 XElement[] RemarkXElement = doc.Descendants("Remark").ToArray();
-                string ClientCountStrStr = "0";
+                string clientCountStr = "0";
                 string RemarkStr = "";
                 if (CountXElement.Length > 0)
                 {
-                    ClientCountStrStr = CountXElement[0].FirstNode.ToString().Trim();
+                    clientCountStr = CountXElement[0].FirstNode.ToString().Trim();
                 }
 
                 if (RemarkXElement.Length > 0 && RemarkXElement[0].FirstNode != null)
@@ -125,7 +125,7 @@ namespace DorvoFen
                     //***********************************************************************************
 
                     Template_2 = Template_2.Replace("[ClientPhoneNumber]", RemarkStr);
-                    Template_2 = Template_2.Replace("[CountNumber]", ClientCountStrStr);
+                    Template_2 = Template_2.Replace("[CountNumber]", clientCountStr);
                     Template_2 = Template_2.Replace("[CallDate]", CallDateXElement.FirstNode.ToString());
                     Template_2 = Template_2.Replace("[CallID]", CallIDXElement.FirstNode.ToString());
                     Template_2 = Template_2.Replace("[TotalTime]", TotalTimeXElement.FirstNode.ToString());
@@ -150,17 +150,17 @@ namespace DorvoFen
                     OnlineHtml = OnlineHtml.Replace("[CallDetails]", Template_2);
 
                     //----------------
-                    string clientName = String.Empty;
+                    string formName = String.Empty;
 
                     foreach (var Item in doc.Descendants("FormName"))
                     {                                      
-                        clientName  = Item.Value;
+                        formName  = Item.Value;
                         break;
                     }
 
-                    if(!string.IsNullOrEmpty(clientName))
+                    if(!string.IsNullOrEmpty(formName))
                     {
-                        strSubject = strSubject + ", "+clientName;
+                        strSubject = strSubject + ", "+formName;
                     }
                     else
                     {
@@ -171,9 +171,9 @@ namespace DorvoFen
                     {
                         strSubject = strSubject + "," + RemarkStr;
                     }
-                    if (ClientCountStrStr != "")
+                    if (clientCountStr != "")
                     {
-                        strSubject = strSubject + "," + ClientCountStrStr;
+                        strSubject = strSubject + "," + clientCountStr;
                     }
 
                     strSubject = strSubject + " תאריך:" + CallDateXElement.FirstNode;
@@ -488,11 +488,11 @@ namespace DorvoFen
 
                 XElement[] CountXElement = doc.Descendants("ClientCount").ToArray();
                 XElement[] RemarkXElement = doc.Descendants("Remark").ToArray();
-                string ClientCountStrStr = "0";
+                string clientCountStr = "0";
                 string RemarkStr = "";
                 if (CountXElement.Length > 0)
                 {
-                    ClientCountStrStr = CountXElement[0].FirstNode.ToString().Trim();
+                    clientCountStr = CountXElement[0].FirstNode.ToString().Trim();
                 }
 
                 if (RemarkXElement.Length > 0 && RemarkXElement[0].FirstNode != null)
@@ -573,7 +573,7 @@ namespace DorvoFen
                     //***********************************************************************************
 
                     Template_2 = Template_2.Replace("[ClientPhoneNumber]", RemarkStr);
-                    Template_2 = Template_2.Replace("[CountNumber]", ClientCountStrStr);
+                    Template_2 = Template_2.Replace("[CountNumber]", clientCountStr);
                     Template_2 = Template_2.Replace("[CallDate]", CallDateXElement.FirstNode.ToString());
                     Template_2 = Template_2.Replace("[CallID]", CallIDXElement.FirstNode.ToString());
                     Template_2 = Template_2.Replace("[TotalTime]", TotalTimeXElement.FirstNode.ToString());
@@ -598,17 +598,17 @@ namespace DorvoFen
                     OnlineHtml = OnlineHtml.Replace("[CallDetails]", Template_2);
 
                     //----------------
-                    string clientName = String.Empty;
+                    string formName = String.Empty;
 
                     foreach (var Item in doc.Descendants("FormName"))
                     {                                      
-                        clientName  = Item.Value;
+                        formName  = Item.Value;
                         break;
                     }
 
-                    if(!string.IsNullOrEmpty(clientName))
+                    if(!string.IsNullOrEmpty(formName))
                     {
-                        strSubject = strSubject + ", "+clientName;
+                        strSubject = strSubject + ", "+formName;
                     }
                     else
                     {
@@ -619,9 +619,9 @@ namespace DorvoFen
                     {
                         strSubject = strSubject + "," + RemarkStr;
                     }
-                    if (ClientCountStrStr != "")
+                    if (clientCountStr != "")
                     {
-                        strSubject = strSubject + "," + ClientCountStrStr;
+                        strSubject = strSubject + "," + clientCountStr;
                     }
 
                     strSubject = strSubject + " תאריך:" + CallDateXElement.FirstNode;
