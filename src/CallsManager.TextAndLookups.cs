@@ -87,14 +87,14 @@ namespace DorvoFen
                     {
                         strBuilderQA.AppendLine("");
                     }
-                    foreach (var x1 in xdoc.Descendants("FormID"))
+                    foreach (var formElement in xdoc.Descendants("FormID"))
                     {
-                        var allQuestins = x1.Descendants("Question").ToArray();
+                        var allQuestins = formElement.Descendants("Question").ToArray();
                         bool isHasAnswer = false;
                         StringBuilder strBForAddAnswer = new StringBuilder();
                         if (allQuestins.Length > 0)
                         {
-                            strBForAddAnswer.AppendLine(x1.Element("FormName").Value);
+                            strBForAddAnswer.AppendLine(formElement.Element("FormName").Value);
                             for (int j = 0; j < allQuestins.Length; j++)
                             {
                                 // Questions with a blank answer are left out. A form's name is
@@ -154,14 +154,14 @@ namespace DorvoFen
                     {
                         strBuilderEmergency.AppendLine("");
                     }
-                    foreach (var j1 in xdoc.Descendants("EmergncyID"))
+                    foreach (var emergencyElement in xdoc.Descendants("EmergncyID"))
                     {
-                        var allEmergency = j1.Descendants("EmUserActionID").ToArray();
+                        var allEmergency = emergencyElement.Descendants("EmUserActionID").ToArray();
                         bool isHasAnswer = false;
                         StringBuilder strBForAddAnswer = new StringBuilder();
                         if (allEmergency.Length > 0)
                         {
-                            strBForAddAnswer.AppendLine("נוהל: " + j1.Element("EmergncyName").FirstNode);
+                            strBForAddAnswer.AppendLine("נוהל: " + emergencyElement.Element("EmergncyName").FirstNode);
                             for (int e = 0; e < allEmergency.Length; e++)
                             {
                                 if (!string.IsNullOrWhiteSpace(allEmergency[e].Element("EmUserActionRemark").Value))
@@ -228,9 +228,9 @@ namespace DorvoFen
                     numPos1 = numPos1 + 4;
                 else // < 1000
                     numPos1 = numPos1 + 5;
-                string TbTagAloneTel = strTemplate.Substring(numPos1, numPpos2 - numPos1);
-                strHTML = strHTML.Replace("[" + numTemplate.ToString() + "]" + TbTagAloneTel + "[/" + numTemplate.ToString() + "]", "");
-                return TbTagAloneTel;
+                string block = strTemplate.Substring(numPos1, numPpos2 - numPos1);
+                strHTML = strHTML.Replace("[" + numTemplate.ToString() + "]" + block + "[/" + numTemplate.ToString() + "]", "");
+                return block;
             }
             return "";
         }
@@ -269,7 +269,7 @@ namespace DorvoFen
                 sb.AppendLine(@"<CustomerID>" + query.Department.CustomerID);
                 sb.AppendLine(@"<DepartmentID>" + query.DepartmentID);
 
-                int x = 0;
+                int currentFormId = 0;
                 int i = 0;
                 int countQA = 0;
 
@@ -291,14 +291,14 @@ namespace DorvoFen
                     countQA++;
                     int FormId = Step.Question.CallScript.FormID;
                     // A new FormID element opens only when the form changes from the previous
-                    // step. x starts at 0, so the first step always opens one as long as no FormID
-                    // is 0. For example, forms 3,3,5 give FormID 3 with two steps and then FormID
-                    // 5 with one.
-                    if (FormId != x)
+                    // step. currentFormId starts at 0, so the first step always opens one as long
+                    // as no FormID is 0. For example, forms 3,3,5 give FormID 3 with two steps and
+                    // then FormID 5 with one.
+                    if (FormId != currentFormId)
                     {
-                        x = FormId;
+                        currentFormId = FormId;
 
-                        sb.AppendLine(@"<FormID>" + x);
+                        sb.AppendLine(@"<FormID>" + currentFormId);
                         sb.AppendLine(@"<FormName>" + EscapeXmlText(Step.Question.CallScript.Form.Name) + @"</FormName>");
                     }
 
@@ -327,7 +327,7 @@ namespace DorvoFen
                     // one is closed after the loop.
                     if (allQA.Length > countQA)
                     {
-                        if (allQA[countQA].Question.CallScript.FormID != x)
+                        if (allQA[countQA].Question.CallScript.FormID != currentFormId)
                         {
                             sb.AppendLine(@"</FormID>");
                         }
@@ -362,7 +362,7 @@ namespace DorvoFen
                 // Ordered by EmergencyID and then StepNumber, so each procedure's steps are next to
                 // each other. Grouping by EmergencyID below relies on that order.
                 var allEmergencyMessage = query.CallSteps.Where(p => p.EmergencyMessage != null && p.Question == null).OrderBy(p => p.EmergencyID).ThenBy(p => p.StepNumber).ToArray();
-                int y = 0;
+                int currentEmergencyId = 0;
                 int countEM = 0;
                 foreach (var Step in allEmergencyMessage)
                 {
@@ -370,12 +370,12 @@ namespace DorvoFen
                     countEM++;
                     int emergencyId = Step.EmergencyID.Value;
 
-                    // Same open-on-change pattern as FormID. y starts at 0 and tracks the current
-                    // EmergencyID.
-                    if (emergencyId != y)
+                    // Same open-on-change pattern as FormID. currentEmergencyId starts at 0 and
+                    // tracks the current EmergencyID.
+                    if (emergencyId != currentEmergencyId)
                     {
-                        y = emergencyId;
-                        sb.AppendLine(@"<EmergncyID>" + y);
+                        currentEmergencyId = emergencyId;
+                        sb.AppendLine(@"<EmergncyID>" + currentEmergencyId);
                         sb.AppendLine(@"<EmergncyName>" + EscapeXmlText(Step.EmergencyMessage.Subject));
                     }
 
@@ -385,12 +385,12 @@ namespace DorvoFen
                     sb.AppendLine(@"<EmUserActionName>" + EscapeXmlText(Step.UsersAction.Name) + @"</EmUserActionName>");
 
                     //GetSmsSentTo
-                    var query3 = (from p in db.MessagesQueues
+                    var stepMessage = (from p in db.MessagesQueues
                                   where p.CallStepID == Step.ID
                                   select p).SingleOrDefault();
-                    if (query3 != null)
+                    if (stepMessage != null)
                     {
-                        sb.AppendLine(@"<EmUserActionRemark>" + EscapeXmlText(query3.MsgValue) + @"</EmUserActionRemark>");
+                        sb.AppendLine(@"<EmUserActionRemark>" + EscapeXmlText(stepMessage.MsgValue) + @"</EmUserActionRemark>");
                     }
                     else
                     {
@@ -408,7 +408,7 @@ namespace DorvoFen
                     // group's steps and close together.
                     if (allEmergencyMessage.Length > countEM)
                     {
-                        if (allEmergencyMessage[countEM].EmergencyMessage.ID != y)
+                        if (allEmergencyMessage[countEM].EmergencyMessage.ID != currentEmergencyId)
                         {
                             sb.AppendLine("</EmergncyName>");
                             sb.AppendLine("</EmergncyID>");
@@ -557,20 +557,20 @@ namespace DorvoFen
         public ReasonsNoBilling[] GetReasonsNoBilling()
         {
             List<ReasonsNoBilling> allReasonsNoBilling = new List<ReasonsNoBilling>();
-            ReasonsNoBilling reasonsNoDistribution = new ReasonsNoBilling();
+            ReasonsNoBilling reasonsNoBilling = new ReasonsNoBilling();
 
             sqlProviders.RawConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["SqlBrimenex"].ConnectionString;
             DataTable dt = sqlProviders.LoadFromSqlDataTable("sp_get_reasonsNoBilling", null);
 
             foreach (DataRow row in dt.Rows)
             {
-                reasonsNoDistribution = new ReasonsNoBilling();
+                reasonsNoBilling = new ReasonsNoBilling();
 
-                reasonsNoDistribution.ID = CallBizDTO.BLL.IO.Input.Num(row["ID"]);
-                reasonsNoDistribution.Name = CallBizDTO.BLL.IO.Input.Str(row["Name"]);
-                reasonsNoDistribution.isActive = true;
+                reasonsNoBilling.ID = CallBizDTO.BLL.IO.Input.Num(row["ID"]);
+                reasonsNoBilling.Name = CallBizDTO.BLL.IO.Input.Str(row["Name"]);
+                reasonsNoBilling.isActive = true;
 
-                allReasonsNoBilling.Add(reasonsNoDistribution);
+                allReasonsNoBilling.Add(reasonsNoBilling);
             }
 
             return allReasonsNoBilling.ToArray();
