@@ -51,19 +51,19 @@ namespace DorvoFen
 
                     // SingleOrDefault throws if a call has more than one description row, and
                     // gives null if it has none. Calls without a description are left out.
-                    CallDescription dt = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
-                    if (dt != null)
+                    CallDescription description = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
+                    if (description != null)
                     {
                         // Descriptions that start with "Error" or are blank are dropped from the
                         // result.
-                        if (!dt.CallString.StartsWith("Error") && !string.IsNullOrWhiteSpace(dt.CallString))
+                        if (!description.CallString.StartsWith("Error") && !string.IsNullOrWhiteSpace(description.CallString))
                         {
                             CustomerCallsMessagesManager ccm = new CustomerCallsMessagesManager();
                             ccm.CallID = item.ID;
                             ccm.MessageDate = item.StartDate;
                             ccm.MessageTime = item.EndTime;
                             ccm.MessageDuration = item.TotalTime;
-                            ccm.MessageInformation = dt.CallString;
+                            ccm.MessageInformation = description.CallString;
                             results.Add(ccm);
                             ccm = null;
                         }
@@ -93,15 +93,15 @@ namespace DorvoFen
                 foreach (Call item in Calls)
                 {
 
-                    CallDescription dt = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
-                    if (dt != null)
+                    CallDescription description = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
+                    if (description != null)
                     {
-                        if (dt.CallString.StartsWith("Error") || string.IsNullOrWhiteSpace(dt.CallString))
+                        if (description.CallString.StartsWith("Error") || string.IsNullOrWhiteSpace(description.CallString))
                         {
                         }
                         else
                         {
-                            results.Add(new CustomerCallsMessagesManager(item.ID, item.StartDate, item.EndTime, item.TotalTime, dt.CallString));
+                            results.Add(new CustomerCallsMessagesManager(item.ID, item.StartDate, item.EndTime, item.TotalTime, description.CallString));
                         }
                     }
 
@@ -134,11 +134,11 @@ namespace DorvoFen
                     foreach (Call item in calls)
                     {
 
-                        CallDescription dt = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
-                        if (dt != null)
+                        CallDescription description = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
+                        if (description != null)
                         {
                             // Entries whose text starts with "Error" or is blank are skipped.
-                            if (dt.CallString.StartsWith("Error") || string.IsNullOrWhiteSpace(dt.CallString))
+                            if (description.CallString.StartsWith("Error") || string.IsNullOrWhiteSpace(description.CallString))
                             {
                             }
                             else
@@ -150,7 +150,7 @@ namespace DorvoFen
                                 ccm.MessageDate = item.StartDate;
                                 ccm.MessageTime = item.EndTime;
                                 ccm.MessageDuration = item.TotalTime;
-                                ccm.MessageInformation = dt.CallString;
+                                ccm.MessageInformation = description.CallString;
                                 results.Add(ccm);
                                 ccm = null;
                             }
