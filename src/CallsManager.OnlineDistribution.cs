@@ -369,23 +369,23 @@ namespace DorvoFen
                             {
                                 if (string.IsNullOrWhiteSpace(item.DistributionValue))
                                     continue;
-                                List<DistributuionsDetail> dd = Datas.DistributuionsDetails
+                                List<DistributuionsDetail> details = Datas.DistributuionsDetails
                                                                    .Where(p => p.DistributionID == item.ID && p.IsActive == true).ToList();
-                                List<int> ddList = dd.Select(p => p.FormID).ToList();
-                                if (ddList.Count == 0)
+                                List<int> formIDs = details.Select(p => p.FormID).ToList();
+                                if (formIDs.Count == 0)
                                 {
                                     continue;
                                 }
-                                bool isD = false;
-                                foreach (int fID in ddList)
+                                bool isFormDistributed = false;
+                                foreach (int fID in formIDs)
                                 {
                                     int result = NewCall.CallSteps.Count(p => p.FormID == fID);
                                     if (result > 0)
                                     {
-                                        isD = true;
+                                        isFormDistributed = true;
                                     }
                                 }
-                                if (!isD)
+                                if (!isFormDistributed)
                                 {
                                     continue;
                                 }
