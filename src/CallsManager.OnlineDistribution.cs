@@ -42,8 +42,7 @@ namespace DorvoFen
                 mq.MsgType = (int)enumMessageType.EndClientSms;
                 EndClientManager endClientManager = new EndClientManager();
                 string SendTo = "";
-                string MsgValue = endClientManager.GetEndClientSmsViewMessageByID(NewCall.ID, ref SendTo);
-                mq.MsgValue = MsgValue;
+                mq.MsgValue = endClientManager.GetEndClientSmsViewMessageByID(NewCall.ID, ref SendTo);
                 string smsEndClientName = GetSmsEndClientName(NewCall.Department.CustomerID);
                 // text message
                 if (mq.ContactMessagesQueues == null)
@@ -357,7 +356,7 @@ namespace DorvoFen
                 }
                 if (company == null)
                 {
-                    company = Datas.Companies.FirstOrDefault(c => c.ID == 1);
+                    company = Datas.Companies.FirstOrDefault(c => c.ID == DEFAULT_COMPANY);
                 }
                 if (CustomerDistributions != null && CustomerDistributions.Count > 0)
                 {
@@ -370,23 +369,23 @@ namespace DorvoFen
                             {
                                 if (string.IsNullOrWhiteSpace(item.DistributionValue))
                                     continue;
-                                List<DistributuionsDetail> dd = Datas.DistributuionsDetails
+                                List<DistributuionsDetail> details = Datas.DistributuionsDetails
                                                                    .Where(p => p.DistributionID == item.ID && p.IsActive == true).ToList();
-                                List<int> ddList = dd.Select(p => p.FormID).ToList();
-                                if (ddList.Count == 0)
+                                List<int> formIDs = details.Select(p => p.FormID).ToList();
+                                if (formIDs.Count == 0)
                                 {
                                     continue;
                                 }
-                                bool isD = false;
-                                foreach (int fID in ddList)
+                                bool isFormDistributed = false;
+                                foreach (int fID in formIDs)
                                 {
                                     int result = NewCall.CallSteps.Count(p => p.FormID == fID);
                                     if (result > 0)
                                     {
-                                        isD = true;
+                                        isFormDistributed = true;
                                     }
                                 }
-                                if (!isD)
+                                if (!isFormDistributed)
                                 {
                                     continue;
                                 }
@@ -430,12 +429,12 @@ namespace DorvoFen
                                         MQ.MsgValue = cd.HtmlOnlineString;
                                         MQ.MsgType = (int)enumMessageType.Online;
                                         break;
-                                    case 53://API Distribution
+                                    case APIDistribution:
                                         APIUrlManager manager = new APIUrlManager();
                                         MQ.MsgValue = manager.GetAPIUrl(callid);
                                         MQ.MsgType = (int)enumMessageType.ApiDistribution;
                                         break;
-                                    case 61:
+                                    case WHATSAPP_DISTRIBUTION:
                                         MQ.MsgValue = cd.CallString;
                                         MQ.MsgType = (int)enumMessageType.CallString;
                                         break;
@@ -596,7 +595,7 @@ namespace DorvoFen
                                     {
                                         if (CMQ.StatusID != 99)
                                         {
-                                            CMQ.StatusID = 1;
+                                            CMQ.StatusID = (int)Enu_MsgState.New;
                                             CMQ.StatusDesc = "New";
                                         }
                                         Datas.MessagesQueues.ApplyChanges(MQ);

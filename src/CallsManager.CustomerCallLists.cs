@@ -29,7 +29,6 @@ namespace DorvoFen
         public CustomerCallsMessagesManager[] GetCallsMessagesByCustomerID(int CustomerID,  DateTime  FromDateTime, DateTime ToDateTime)
         {
             var results = new List<CustomerCallsMessagesManager>();
-            StringBuilder builder = new StringBuilder();
             // A zero ID returns null rather than an empty array, so callers must check for null.
             if (CustomerID == 0)
                 return null;
@@ -47,26 +46,24 @@ namespace DorvoFen
                     calls.AddRange(entities.Calls.Where(p => p.DepartmentID == dep.ID & p.StartDate >= FromDateTime & p.StartDate < ToDateTime).ToList());
                 }
 
-                List<CallDescription> details = new List<CallDescription>();
-
                 foreach (Call item in calls)
                 {
 
                     // SingleOrDefault throws if a call has more than one description row, and
                     // gives null if it has none. Calls without a description are left out.
-                    CallDescription dt = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
-                    if (dt != null)
+                    CallDescription description = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
+                    if (description != null)
                     {
                         // Descriptions that start with "Error" or are blank are dropped from the
                         // result.
-                        if (!dt.CallString.StartsWith("Error") && !string.IsNullOrWhiteSpace(dt.CallString))
+                        if (!description.CallString.StartsWith("Error") && !string.IsNullOrWhiteSpace(description.CallString))
                         {
                             CustomerCallsMessagesManager ccm = new CustomerCallsMessagesManager();
                             ccm.CallID = item.ID;
                             ccm.MessageDate = item.StartDate;
                             ccm.MessageTime = item.EndTime;
                             ccm.MessageDuration = item.TotalTime;
-                            ccm.MessageInformation = dt.CallString;
+                            ccm.MessageInformation = description.CallString;
                             results.Add(ccm);
                             ccm = null;
                         }
@@ -86,7 +83,6 @@ namespace DorvoFen
         public CustomerCallsMessagesManager[] GetCallsDescriptionByDepartmentID(int DepartmentID, DateTime FromDateTime, DateTime ToDateTime)
         {
             var results = new List<CustomerCallsMessagesManager>();
-            StringBuilder builder = new StringBuilder();
             if (DepartmentID == 0)
                 return null;
 
@@ -94,21 +90,18 @@ namespace DorvoFen
             {
                 var Calls = entities.Calls.Where(p => p.DepartmentID == DepartmentID & p.StartDate >= FromDateTime & p.StartDate < ToDateTime).ToList();
 
-
-                List<CallDescription> details = new List<CallDescription>();
-
                 foreach (Call item in Calls)
                 {
 
-                    CallDescription dt = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
-                    if (dt != null)
+                    CallDescription description = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
+                    if (description != null)
                     {
-                        if (dt.CallString.StartsWith("Error") || string.IsNullOrWhiteSpace(dt.CallString))
+                        if (description.CallString.StartsWith("Error") || string.IsNullOrWhiteSpace(description.CallString))
                         {
                         }
                         else
                         {
-                            results.Add(new CustomerCallsMessagesManager(item.ID, item.StartDate, item.EndTime, item.TotalTime, dt.CallString));
+                            results.Add(new CustomerCallsMessagesManager(item.ID, item.StartDate, item.EndTime, item.TotalTime, description.CallString));
                         }
                     }
 
@@ -127,7 +120,6 @@ namespace DorvoFen
         public CustomerCallsMessagesManager[] GetCallsDescriptionByCustomerID(int CustomerID, DateTime FromDateTime, DateTime ToDateTime)
         {
             var results = new List<CustomerCallsMessagesManager>();
-            StringBuilder builder = new StringBuilder();
             if (CustomerID == 0)
                 return null;
 
@@ -137,18 +129,16 @@ namespace DorvoFen
 
                 foreach (Department dep in Departments)
                 {
-                    List<Call> calls = new List<Call>();
-                    calls = entities.Calls.Where(p => p.DepartmentID == dep.ID & p.StartDate >= FromDateTime & p.StartDate < ToDateTime).ToList();
-                    List<CallDescription> details = new List<CallDescription>();
+                    List<Call> calls = entities.Calls.Where(p => p.DepartmentID == dep.ID & p.StartDate >= FromDateTime & p.StartDate < ToDateTime).ToList();
 
                     foreach (Call item in calls)
                     {
 
-                        CallDescription dt = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
-                        if (dt != null)
+                        CallDescription description = entities.CallDescriptions.SingleOrDefault(p => p.CallID == item.ID);
+                        if (description != null)
                         {
                             // Entries whose text starts with "Error" or is blank are skipped.
-                            if (dt.CallString.StartsWith("Error") || string.IsNullOrWhiteSpace(dt.CallString))
+                            if (description.CallString.StartsWith("Error") || string.IsNullOrWhiteSpace(description.CallString))
                             {
                             }
                             else
@@ -160,7 +150,7 @@ namespace DorvoFen
                                 ccm.MessageDate = item.StartDate;
                                 ccm.MessageTime = item.EndTime;
                                 ccm.MessageDuration = item.TotalTime;
-                                ccm.MessageInformation = dt.CallString;
+                                ccm.MessageInformation = description.CallString;
                                 results.Add(ccm);
                                 ccm = null;
                             }
@@ -185,11 +175,6 @@ namespace DorvoFen
             var results = new List<CustomerCallsMessagesManager>();
             if (CustomerID == 0)
                 return null;
-            DateTime todaydate;
-
-            todaydate = DateTime.Now;
-            DateTime FormDate = new DateTime(todaydate.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0);
-
 
             HelperCommon.SqlProviders helper = new HelperCommon.SqlProviders();
             helper.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
@@ -203,8 +188,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 0)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[0];
+                DataTable dtCallsDetails = ds.Tables[0];
 
                 // Each row of the first result set becomes one call entry. The direct casts throw
                 // if CallID, DepartmentID, FormID, StartDate or EndTime come back as DBNull.
@@ -229,8 +213,7 @@ namespace DorvoFen
             // leaves its entries out and raises no error.
             if (ds.Tables.Count > 1)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[1];
+                DataTable dtCallsDetails = ds.Tables[1];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Adds one summary entry built from the first row of the second result set. It
@@ -251,8 +234,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 2)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[2];
+                DataTable dtCallsDetails = ds.Tables[2];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Per-form rows from the third result set are tagged with MessageDuration
@@ -277,8 +259,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 3)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[3];
+                DataTable dtCallsDetails = ds.Tables[3];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Rows from the fourth result set have the same shape as the third, tagged
@@ -302,8 +283,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 4)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[4];
+                DataTable dtCallsDetails = ds.Tables[4];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Rows from the fifth result set have the same shape again, tagged with -3030.
@@ -326,8 +306,7 @@ namespace DorvoFen
 
             if (ds.Tables.Count > 5)
             {
-                DataTable dtCallsDetails = new DataTable();
-                dtCallsDetails = ds.Tables[5];
+                DataTable dtCallsDetails = ds.Tables[5];
                 if (dtCallsDetails.Rows.Count > 0)
                 {
                     // Daily totals are tagged with -301301. CallID holds day_id,
@@ -361,11 +340,6 @@ namespace DorvoFen
             results.Add(new Dashbord("", "",0));
             if (CustomerID == 0)
                 return results.ToArray();
-            DateTime todaydate;
-
-            todaydate = DateTime.Now;
-            DateTime FormDate = new DateTime(todaydate.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0);
-
 
             HelperCommon.SqlProviders helper = new HelperCommon.SqlProviders();
             helper.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
