@@ -199,7 +199,7 @@ namespace DorvoFen
                     }
                     DataTable dt1 = ds.Tables[0];
 
-                    List<DistributionRender> DistributionRender = new List<DistributionRender>();
+                    List<DistributionRender> renders = new List<DistributionRender>();
                     DistributionRender dir;
 
 
@@ -217,42 +217,42 @@ namespace DorvoFen
                         dir.DistributionType = Input.Num(row["DistributionType"]);
                         dir.FromCall = Input.Num(row["FromCall"]);
                         dir.IsSendEmptyEmail = Input.Bool(row["IsSendEmptyEmail"]);
-                        DistributionRender.Add(dir);
+                        renders.Add(dir);
                     }
        
                     // Customers are handled in ascending CustomerID order, and recipients within a
                     // customer in DistributionValue order.
-                    DistributionRender = DistributionRender.OrderBy(p => p.CustomerID).ToList();
+                    renders = renders.OrderBy(p => p.CustomerID).ToList();
 
-                    List<int> lstCustomers = DistributionRender.Select(p => p.CustomerID).Distinct().ToList();
-                    List<List<DistributionRender>> lstNew = new List<List<DistributionRender>>();
+                    List<int> lstCustomers = renders.Select(p => p.CustomerID).Distinct().ToList();
+                    List<List<DistributionRender>> recipientGroups = new List<List<DistributionRender>>();
                     foreach (int item in lstCustomers)
                     {
-                        List<DistributionRender> lst0 = DistributionRender.ToList().Where(p => p.CustomerID == item).ToList();
+                        List<DistributionRender> customerRenders = renders.ToList().Where(p => p.CustomerID == item).ToList();
                         sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel Proxy lstCustomers", "", "");
-                        lst0 = lst0.OrderBy(p => p.DistributionValue).ToList();
-                        List<string> fff = lst0.Select(p => p.DistributionValue).Distinct().ToList();
+                        customerRenders = customerRenders.OrderBy(p => p.DistributionValue).ToList();
+                        List<string> recipients = customerRenders.Select(p => p.DistributionValue).Distinct().ToList();
                         // Each inner list holds every distribution of one customer to one
                         // recipient value. One HTML file and one queued message are produced per
                         // list, even when several forms feed it. For example, customer 7 with rows
                         // for "a@x" form 3 and "a@x" form 5 gives one group of two.
-                        for (int i = 0; i < fff.Count; i++)//p_level1 - customer
+                        for (int i = 0; i < recipients.Count; i++)//p_level1 - customer
                         {
-                            List<DistributionRender> lst = lst0.Where(p => p.DistributionValue == fff[i]).ToList();
-                            if (lst.Count > 0)
+                            List<DistributionRender> recipientRenders = customerRenders.Where(p => p.DistributionValue == recipients[i]).ToList();
+                            if (recipientRenders.Count > 0)
                             {
-                                lstNew.Add(lst);
+                                recipientGroups.Add(recipientRenders);
                             }
                         }
                     }
-                    for (int i0 = 0; i0 < lstNew.Count; i0++)//p_level2 - DistributionRender
+                    for (int i0 = 0; i0 < recipientGroups.Count; i0++)//p_level2 - DistributionRender
                     {
                         try
                         {
                             sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel Proxy for on lst1", "", "");
                             try
                             {
-                                sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel Proxy for on lst1 customer is " + lstNew[i0][0].CustomerID, "", "");
+                                sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel Proxy for on lst1 customer is " + recipientGroups[i0][0].CustomerID, "", "");
                             }
                             catch (Exception e1)
                             {
@@ -271,24 +271,24 @@ namespace DorvoFen
                             string FileName = "";
                             string pathExel = "";
 
-                            for (int i1 = 0; i1 < lstNew[i0].Count; i1++)//Distribution
+                            for (int i1 = 0; i1 < recipientGroups[i0].Count; i1++)//Distribution
                             {
-                                dr.ID = lstNew[i0][i1].ID;
-                                dr.CustomerID = lstNew[i0][i1].CustomerID;
-                                dr.DistributionValue = lstNew[i0][i1].DistributionValue;
-                                dr.DistributionID = lstNew[i0][i1].DistributionID;
-                                dr.FormID = lstNew[i0][i1].FormID;
-                                dr.DistributionType = lstNew[i0][i1].DistributionType;
-                                dr.FromCall = lstNew[i0][i1].FromCall;
-                                dr.IsSendEmptyEmail = lstNew[i0][i1].IsSendEmptyEmail;
-                                int _customerID = lstNew[i0][i1].CustomerID;
-                                int _FormID = lstNew[i0][i1].FormID;
+                                dr.ID = recipientGroups[i0][i1].ID;
+                                dr.CustomerID = recipientGroups[i0][i1].CustomerID;
+                                dr.DistributionValue = recipientGroups[i0][i1].DistributionValue;
+                                dr.DistributionID = recipientGroups[i0][i1].DistributionID;
+                                dr.FormID = recipientGroups[i0][i1].FormID;
+                                dr.DistributionType = recipientGroups[i0][i1].DistributionType;
+                                dr.FromCall = recipientGroups[i0][i1].FromCall;
+                                dr.IsSendEmptyEmail = recipientGroups[i0][i1].IsSendEmptyEmail;
+                                int _customerID = recipientGroups[i0][i1].CustomerID;
+                                int _FormID = recipientGroups[i0][i1].FormID;
 
                                 // A null FromCall means the distribution has no starting point,
                                 // and it adds nothing to the report.
-                                if (lstNew[i0][i1].FromCall != null)
+                                if (recipientGroups[i0][i1].FromCall != null)
                                 {
-                                    int _FromCall = (int)lstNew[i0][i1].FromCall;
+                                    int _FromCall = (int)recipientGroups[i0][i1].FromCall;
                                     sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel fromCall " + _FromCall + " CustomerID=" + _customerID.ToString() + " FormID=" + _FormID.ToString(), "", "");
                                     
                                     // Calls on this form from FromCall onward, excluding calls
@@ -372,7 +372,7 @@ namespace DorvoFen
                                                 // SMS text. Fax adds nothing here, so a fax-only
                                                 // group stays empty unless other text, such as the
                                                 // headings, was appended.
-                                                switch (lstNew[i0][i1].DistributionType)
+                                                switch (recipientGroups[i0][i1].DistributionType)
                                                 {
                                                     case (int)Enu_DistributionType.DistributionByEmail:
                                                         if (!string.IsNullOrWhiteSpace(cd.HtmlString))
