@@ -544,7 +544,7 @@ namespace DorvoFen
                 msg.DistributionID = dir.DistributionID;
                 // DistributionType is used directly as the message type. InsertMessageToQueue maps
                 // 1, 2 and 3 to the fax, e-mail and SMS queues.
-                msg.MsgType = int.Parse(dir.DistributionType.ToString());
+                msg.MsgType = dir.DistributionType;
                 msg.MsgValue = FileName;
                 ContactMessagesQueue c = new ContactMessagesQueue();
                 c.MessagesQueue = msg;
@@ -659,15 +659,15 @@ namespace DorvoFen
                 qm.ContactQueueID = msg.ContactMessagesQueues[0].ID;
                 qm.ContactType = msg.ContactMessagesQueues[0].ContactType;
                 qm.SendTo = msg.ContactMessagesQueues[0].SendTo;
-                qm.StatusID = 2;
+                qm.StatusID = (int)Enu_MsgState.InQeque;
                 qm.StatusDesc = "In Queue";
                 // A missing MessageQueueSystemType setting throws here, before anything is sent.
                 string MessageQueueSystemType = ConfigurationManager.AppSettings["MessageQueueSystemType"].ToString();
                 switch (msg.MsgType)
                 {
-                    case 1: qMailer = new System.Messaging.MessageQueue((@".\private$\FaxQueue" + MessageQueueSystemType)); break;
-                    case 2: qMailer = new System.Messaging.MessageQueue((@".\private$\EmailQueue" + MessageQueueSystemType)); break;
-                    case 3: qMailer = new System.Messaging.MessageQueue((@".\private$\SmsQueue" + MessageQueueSystemType)); break;
+                    case (int)Enu_DistributionType.DistributionByFax: qMailer = new System.Messaging.MessageQueue(@".\private$\FaxQueue" + MessageQueueSystemType); break;
+                    case (int)Enu_DistributionType.DistributionByEmail: qMailer = new System.Messaging.MessageQueue(@".\private$\EmailQueue" + MessageQueueSystemType); break;
+                    case (int)Enu_DistributionType.DistributionBySms: qMailer = new System.Messaging.MessageQueue(@".\private$\SmsQueue" + MessageQueueSystemType); break;
                     default:
                         break;
                 }
