@@ -55,12 +55,12 @@ namespace DorvoFen
                 // Replaces the loaded details with only the active ones, so callers never see
                 // inactive rows. The collection is built before the context is disposed, while the
                 // included data is still attached.
-                var dd = new TrackableCollection<DistributuionsDetail>();
+                var activeDetails = new TrackableCollection<DistributuionsDetail>();
                 foreach (var item in cd.DistributuionsDetails.Where(p => p.IsActive))
                 {
-                    dd.Add(item);
+                    activeDetails.Add(item);
                 }
-                cd.DistributuionsDetails = dd;
+                cd.DistributuionsDetails = activeDetails;
 
                 return cd;
             }
@@ -861,20 +861,20 @@ namespace DorvoFen
                         // "formId^@^callScriptId^@^json". Items with any other number of parts are
                         // skipped.
                         string strArrayItem = ((string[,])arrExel[i])[0, 1];
-                        string[] s = strArrayItem.Split(new string[] { "^@^" }, StringSplitOptions.None);//split item
+                        string[] parts = strArrayItem.Split(new string[] { "^@^" }, StringSplitOptions.None);//split item
 
                         DataTable dtFromCall = new DataTable();
 
-                        if (s.Length == 3)
+                        if (parts.Length == 3)
                         {
-                            _formid = Input.Num(s[0]);
-                            _callscriptid = Input.Num(s[1]);
+                            _formid = Input.Num(parts[0]);
+                            _callscriptid = Input.Num(parts[1]);
 
-                            string Call_Oneanswerlist_QuestionChange = Input.Str(s[2]);
+                            string answersJson = Input.Str(parts[2]);
                             dtFromCall = new DataTable();
                             try
                             {
-                                dtFromCall = JsonConvert.DeserializeObject<DataTable>(Call_Oneanswerlist_QuestionChange);
+                                dtFromCall = JsonConvert.DeserializeObject<DataTable>(answersJson);
                             }
                             catch (Exception ex)
                             {
@@ -1231,10 +1231,8 @@ namespace DorvoFen
             dv1.Sort = "FormID,CallScriptID,CallID";
             DataTable sortedDT = dv1.ToTable();
             string strErr = "";
-            string pathExel1 = String.Empty;
-            ExcelExportService excerl = new ExcelExportService(sqlProviders, _SmsSendedState, _EndClientForms);
-            pathExel1 = excerl.CreateExcelRound_NPOI(sortedDT, ref strErr, pathExel, customerId, temp);
-            return pathExel1;
+            ExcelExportService exporter = new ExcelExportService(sqlProviders, _SmsSendedState, _EndClientForms);
+            return exporter.CreateExcelRound_NPOI(sortedDT, ref strErr, pathExel, customerId, temp);
         }
 
         /// <summary>
@@ -1246,7 +1244,7 @@ namespace DorvoFen
         {
             string _returnMsg = "";
             string _FormName = "";
-            Boolean _addMemuzagim = false;
+            Boolean addSmsSentColumn = false;
             try
             {
                 log_type = "Information";
@@ -1268,52 +1266,52 @@ namespace DorvoFen
                     int lastColumnCount = -1;
                     int lastRowWrited = 0;
                     DataView dv = new DataView(dtEx);
-                    DataTable dtEx1 = new DataTable();
-                    dtEx1 = dv.ToTable(true, "FormID");
+                    DataTable formIDs = new DataTable();
+                    formIDs = dv.ToTable(true, "FormID");
                     int _FormID = 0;
                     int _callscriptid = 0;
-                    int _callscriptid2 = 0;
+                    int titleCallScriptID = 0;
                     Boolean isCallInserted = false;
-                    foreach (DataRow row1 in dtEx1.Rows)
+                    foreach (DataRow row1 in formIDs.Rows)
                     {
                         _FormID = Input.Num(row1["FormID"]);
                         _callscriptid = 0;
                         _FormName = "";
                         lastRowWrited = 0;
                         lastColumnCount = -1;
-                        DataTable qr_dtEx = dtEx.AsEnumerable().Where(row => row.Field<int>("FormID") == _FormID).OrderBy(row => row.Field<int>("CallScriptID")).ThenBy(row => row.Field<int>("CallID")).CopyToDataTable();
-                        if (qr_dtEx.Rows.Count > 0)
+                        DataTable formRows = dtEx.AsEnumerable().Where(row => row.Field<int>("FormID") == _FormID).OrderBy(row => row.Field<int>("CallScriptID")).ThenBy(row => row.Field<int>("CallID")).CopyToDataTable();
+                        if (formRows.Rows.Count > 0)
                         {
                             isCallInserted = false;
-                            _FormName = Input.Str(qr_dtEx.Rows[0]["FormName"]).Trim();
-                            _callscriptid2 = Input.Num(qr_dtEx.Rows[0]["CallScriptID"]);
+                            _FormName = Input.Str(formRows.Rows[0]["FormName"]).Trim();
+                            titleCallScriptID = Input.Num(formRows.Rows[0]["CallScriptID"]);
                             xlWorkSheet = null;
                             GetSheetExcel(ref xlWorkBook, ref xlWorkSheet, _FormName);
                             string[,] data_calls = new string[0, 0];
                             string[,] data_titles = new string[0, 0];
-                            foreach (DataRow row in qr_dtEx.Rows)
+                            foreach (DataRow row in formRows.Rows)
                             {
                                 DataTable dtFromCall_Title = new DataTable();
                                 bool newCallTitle = true;
-                                string Call_Oneanswerlist_QuestionChange = Input.Str(row["ExelString"]);
+                                string answersJson = Input.Str(row["ExelString"]);
                                 _callscriptid = Input.Num(row["CallScriptID"]);
                                 try
                                 {
-                                    dtFromCall_Title = JsonConvert.DeserializeObject<DataTable>(Call_Oneanswerlist_QuestionChange);
+                                    dtFromCall_Title = JsonConvert.DeserializeObject<DataTable>(answersJson);
                                     if (dtFromCall_Title.Rows.Count > 0)
                                     {
                                         // Takes the row with the largest ID, so an added question
                                         // gets ID max+1 and lands in the next free column. This
                                         // requires "ID" to deserialize as long; otherwise
                                         // Field<long> throws and the catch below logs it.
-                                        DataRow row1_dt = dtFromCall_Title.AsEnumerable().OrderByDescending(r => r.Field<long>("ID")).CopyToDataTable().Rows[0];
+                                        DataRow maxIdRow = dtFromCall_Title.AsEnumerable().OrderByDescending(r => r.Field<long>("ID")).CopyToDataTable().Rows[0];
                                         DataRow newRow;
                                         newRow = dtFromCall_Title.NewRow();
-                                        long maxID = SqlProviders.setValue(row1_dt, "ID", (long)0);
-                                        // _addMemuzagim is false and is never set in this method,
+                                        long maxID = SqlProviders.setValue(maxIdRow, "ID", (long)0);
+                                        // addSmsSentColumn is false and is never set in this method,
                                         // so the extra SMS-sent question column is never added
                                         // here.
-                                        if (_addMemuzagim)
+                                        if (addSmsSentColumn)
                                         {
                                             if (_EndClientForms.Where(p => p == SqlProviders.setValue(row, "FormID", 0)).Count() > 0)
                                             {
@@ -1342,11 +1340,11 @@ namespace DorvoFen
                                     // A title row is written on the first row of a form
                                     // (lastColumnCount == -1), on a change of call script, or
                                     // when the number of answers differs from the last title.
-                                    if (lastColumnCount == -1 || _callscriptid != _callscriptid2 || dataColumnCount != lastColumnCount)
+                                    if (lastColumnCount == -1 || _callscriptid != titleCallScriptID || dataColumnCount != lastColumnCount)
                                     {
                                         newCallTitle = true;
                                         lastColumnCount = dataColumnCount;
-                                        _callscriptid2 = _callscriptid;
+                                        titleCallScriptID = _callscriptid;
                                     }
                                     else
                                     { newCallTitle = false; }
