@@ -272,15 +272,15 @@ namespace DorvoFen
                 // The workbook and the HTML file share one base name, <customerID>_<stamp>, and
                 // differ only in extension.
                 string path_excel = ServicesTempFilesPath + CurrentCustomer.ID + Path.DirectorySeparatorChar + CurrentCustomer.ID + "_" + date + ".xlsx";
-                string PdfFilePath = ServicesTempFilesPath + CurrentCustomer.ID + Path.DirectorySeparatorChar + CurrentCustomer.ID + "_" + date + ".htm";
+                string htmlFilePath = ServicesTempFilesPath + CurrentCustomer.ID + Path.DirectorySeparatorChar + CurrentCustomer.ID + "_" + date + ".htm";
                 StreamWriter sw;
 
 
-                sw = new StreamWriter(PdfFilePath, false, Encoding.UTF8);
+                sw = new StreamWriter(htmlFilePath, false, Encoding.UTF8);
                 // The .htm file is always written with block sections hidden, whichever msgType
                 // built the merge.
-                string tolala = mergedReport.ToString().Replace("style=\"display: block\">", "style=\"display: none\">");
-                sw.Write(tolala);
+                string htmlText = mergedReport.ToString().Replace("style=\"display: block\">", "style=\"display: none\">");
+                sw.Write(htmlText);
                 sw.Flush();
                 sw.Close();
 
@@ -295,17 +295,17 @@ namespace DorvoFen
 
                 // fromCall and toCall are 0 here. The call list and the customer ID select the
                 // rows.
-                var Exele_string_status = CreateExcelNew(path_excel, CurrentCustomer.ID, ServicesTempFilesPath, 0, 0, calls_in_exel);
+                var excelPath = CreateExcelNew(path_excel, CurrentCustomer.ID, ServicesTempFilesPath, 0, 0, calls_in_exel);
 
 
                 // The Excel path is appended after '#' only when the workbook reported a non-empty
                 // status. Readers of MsgValue split the two paths on '#'.
-                if (!string.IsNullOrEmpty(Exele_string_status))
+                if (!string.IsNullOrEmpty(excelPath))
                 {
-                    PdfFilePath = PdfFilePath + "#" + path_excel;
+                    htmlFilePath = htmlFilePath + "#" + path_excel;
                 }
 
-                newMessageQueue.MsgValue = "File Path: " + PdfFilePath;
+                newMessageQueue.MsgValue = "File Path: " + htmlFilePath;
 
                 ContactMessagesQueue newContactMessageQueue = new ContactMessagesQueue();
                 // The contact entry is reachable only through its link to newMessageQueue. The
@@ -340,19 +340,19 @@ namespace DorvoFen
             // The loaded rows are merged into dtEx so that the five columns exist even when the
             // procedure returns none. Sorting and the NPOI export then always see FormID,
             // CallScriptID and CallID.
-            DataTable dtEx2 = GetCallForExelDist(customerId, listCalls, fromCall, toCall);
+            DataTable loadedCalls = GetCallForExelDist(customerId, listCalls, fromCall, toCall);
           
 
-            if (dtEx2.Rows.Count > 0)
+            if (loadedCalls.Rows.Count > 0)
             {
-                int CurrentCallIDD = Convert.ToInt32(dtEx2.Compute("max(CallID)", string.Empty));
+                int CurrentCallIDD = Convert.ToInt32(loadedCalls.Compute("max(CallID)", string.Empty));
 
 
                  try
                 {
                     // MissingSchemaAction.Add keeps any extra columns the procedure returns. A
                     // merge failure is swallowed, which leaves dtEx empty.
-                    dtEx.Merge(dtEx2, false, MissingSchemaAction.Add);
+                    dtEx.Merge(loadedCalls, false, MissingSchemaAction.Add);
 
 
                 }
@@ -360,23 +360,20 @@ namespace DorvoFen
 
             }
 
-            DataView dataView2 = dtEx.DefaultView;
+            DataView sortedView = dtEx.DefaultView;
             // Rows are grouped by form first, so each form's calls become contiguous for the
             // per-sheet export.
-            dataView2.Sort = "FormID,CallScriptID,CallID";
-            DataTable dataTable2 = dataView2.ToTable();
+            sortedView.Sort = "FormID,CallScriptID,CallID";
+            DataTable sortedCalls = sortedView.ToTable();
 
 
 
             string str_err="";
             // The exporter receives this instance's sqlProviders field. Its connection string is
             // set only inside GenerateMessageQueueToFaxAndMail.
-            ExcelExportService ess = new ExcelExportService(this.sqlProviders, null, null);
+            ExcelExportService exporter = new ExcelExportService(this.sqlProviders, null, null);
 
-            string status = ess.CreateExelRound2_NPOI(dataTable2, ref str_err, pathExel, customerId, temp);
-         
-
-            return status;
+            return exporter.CreateExelRound2_NPOI(sortedCalls, ref str_err, pathExel, customerId, temp);
         }
 
         public  string CreateExelRound2(DataTable dtEx, ref string str_err, string pathExel, int customerID, string serviceTempFilesPath)
@@ -418,14 +415,14 @@ namespace DorvoFen
                     Excel.Workbook xlWorkBook = null;
                     Excel.Worksheet xlWorkSheet = null;
 
-                    CreateAppExel2(ref xlApp, pathExel, ref xlWorkBook, ref xlWorkSheet, customerID);
+                    CreateAppExel(ref xlApp, pathExel, ref xlWorkBook, ref xlWorkSheet, customerID);
 
 
                     #region CreateExel
 
                     
                     object misValue = Missing.Value;
-                    int LastRataRecord = -1;
+                    int lastColumnCount = -1;
                   
                     DataView dv1 = new DataView(dtEx);
                     DataTable distinctValuesFormID = new DataTable();
@@ -445,15 +442,15 @@ namespace DorvoFen
                         countRowsInTable = 0;
                         // The per-form state resets, so the first call with data in a form always
                         // writes a header row.
-                        LastRataRecord = -1;
+                        lastColumnCount = -1;
 
-                        DataTable dt1 = dtEx.AsEnumerable().Where(row1 => row1.Field<int>("FormID") == FormID).OrderBy(row1 => row1.Field<int>("CallScriptID")).ThenBy(row1 => row1.Field<int>("CallID")).CopyToDataTable<DataRow>();
+                        DataTable formRows = dtEx.AsEnumerable().Where(row1 => row1.Field<int>("FormID") == FormID).OrderBy(row1 => row1.Field<int>("CallScriptID")).ThenBy(row1 => row1.Field<int>("CallID")).CopyToDataTable<DataRow>();
 
-                        if (dt1.Rows.Count > 0)
+                        if (formRows.Rows.Count > 0)
                         {
                             isCallInserted = false;
-                            currentFormName = Input.Str(dt1.Rows[0]["FormName"]).Trim();
-                            callScriptID = Input.Num(dt1.Rows[0]["CallScriptID"]);
+                            currentFormName = Input.Str(formRows.Rows[0]["FormName"]).Trim();
+                            callScriptID = Input.Num(formRows.Rows[0]["CallScriptID"]);
 
                             xlWorkSheet = null;
                             GetSheetExcel(ref xlWorkBook, ref xlWorkSheet, currentFormName);
@@ -463,12 +460,12 @@ namespace DorvoFen
                             string[,] arrayCallsTitles = new string[0, 0];
 
 
-                            foreach (DataRow row1 in dt1.Rows)
+                            foreach (DataRow row1 in formRows.Rows)
                             {
                                 DataTable dt = new DataTable();
-                                DataRow newDataRow;
+                                DataRow maxIdRow;
 
-                                bool cond1 = true;
+                                bool writeTitle = true;
                                 string jsonCallStringExel = Input.Str(row1["ExelString"]);
                                
                               
@@ -487,11 +484,11 @@ namespace DorvoFen
                                         // produced by Json.NET types integral numbers as long,
                                         // hence Field<long>.
                                         dt.AsEnumerable().OrderByDescending(r => r.Field<long>("ID")).CopyToDataTable();
-                                        newDataRow = dt.AsEnumerable().OrderByDescending(r => r.Field<long>("ID")).CopyToDataTable().Rows[0];
+                                        maxIdRow = dt.AsEnumerable().OrderByDescending(r => r.Field<long>("ID")).CopyToDataTable().Rows[0];
 
                                         dt.NewRow();
-                                        SqlProviders.setValue<long>(newDataRow, "ID", 0);
-                                        SqlProviders.setValue<string>(newDataRow, "ExelColumnID", "");
+                                        SqlProviders.setValue<long>(maxIdRow, "ID", 0);
+                                        SqlProviders.setValue<string>(maxIdRow, "ExelColumnID", "");
                                       
 
                                         if (newCallTitle)
@@ -521,20 +518,20 @@ namespace DorvoFen
                                     // change of script, or a change of question count. Example:
                                     // calls of one script with 5, 5 and 7 questions give a header
                                     // before the first and before the third only.
-                                    if (LastRataRecord == -1 || rowCallScriptID != callScriptID || LastRataRecord != countCellHeader)
+                                    if (lastColumnCount == -1 || rowCallScriptID != callScriptID || lastColumnCount != countCellHeader)
                                     {
-                                        cond1 = true;
-                                        LastRataRecord = countCellHeader;
+                                        writeTitle = true;
+                                        lastColumnCount = countCellHeader;
                                         callScriptID = rowCallScriptID;
 
                                     }
                                     else
                                     {
-                                        cond1 = false;
+                                        writeTitle = false;
                                     }
 
 
-                                    if (cond1)
+                                    if (writeTitle)
                                     {
 
                                         // Buffered rows under the previous header are written out
@@ -564,20 +561,20 @@ namespace DorvoFen
 
                                            
 
-                                            var oRange1 = xlWorkSheet.Cells[countRowsInTable, 1];
-                                            var oRange2 = xlWorkSheet.Cells[countRowsInTable, countCellHeader];
+                                            var firstCell = xlWorkSheet.Cells[countRowsInTable, 1];
+                                            var lastCell = xlWorkSheet.Cells[countRowsInTable, countCellHeader];
 
                                             // Writing a 1×N array to the whole range in one Value2
                                             // assignment avoids a COM round trip per cell.
-                                            Excel.Range oRange3 = xlWorkSheet.get_Range(oRange1, oRange2);
-                                            oRange3.Value2 = arrayCallsTitles;
-                                            oRange3.Interior.Color = System.Drawing.Color.Yellow.ToArgb();
-                                            oRange3.Borders.Color = System.Drawing.Color.Black.ToArgb();
-                                            oRange3.Font.Bold = true;
-                                            oRange3.Font.Color = System.Drawing.Color.Blue.ToArgb();
-                                            oRange3.VerticalAlignment = Excel.XlVAlign.xlVAlignTop;
-                                            oRange3.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-                                            oRange3.EntireColumn.AutoFit();
+                                            Excel.Range titleRange = xlWorkSheet.get_Range(firstCell, lastCell);
+                                            titleRange.Value2 = arrayCallsTitles;
+                                            titleRange.Interior.Color = System.Drawing.Color.Yellow.ToArgb();
+                                            titleRange.Borders.Color = System.Drawing.Color.Black.ToArgb();
+                                            titleRange.Font.Bold = true;
+                                            titleRange.Font.Color = System.Drawing.Color.Blue.ToArgb();
+                                            titleRange.VerticalAlignment = Excel.XlVAlign.xlVAlignTop;
+                                            titleRange.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                                            titleRange.EntireColumn.AutoFit();
                                         }
                                         catch (Exception ex)
                                         {
@@ -604,7 +601,7 @@ namespace DorvoFen
                             // This writes the calls still buffered after the last header of the
                             // form.
                             InsertCallsIntoExel(ref arrayAllCalls, ref countRowsInTable, ref xlWorkSheet, ref isCallInserted);
-                        }//end if dt1!=0
+                        }//end if formRows!=0
                     }
                     try
                     {
@@ -676,15 +673,15 @@ namespace DorvoFen
 
         private void GetSheetExcel(ref Microsoft.Office.Interop.Excel.Workbook xlWorkBook, ref Microsoft.Office.Interop.Excel.Worksheet xlWorkSheet, string FormName)
         {
-            string trenutnoIme = "";
+            string currentName = "";
             bool formNameIsEquals = false;
             for (int i = 1; i <= xlWorkBook.Worksheets.Count; i++)
             {
                 xlWorkSheet = xlWorkBook.Worksheets[i];
-                trenutnoIme = xlWorkSheet.Name;
+                currentName = xlWorkSheet.Name;
                 // Trailing "..." is ignored on both sides, so a name shortened by the truncation
                 // below still matches its form.
-                if (FormName.Replace("...", "") == trenutnoIme.Replace("...", ""))
+                if (FormName.Replace("...", "") == currentName.Replace("...", ""))
                 {
                     formNameIsEquals = true;
                     break;
@@ -699,12 +696,12 @@ namespace DorvoFen
                 for (int i = 1; i <= xlWorkBook.Worksheets.Count; i++)
                 {
                     xlWorkSheet = xlWorkBook.Worksheets[i];
-                    trenutnoIme = xlWorkSheet.Name;
+                    currentName = xlWorkSheet.Name;
 
                     // Default-named sheets ("Sheet…") are reused before new ones are added. A
                     // rename failure, such as a duplicate or an invalid name, moves on to the next
                     // sheet.
-                    if (trenutnoIme.IndexOf("Sheet") != -1)
+                    if (currentName.IndexOf("Sheet") != -1)
                     {
                         try
                         {
@@ -744,7 +741,7 @@ namespace DorvoFen
         /// On return the workbook holds exactly one sheet, named "Sheet1", ready for GetSheetExcel
         /// to rename it.
         /// </summary>
-        private void CreateAppExel2(ref Excel.Application xlApp, string pathExel, ref Excel.Workbook xlWorkBook, ref Excel.Worksheet xlWorkSheet, int CustomerID)
+        private void CreateAppExel(ref Excel.Application xlApp, string pathExel, ref Excel.Workbook xlWorkBook, ref Excel.Worksheet xlWorkSheet, int CustomerID)
         {
             object misValue = Missing.Value;
 
@@ -835,17 +832,17 @@ namespace DorvoFen
                     // counter ends at 6, one past the last written row.
                     lastRowWrited = lastRowWrited + 1;
 
-                    var oRange4 = xlWorkSheet.Cells[lastRowWrited, 1];
+                    var firstCell = xlWorkSheet.Cells[lastRowWrited, 1];
                     lastRowWrited = lastRowWrited + data_calls.GetLength(0);
-                    var oRange5 = xlWorkSheet.Cells[lastRowWrited - 1, data_calls.GetLength(1)];
+                    var lastCell = xlWorkSheet.Cells[lastRowWrited - 1, data_calls.GetLength(1)];
 
-                    Excel.Range oRange6 = xlWorkSheet.get_Range(oRange4, oRange5);
+                    Excel.Range dataRange = xlWorkSheet.get_Range(firstCell, lastCell);
 
-                    oRange6.Value2 = data_calls;
+                    dataRange.Value2 = data_calls;
 
-                    oRange6.VerticalAlignment = Excel.XlVAlign.xlVAlignTop;
-                    oRange6.HorizontalAlignment = Excel.XlHAlign.xlHAlignRight;
-                    oRange6.EntireColumn.AutoFit();
+                    dataRange.VerticalAlignment = Excel.XlVAlign.xlVAlignTop;
+                    dataRange.HorizontalAlignment = Excel.XlHAlign.xlHAlignRight;
+                    dataRange.EntireColumn.AutoFit();
                     // The buffer is cleared after writing, or after a failure, so no rows are
                     // written twice.
                     data_calls = new string[0, 0];
