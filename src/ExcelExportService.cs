@@ -54,7 +54,7 @@ namespace DorvoFen
             string log_type = "Information";
             // This stays false, so the extra end-client SMS question row below is never added as
             // the code stands.
-            bool removeDeleteExcelRow = false;
+            bool addSmsSentColumn = false;
             try
             {
                 sqlProviders.SetLogsQueueService("-1", log_type, "Email",
@@ -129,13 +129,13 @@ namespace DorvoFen
 
                     // This is the column count of the last header written. -1 forces a header
                     // before the first block of each form.
-                    int lastCallScriptIDcount_rows_data = -1;
+                    int lastColumnCount = -1;
                     string[,] data_calls = new string[0, 0];
                     string[,] data_questions = new string[0, 0];
 
                     foreach (DataRow FormRow in formRows.Rows)
                     {
-                        bool flagCallScriptIDcount_rows_data = true;
+                        bool writeTitle = true;
                         // If deserialization throws, this stays an empty table and the row is
                         // skipped. DeserializeObject can also return null, which the count check
                         // below handles.
@@ -149,7 +149,7 @@ namespace DorvoFen
                             
                             if (callResultTable != null && callResultTable.Rows.Count > 0)
                             {
-                                if (removeDeleteExcelRow)
+                                if (addSmsSentColumn)
                                 {
                                     int formIdFromRow = SqlProviders.setValue<int>(FormRow, "FormID", 0);
                                     if (_EndClientForms.Count(p => p == formIdFromRow) > 0)
@@ -161,15 +161,15 @@ namespace DorvoFen
                                         long maxKey = SqlProviders.setValue<long>(maxRow, "ID", 0);
 
                                         const string constQuestionText = "האם נשלח מסרון לפונה";
-                                        string constCallDetails = string.Empty;
+                                        string smsSentText = string.Empty;
                                         int callId = SqlProviders.setValue<int>(FormRow, "Callid", 0);
                                         if (_SmsSendedState.ContainsKey(callId))
-                                            constCallDetails = _SmsSendedState[callId] ? "כן" : "לא";
+                                            smsSentText = _SmsSendedState[callId] ? "כן" : "לא";
 
                                         DataRow newRow = callResultTable.NewRow();
                                         newRow["ID"] = maxKey + 1;
                                         newRow["QuestionText"] = constQuestionText;
-                                        newRow["CallDetails"] = constCallDetails;
+                                        newRow["CallDetails"] = smsSentText;
 
                                         callResultTable.Rows.Add(newRow);
                                     }
@@ -187,20 +187,20 @@ namespace DorvoFen
                         {
                             // A new header is written when the CallScriptID or the column count
                             // changes, so each script's answers sit under its own question texts.
-                            if (lastCallScriptIDcount_rows_data == -1 ||
+                            if (lastColumnCount == -1 ||
                                 currentCallScriptID != prevCallScriptID
-                                || lastCallScriptIDcount_rows_data != count_rows_data)
+                                || lastColumnCount != count_rows_data)
                             {
-                                flagCallScriptIDcount_rows_data = true;
-                                lastCallScriptIDcount_rows_data = count_rows_data;
+                                writeTitle = true;
+                                lastColumnCount = count_rows_data;
                                 prevCallScriptID = currentCallScriptID;
                             }
                             else
                             {
-                                flagCallScriptIDcount_rows_data = false;
+                                writeTitle = false;
                             }
 
-                            if (flagCallScriptIDcount_rows_data)
+                            if (writeTitle)
                             {
                                 // Pending answer rows are flushed under the old header before the
                                 // new header is written, so every block sits below its own
@@ -294,14 +294,14 @@ namespace DorvoFen
         }
 
         /// <summary>
-        /// NPOI: same per-form sheet behavior, but WITHOUT the removeDeleteExcelRow/ID/CallDetails logic.
+        /// NPOI: same per-form sheet behavior, but WITHOUT the addSmsSentColumn/ID/CallDetails logic.
         /// </summary>
         public string CreateExelRound2_NPOI(System.Data.DataTable dtEx, ref string str_err, string pathExel, int customerID, string serviceTempFilesPath)
         {
             string result = "";
             // In this method the flag only records whether anything was written, and it decides
             // the save below.
-            bool removeDeleteExcelRow = false;
+            bool isAnyCallInserted = false;
 
             string log_type = "Information";
             try
@@ -358,13 +358,13 @@ namespace DorvoFen
 
                     sheet = GetOrCreateSheet_NPOI(wb, FormName);
 
-                    int lastCallScriptIDcount_rows_data = -1;
+                    int lastColumnCount = -1;
                     string[,] data_calls = new string[0, 0];
                     string[,] data_questions = new string[0, 0];
 
                     foreach (DataRow FormRow in formRows.Rows)
                     {
-                        bool flagCallScriptIDcount_rows_data = true;
+                        bool writeTitle = true;
                         DataTable callResultTable = new DataTable();
 
                         string resultExelString = Input.Str(FormRow["ExelString"]);
@@ -382,20 +382,20 @@ namespace DorvoFen
                         int count_rows_data = callResultTable != null ? callResultTable.Rows.Count : 0;
                         if (count_rows_data > 0)
                         {
-                            if (lastCallScriptIDcount_rows_data == -1 ||
+                            if (lastColumnCount == -1 ||
                                 currentCallScriptID != prevCallScriptID
-                                || lastCallScriptIDcount_rows_data != count_rows_data)
+                                || lastColumnCount != count_rows_data)
                             {
-                                flagCallScriptIDcount_rows_data = true;
-                                lastCallScriptIDcount_rows_data = count_rows_data;
+                                writeTitle = true;
+                                lastColumnCount = count_rows_data;
                                 prevCallScriptID = currentCallScriptID;
                             }
                             else
                             {
-                                flagCallScriptIDcount_rows_data = false;
+                                writeTitle = false;
                             }
 
-                            if (flagCallScriptIDcount_rows_data)
+                            if (writeTitle)
                             {
                                 InsertCallsIntoExcel_NPOI(sheet, ref data_calls, ref lastRowWrited, ref isCallInserted, dataStyle, true);
                                 data_questions = new string[1, count_rows_data];
@@ -443,12 +443,12 @@ namespace DorvoFen
 
                     if (isCallInserted == true)
                     {
-                        removeDeleteExcelRow = true;
+                        isAnyCallInserted = true;
                     }
                 } // foreach form
 
                 // Save only if data was actually inserted anywhere
-                if (removeDeleteExcelRow == true)
+                if (isAnyCallInserted == true)
                 {
                     using (var fs = new System.IO.FileStream(pathExel, System.IO.FileMode.Create, System.IO.FileAccess.Write))
                     {
