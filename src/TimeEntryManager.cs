@@ -105,9 +105,9 @@ namespace DorvoFen
         {
             // true maps to "Information" and false to "Error". The text is stored as "Time Entry
             // Admin <type>=<desc>".
-            String type_mess2 = type_mess == true ? "Information" : "Error";
+            String messageType = type_mess == true ? "Information" : "Error";
             ListDictionary parameters = new ListDictionary();
-            parameters.Add("@mess_desc", "Time Entry Admin " + type_mess2 + "=" + mess_desc);
+            parameters.Add("@mess_desc", "Time Entry Admin " + messageType + "=" + mess_desc);
             _sqlProviders.LoadFromSql("sp_set_logs", parameters);
         }
 
@@ -201,18 +201,18 @@ namespace DorvoFen
                 // Retrieve the response from the server.
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 
-                string html = string.Empty;
+                string responseBody = string.Empty;
                 using (Stream stream = response.GetResponseStream())
                 using (StreamReader reader = new StreamReader(stream))
                 {
-                    html = reader.ReadToEnd();
-                    AddTraceLog(url, workerTag.ToString(), html, response.StatusCode.ToString());
-                    UserDataResult rs = JsonConvert.DeserializeObject<UserDataResult>(html);
-                    if (rs != null)
+                    responseBody = reader.ReadToEnd();
+                    AddTraceLog(url, workerTag.ToString(), responseBody, response.StatusCode.ToString());
+                    UserDataResult userData = JsonConvert.DeserializeObject<UserDataResult>(responseBody);
+                    if (userData != null)
                     {
-                        // If the body lacks a Data object, rs.Data is null. The resulting
+                        // If the body lacks a Data object, userData.Data is null. The resulting
                         // exception is caught below and reported as -1.
-                        return rs.Data.id;
+                        return userData.Data.id;
                     }
                 }
                 return 0;
@@ -364,10 +364,10 @@ namespace DorvoFen
                     // Parse the response body.
                     if (response.IsSuccessStatusCode)
                     {
-                        var dataObjects = response.Content.ReadAsStringAsync().Result;
-                        SingleTimeEntryResponse timeEntryResponse = JsonConvert.DeserializeObject<SingleTimeEntryResponse>(dataObjects);
+                        var responseBody = response.Content.ReadAsStringAsync().Result;
+                        SingleTimeEntryResponse timeEntryResponse = JsonConvert.DeserializeObject<SingleTimeEntryResponse>(responseBody);
 
-                        AddTraceLog(response.RequestMessage.RequestUri.ToString(), JsonConvert.SerializeObject(timeEntry), dataObjects, response.StatusCode.ToString());
+                        AddTraceLog(response.RequestMessage.RequestUri.ToString(), JsonConvert.SerializeObject(timeEntry), responseBody, response.StatusCode.ToString());
 
                         // Throws if the body lacks "data". The exception is caught below, so the
                         // method returns -1.
@@ -420,10 +420,10 @@ namespace DorvoFen
                         //Parse the response body.      
                         if (response.IsSuccessStatusCode)
                         {
-                            var dataObjects = response.Content.ReadAsStringAsync().Result;
-                            SingleTimeEntryResponse breakTimeResponse = JsonConvert.DeserializeObject<SingleTimeEntryResponse>(dataObjects);
+                            var responseBody = response.Content.ReadAsStringAsync().Result;
+                            SingleTimeEntryResponse breakTimeResponse = JsonConvert.DeserializeObject<SingleTimeEntryResponse>(responseBody);
 
-                            AddTraceLog(response.RequestMessage.RequestUri.ToString(), JsonConvert.SerializeObject(breakTimeEntry), dataObjects, response.StatusCode.ToString());
+                            AddTraceLog(response.RequestMessage.RequestUri.ToString(), JsonConvert.SerializeObject(breakTimeEntry), responseBody, response.StatusCode.ToString());
                             return breakTimeResponse.data.id;
                         }
                         else
@@ -537,10 +537,10 @@ namespace DorvoFen
                     string data = "{userId:" + meckanoUserID.ToString() + ",isOut:" + isOut + "}";
 
                     //Send to API
-                    var dataObjects = client.UploadString("https://app.meckano.co.il/api/v2time-entry", "PUT", data);
+                    var responseBody = client.UploadString("https://app.meckano.co.il/api/v2time-entry", "PUT", data);
 
                     //Take the payload and transform into our concreate class
-                    SingleTimeEntryResponse timeEntryResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<SingleTimeEntryResponse>(dataObjects);
+                    SingleTimeEntryResponse timeEntryResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<SingleTimeEntryResponse>(responseBody);
                     SetLog(true, "After SetTimeEntryToUser userID=" + meckanoUserID + " isOut=" + isOut.ToString());
 
                     return timeEntryResponse.data.id;
