@@ -54,8 +54,7 @@ namespace DorvoFen
                         scall.EndTime = endTime;
                         // For example, a start of 10:00:00 and an end of 10:03:30 give a duration
                         // of 00:03:30.
-                        TimeSpan time = GetCallDuration(startTime, endTime);
-                        scall.Duration = time;
+                        scall.Duration = GetCallDuration(startTime, endTime);
                         scall.IsDone = true;
                     }
                 }
@@ -94,8 +93,7 @@ namespace DorvoFen
                         {
                             callsDetails[i].EndTime = endTime;
                             callsDetails[i].StartTime = startTime;
-                            TimeSpan time = GetCallDuration(startTime, endTime);
-                            callsDetails[i].Duration = time;
+                            callsDetails[i].Duration = GetCallDuration(startTime, endTime);
                             callsDetails[i].IsDone = true;
                         }
                         cbe.SpecialCalls.ApplyChanges(callsDetails[i]);
@@ -120,8 +118,7 @@ namespace DorvoFen
         private static TimeSpan GetCallDuration(DateTime startDate, DateTime endDate)
         {
             // The result is negative when endDate is earlier than startDate. It is not clamped.
-            TimeSpan timeSpan = endDate.Subtract(startDate);
-            return timeSpan;
+            return endDate.Subtract(startDate);
         }
 
         /// <summary>
