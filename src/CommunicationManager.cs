@@ -14,42 +14,42 @@ namespace DorvoFen
         /// </summary>
         public bool SendSMS_Call(CustomerDistribution[] To, Call CallMessage)
         {
-            List<string> list = new List<string>();
+            List<string> answers = new List<string>();
             foreach (CallStep step in CallMessage.CallSteps)
             {
                 // Steps missing either a question or an answer add nothing to the message.
                 if (step.QuestionID.HasValue && step.AnswerID.HasValue)
                 {
-                    // Answer ID 0x1b (27) takes its text from FreeAnswerDetails instead of the
+                    // Answer ID 27 takes its text from FreeAnswerDetails instead of the
                     // answer's stored value.
-                    if (step.QuestionAnswer.idxAnswer.ID == 0x1b)
+                    if (step.QuestionAnswer.idxAnswer.ID == 27)
                     {
-                        list.Add(step.FreeAnswerDetails);
+                        answers.Add(step.FreeAnswerDetails);
                     }
                     else
                     {
-                        list.Add(step.QuestionAnswer.idxAnswer.txtValue);
+                        answers.Add(step.QuestionAnswer.idxAnswer.txtValue);
                     }
                 }
             }
             List<DistributionsList> dl = new List<DistributionsList>();
             foreach (CustomerDistribution distribution in To)
             {
-                string str = DistributionCommunication.SenedSMS("CallBiz", "2010", distribution.DistributionValue, list.ToArray());
+                string reply = DistributionCommunication.SenedSMS("CallBiz", "2010", distribution.DistributionValue, answers.ToArray());
                 DistributionsList item = new DistributionsList();
-                item.DistributionType = 3;
+                item.DistributionType = (int)Enu_DistributionType.DistributionBySms;
                 item.Call = CallMessage;
-                item.SendDate = new DateTime?(DateTime.Now);
+                item.SendDate = DateTime.Now;
                 // Only the exact string "OK" counts as sent; any other reply is stored as the
                 // remark of a failed row.
-                if (str == "OK")
+                if (reply == "OK")
                 {
                     item.Status = true;
                 }
                 else
                 {
                     item.Status = false;
-                    item.Remark = str;
+                    item.Remark = reply;
                 }
                 dl.Add(item);
             }
@@ -65,9 +65,9 @@ namespace DorvoFen
         {
             using (CallBizEntities entities = new CallBizEntities())
             {
-                foreach (DistributionsList list in dl)
+                foreach (DistributionsList row in dl)
                 {
-                    entities.DistributionsLists.ApplyChanges(list);
+                    entities.DistributionsLists.ApplyChanges(row);
                 }
                 entities.SaveChanges();
             }
