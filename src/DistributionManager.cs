@@ -919,19 +919,19 @@ namespace DorvoFen
                                         // The title goes on the row just above the data row, so it
                                         // is written at numRows-1 and the data at numRows.
                                         numRows = numRows - 1;
-                                        string _CellExel;
+                                        string titleCellAddress;
                                         foreach (DataRow row in dtFromCall.Rows)
                                         {
                                             try
                                             {
-                                                _CellExel = Input.Str(row["ExelColumnID"]) + numRows.ToString();
+                                                titleCellAddress = Input.Str(row["ExelColumnID"]) + numRows.ToString();
                                                 // Each answer's "ID" is its column number, and
                                                 // "ExelColumnID" is that column's letter for the
                                                 // range address, for example "C" + 5 gives "C5". The
                                                 // two must agree.
                                                 xlWorkSheet.Cells[numRows, Input.Num(row["ID"])] = Input.Str(row["QuestionText"]);
 
-                                                formatRange = xlWorkSheet.get_Range(_CellExel, Type.Missing);
+                                                formatRange = xlWorkSheet.get_Range(titleCellAddress, Type.Missing);
 
                                                 formatRange.Interior.Color = System.Drawing.Color.Yellow.ToArgb();
 
@@ -958,14 +958,14 @@ namespace DorvoFen
                                 }
                                 //write avery row into exel
                                 sqlProviders.SetLogsQueueService("-1", log_type, SqlProviders.EnuLogSource.Email.ToString(), "GreateExel 7-1;CustomerID=" + CustomerID.ToString(), "", "");
-                                string _CellExel1;
+                                string answerCellAddress;
                                 try
                                 {
                                     foreach (DataRow row in dtFromCall.Rows)
                                     {
-                                        _CellExel1 = Input.Str(row["ExelColumnID"]) + numRows.ToString();
+                                        answerCellAddress = Input.Str(row["ExelColumnID"]) + numRows.ToString();
                                         xlWorkSheet.Cells[numRows, Input.Num(row["ID"])] = Input.Str(row["CallDetails"]);
-                                        formatRange = xlWorkSheet.get_Range(_CellExel1, Type.Missing);
+                                        formatRange = xlWorkSheet.get_Range(answerCellAddress, Type.Missing);
                                         formatRange.VerticalAlignment = XlVAlign.xlVAlignTop;
                                         formatRange.HorizontalAlignment = XlHAlign.xlHAlignRight;
                                         formatRange.EntireColumn.AutoFit();
