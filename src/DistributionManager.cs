@@ -55,12 +55,12 @@ namespace DorvoFen
                 // Replaces the loaded details with only the active ones, so callers never see
                 // inactive rows. The collection is built before the context is disposed, while the
                 // included data is still attached.
-                var dd = new TrackableCollection<DistributuionsDetail>();
+                var activeDetails = new TrackableCollection<DistributuionsDetail>();
                 foreach (var item in cd.DistributuionsDetails.Where(p => p.IsActive))
                 {
-                    dd.Add(item);
+                    activeDetails.Add(item);
                 }
-                cd.DistributuionsDetails = dd;
+                cd.DistributuionsDetails = activeDetails;
 
                 return cd;
             }
@@ -199,7 +199,7 @@ namespace DorvoFen
                     }
                     DataTable dt1 = ds.Tables[0];
 
-                    List<DistributionRender> DistributionRender = new List<DistributionRender>();
+                    List<DistributionRender> renders = new List<DistributionRender>();
                     DistributionRender dir;
 
 
@@ -217,42 +217,42 @@ namespace DorvoFen
                         dir.DistributionType = Input.Num(row["DistributionType"]);
                         dir.FromCall = Input.Num(row["FromCall"]);
                         dir.IsSendEmptyEmail = Input.Bool(row["IsSendEmptyEmail"]);
-                        DistributionRender.Add(dir);
+                        renders.Add(dir);
                     }
        
                     // Customers are handled in ascending CustomerID order, and recipients within a
                     // customer in DistributionValue order.
-                    DistributionRender = DistributionRender.OrderBy(p => p.CustomerID).ToList();
+                    renders = renders.OrderBy(p => p.CustomerID).ToList();
 
-                    List<int> lstCustomers = DistributionRender.Select(p => p.CustomerID).Distinct().ToList();
-                    List<List<DistributionRender>> lstNew = new List<List<DistributionRender>>();
+                    List<int> lstCustomers = renders.Select(p => p.CustomerID).Distinct().ToList();
+                    List<List<DistributionRender>> recipientGroups = new List<List<DistributionRender>>();
                     foreach (int item in lstCustomers)
                     {
-                        List<DistributionRender> lst0 = DistributionRender.ToList().Where(p => p.CustomerID == item).ToList();
+                        List<DistributionRender> customerRenders = renders.ToList().Where(p => p.CustomerID == item).ToList();
                         sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel Proxy lstCustomers", "", "");
-                        lst0 = lst0.OrderBy(p => p.DistributionValue).ToList();
-                        List<string> fff = lst0.Select(p => p.DistributionValue).Distinct().ToList();
+                        customerRenders = customerRenders.OrderBy(p => p.DistributionValue).ToList();
+                        List<string> recipients = customerRenders.Select(p => p.DistributionValue).Distinct().ToList();
                         // Each inner list holds every distribution of one customer to one
                         // recipient value. One HTML file and one queued message are produced per
                         // list, even when several forms feed it. For example, customer 7 with rows
                         // for "a@x" form 3 and "a@x" form 5 gives one group of two.
-                        for (int i = 0; i < fff.Count; i++)//p_level1 - customer
+                        for (int i = 0; i < recipients.Count; i++)//p_level1 - customer
                         {
-                            List<DistributionRender> lst = lst0.Where(p => p.DistributionValue == fff[i]).ToList();
-                            if (lst.Count > 0)
+                            List<DistributionRender> recipientRenders = customerRenders.Where(p => p.DistributionValue == recipients[i]).ToList();
+                            if (recipientRenders.Count > 0)
                             {
-                                lstNew.Add(lst);
+                                recipientGroups.Add(recipientRenders);
                             }
                         }
                     }
-                    for (int i0 = 0; i0 < lstNew.Count; i0++)//p_level2 - DistributionRender
+                    for (int i0 = 0; i0 < recipientGroups.Count; i0++)//p_level2 - DistributionRender
                     {
                         try
                         {
                             sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel Proxy for on lst1", "", "");
                             try
                             {
-                                sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel Proxy for on lst1 customer is " + lstNew[i0][0].CustomerID, "", "");
+                                sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel Proxy for on lst1 customer is " + recipientGroups[i0][0].CustomerID, "", "");
                             }
                             catch (Exception e1)
                             {
@@ -271,24 +271,24 @@ namespace DorvoFen
                             string FileName = "";
                             string pathExel = "";
 
-                            for (int i1 = 0; i1 < lstNew[i0].Count; i1++)//Distribution
+                            for (int i1 = 0; i1 < recipientGroups[i0].Count; i1++)//Distribution
                             {
-                                dr.ID = lstNew[i0][i1].ID;
-                                dr.CustomerID = lstNew[i0][i1].CustomerID;
-                                dr.DistributionValue = lstNew[i0][i1].DistributionValue;
-                                dr.DistributionID = lstNew[i0][i1].DistributionID;
-                                dr.FormID = lstNew[i0][i1].FormID;
-                                dr.DistributionType = lstNew[i0][i1].DistributionType;
-                                dr.FromCall = lstNew[i0][i1].FromCall;
-                                dr.IsSendEmptyEmail = lstNew[i0][i1].IsSendEmptyEmail;
-                                int _customerID = lstNew[i0][i1].CustomerID;
-                                int _FormID = lstNew[i0][i1].FormID;
+                                dr.ID = recipientGroups[i0][i1].ID;
+                                dr.CustomerID = recipientGroups[i0][i1].CustomerID;
+                                dr.DistributionValue = recipientGroups[i0][i1].DistributionValue;
+                                dr.DistributionID = recipientGroups[i0][i1].DistributionID;
+                                dr.FormID = recipientGroups[i0][i1].FormID;
+                                dr.DistributionType = recipientGroups[i0][i1].DistributionType;
+                                dr.FromCall = recipientGroups[i0][i1].FromCall;
+                                dr.IsSendEmptyEmail = recipientGroups[i0][i1].IsSendEmptyEmail;
+                                int _customerID = recipientGroups[i0][i1].CustomerID;
+                                int _FormID = recipientGroups[i0][i1].FormID;
 
                                 // A null FromCall means the distribution has no starting point,
                                 // and it adds nothing to the report.
-                                if (lstNew[i0][i1].FromCall != null)
+                                if (recipientGroups[i0][i1].FromCall != null)
                                 {
-                                    int _FromCall = (int)lstNew[i0][i1].FromCall;
+                                    int _FromCall = (int)recipientGroups[i0][i1].FromCall;
                                     sqlProviders.SetLogsQueueService("-99", "Information", SqlProviders.EnuLogSource.Email.ToString(), "Start DistributionProccessForExel fromCall " + _FromCall + " CustomerID=" + _customerID.ToString() + " FormID=" + _FormID.ToString(), "", "");
                                     
                                     // Calls on this form from FromCall onward, excluding calls
@@ -372,7 +372,7 @@ namespace DorvoFen
                                                 // SMS text. Fax adds nothing here, so a fax-only
                                                 // group stays empty unless other text, such as the
                                                 // headings, was appended.
-                                                switch (lstNew[i0][i1].DistributionType)
+                                                switch (recipientGroups[i0][i1].DistributionType)
                                                 {
                                                     case (int)Enu_DistributionType.DistributionByEmail:
                                                         if (!string.IsNullOrWhiteSpace(cd.HtmlString))
@@ -544,7 +544,7 @@ namespace DorvoFen
                 msg.DistributionID = dir.DistributionID;
                 // DistributionType is used directly as the message type. InsertMessageToQueue maps
                 // 1, 2 and 3 to the fax, e-mail and SMS queues.
-                msg.MsgType = int.Parse(dir.DistributionType.ToString());
+                msg.MsgType = dir.DistributionType;
                 msg.MsgValue = FileName;
                 ContactMessagesQueue c = new ContactMessagesQueue();
                 c.MessagesQueue = msg;
@@ -659,15 +659,15 @@ namespace DorvoFen
                 qm.ContactQueueID = msg.ContactMessagesQueues[0].ID;
                 qm.ContactType = msg.ContactMessagesQueues[0].ContactType;
                 qm.SendTo = msg.ContactMessagesQueues[0].SendTo;
-                qm.StatusID = 2;
+                qm.StatusID = (int)Enu_MsgState.InQeque;
                 qm.StatusDesc = "In Queue";
                 // A missing MessageQueueSystemType setting throws here, before anything is sent.
                 string MessageQueueSystemType = ConfigurationManager.AppSettings["MessageQueueSystemType"].ToString();
                 switch (msg.MsgType)
                 {
-                    case 1: qMailer = new System.Messaging.MessageQueue((@".\private$\FaxQueue" + MessageQueueSystemType)); break;
-                    case 2: qMailer = new System.Messaging.MessageQueue((@".\private$\EmailQueue" + MessageQueueSystemType)); break;
-                    case 3: qMailer = new System.Messaging.MessageQueue((@".\private$\SmsQueue" + MessageQueueSystemType)); break;
+                    case (int)Enu_DistributionType.DistributionByFax: qMailer = new System.Messaging.MessageQueue(@".\private$\FaxQueue" + MessageQueueSystemType); break;
+                    case (int)Enu_DistributionType.DistributionByEmail: qMailer = new System.Messaging.MessageQueue(@".\private$\EmailQueue" + MessageQueueSystemType); break;
+                    case (int)Enu_DistributionType.DistributionBySms: qMailer = new System.Messaging.MessageQueue(@".\private$\SmsQueue" + MessageQueueSystemType); break;
                     default:
                         break;
                 }
@@ -861,20 +861,20 @@ namespace DorvoFen
                         // "formId^@^callScriptId^@^json". Items with any other number of parts are
                         // skipped.
                         string strArrayItem = ((string[,])arrExel[i])[0, 1];
-                        string[] s = strArrayItem.Split(new string[] { "^@^" }, StringSplitOptions.None);//split item
+                        string[] parts = strArrayItem.Split(new string[] { "^@^" }, StringSplitOptions.None);//split item
 
                         DataTable dtFromCall = new DataTable();
 
-                        if (s.Length == 3)
+                        if (parts.Length == 3)
                         {
-                            _formid = Input.Num(s[0]);
-                            _callscriptid = Input.Num(s[1]);
+                            _formid = Input.Num(parts[0]);
+                            _callscriptid = Input.Num(parts[1]);
 
-                            string Call_Oneanswerlist_QuestionChange = Input.Str(s[2]);
+                            string answersJson = Input.Str(parts[2]);
                             dtFromCall = new DataTable();
                             try
                             {
-                                dtFromCall = JsonConvert.DeserializeObject<DataTable>(Call_Oneanswerlist_QuestionChange);
+                                dtFromCall = JsonConvert.DeserializeObject<DataTable>(answersJson);
                             }
                             catch (Exception ex)
                             {
@@ -919,19 +919,19 @@ namespace DorvoFen
                                         // The title goes on the row just above the data row, so it
                                         // is written at numRows-1 and the data at numRows.
                                         numRows = numRows - 1;
-                                        string _CellExel;
+                                        string titleCellAddress;
                                         foreach (DataRow row in dtFromCall.Rows)
                                         {
                                             try
                                             {
-                                                _CellExel = Input.Str(row["ExelColumnID"]) + numRows.ToString();
+                                                titleCellAddress = Input.Str(row["ExelColumnID"]) + numRows.ToString();
                                                 // Each answer's "ID" is its column number, and
                                                 // "ExelColumnID" is that column's letter for the
                                                 // range address, for example "C" + 5 gives "C5". The
                                                 // two must agree.
                                                 xlWorkSheet.Cells[numRows, Input.Num(row["ID"])] = Input.Str(row["QuestionText"]);
 
-                                                formatRange = xlWorkSheet.get_Range(_CellExel, Type.Missing);
+                                                formatRange = xlWorkSheet.get_Range(titleCellAddress, Type.Missing);
 
                                                 formatRange.Interior.Color = System.Drawing.Color.Yellow.ToArgb();
 
@@ -958,14 +958,14 @@ namespace DorvoFen
                                 }
                                 //write avery row into exel
                                 sqlProviders.SetLogsQueueService("-1", log_type, SqlProviders.EnuLogSource.Email.ToString(), "GreateExel 7-1;CustomerID=" + CustomerID.ToString(), "", "");
-                                string _CellExel1;
+                                string answerCellAddress;
                                 try
                                 {
                                     foreach (DataRow row in dtFromCall.Rows)
                                     {
-                                        _CellExel1 = Input.Str(row["ExelColumnID"]) + numRows.ToString();
+                                        answerCellAddress = Input.Str(row["ExelColumnID"]) + numRows.ToString();
                                         xlWorkSheet.Cells[numRows, Input.Num(row["ID"])] = Input.Str(row["CallDetails"]);
-                                        formatRange = xlWorkSheet.get_Range(_CellExel1, Type.Missing);
+                                        formatRange = xlWorkSheet.get_Range(answerCellAddress, Type.Missing);
                                         formatRange.VerticalAlignment = XlVAlign.xlVAlignTop;
                                         formatRange.HorizontalAlignment = XlHAlign.xlHAlignRight;
                                         formatRange.EntireColumn.AutoFit();
@@ -1231,10 +1231,8 @@ namespace DorvoFen
             dv1.Sort = "FormID,CallScriptID,CallID";
             DataTable sortedDT = dv1.ToTable();
             string strErr = "";
-            string pathExel1 = String.Empty;
-            ExcelExportService excerl = new ExcelExportService(sqlProviders, _SmsSendedState, _EndClientForms);
-            pathExel1 = excerl.CreateExcelRound_NPOI(sortedDT, ref strErr, pathExel, customerId, temp);
-            return pathExel1;
+            ExcelExportService exporter = new ExcelExportService(sqlProviders, _SmsSendedState, _EndClientForms);
+            return exporter.CreateExcelRound_NPOI(sortedDT, ref strErr, pathExel, customerId, temp);
         }
 
         /// <summary>
@@ -1246,7 +1244,7 @@ namespace DorvoFen
         {
             string _returnMsg = "";
             string _FormName = "";
-            Boolean _addMemuzagim = false;
+            Boolean addSmsSentColumn = false;
             try
             {
                 log_type = "Information";
@@ -1268,52 +1266,52 @@ namespace DorvoFen
                     int lastColumnCount = -1;
                     int lastRowWrited = 0;
                     DataView dv = new DataView(dtEx);
-                    DataTable dtEx1 = new DataTable();
-                    dtEx1 = dv.ToTable(true, "FormID");
+                    DataTable formIDs = new DataTable();
+                    formIDs = dv.ToTable(true, "FormID");
                     int _FormID = 0;
                     int _callscriptid = 0;
-                    int _callscriptid2 = 0;
+                    int titleCallScriptID = 0;
                     Boolean isCallInserted = false;
-                    foreach (DataRow row1 in dtEx1.Rows)
+                    foreach (DataRow row1 in formIDs.Rows)
                     {
                         _FormID = Input.Num(row1["FormID"]);
                         _callscriptid = 0;
                         _FormName = "";
                         lastRowWrited = 0;
                         lastColumnCount = -1;
-                        DataTable qr_dtEx = dtEx.AsEnumerable().Where(row => row.Field<int>("FormID") == _FormID).OrderBy(row => row.Field<int>("CallScriptID")).ThenBy(row => row.Field<int>("CallID")).CopyToDataTable();
-                        if (qr_dtEx.Rows.Count > 0)
+                        DataTable formRows = dtEx.AsEnumerable().Where(row => row.Field<int>("FormID") == _FormID).OrderBy(row => row.Field<int>("CallScriptID")).ThenBy(row => row.Field<int>("CallID")).CopyToDataTable();
+                        if (formRows.Rows.Count > 0)
                         {
                             isCallInserted = false;
-                            _FormName = Input.Str(qr_dtEx.Rows[0]["FormName"]).Trim();
-                            _callscriptid2 = Input.Num(qr_dtEx.Rows[0]["CallScriptID"]);
+                            _FormName = Input.Str(formRows.Rows[0]["FormName"]).Trim();
+                            titleCallScriptID = Input.Num(formRows.Rows[0]["CallScriptID"]);
                             xlWorkSheet = null;
                             GetSheetExcel(ref xlWorkBook, ref xlWorkSheet, _FormName);
                             string[,] data_calls = new string[0, 0];
                             string[,] data_titles = new string[0, 0];
-                            foreach (DataRow row in qr_dtEx.Rows)
+                            foreach (DataRow row in formRows.Rows)
                             {
                                 DataTable dtFromCall_Title = new DataTable();
                                 bool newCallTitle = true;
-                                string Call_Oneanswerlist_QuestionChange = Input.Str(row["ExelString"]);
+                                string answersJson = Input.Str(row["ExelString"]);
                                 _callscriptid = Input.Num(row["CallScriptID"]);
                                 try
                                 {
-                                    dtFromCall_Title = JsonConvert.DeserializeObject<DataTable>(Call_Oneanswerlist_QuestionChange);
+                                    dtFromCall_Title = JsonConvert.DeserializeObject<DataTable>(answersJson);
                                     if (dtFromCall_Title.Rows.Count > 0)
                                     {
                                         // Takes the row with the largest ID, so an added question
                                         // gets ID max+1 and lands in the next free column. This
                                         // requires "ID" to deserialize as long; otherwise
                                         // Field<long> throws and the catch below logs it.
-                                        DataRow row1_dt = dtFromCall_Title.AsEnumerable().OrderByDescending(r => r.Field<long>("ID")).CopyToDataTable().Rows[0];
+                                        DataRow maxIdRow = dtFromCall_Title.AsEnumerable().OrderByDescending(r => r.Field<long>("ID")).CopyToDataTable().Rows[0];
                                         DataRow newRow;
                                         newRow = dtFromCall_Title.NewRow();
-                                        long maxID = SqlProviders.setValue(row1_dt, "ID", (long)0);
-                                        // _addMemuzagim is false and is never set in this method,
+                                        long maxID = SqlProviders.setValue(maxIdRow, "ID", (long)0);
+                                        // addSmsSentColumn is false and is never set in this method,
                                         // so the extra SMS-sent question column is never added
                                         // here.
-                                        if (_addMemuzagim)
+                                        if (addSmsSentColumn)
                                         {
                                             if (_EndClientForms.Where(p => p == SqlProviders.setValue(row, "FormID", 0)).Count() > 0)
                                             {
@@ -1342,11 +1340,11 @@ namespace DorvoFen
                                     // A title row is written on the first row of a form
                                     // (lastColumnCount == -1), on a change of call script, or
                                     // when the number of answers differs from the last title.
-                                    if (lastColumnCount == -1 || _callscriptid != _callscriptid2 || dataColumnCount != lastColumnCount)
+                                    if (lastColumnCount == -1 || _callscriptid != titleCallScriptID || dataColumnCount != lastColumnCount)
                                     {
                                         newCallTitle = true;
                                         lastColumnCount = dataColumnCount;
-                                        _callscriptid2 = _callscriptid;
+                                        titleCallScriptID = _callscriptid;
                                     }
                                     else
                                     { newCallTitle = false; }
