@@ -37,24 +37,24 @@ namespace DorvoFen
             {
                 using (CallBizEntities entities = new CallBizEntities())
                 {
-                    List<Contact> list = (from p in entities.Contacts.Include("ContactAvailabilities")
+                    List<Contact> departmentContacts = (from p in entities.Contacts.Include("ContactAvailabilities")
                         where p.DepartmentID == DepartmentID
                         select p).ToList<Contact>();
-                    List<Contact> list2 = new List<Contact>();
-                    foreach (Contact contact in list)
+                    List<Contact> availableContacts = new List<Contact>();
+                    foreach (Contact contact in departmentContacts)
                     {
                         foreach (ContactAvailability availability in contact.ContactAvailabilities)
                         {
                             // The Contains check keeps a contact with several matching rows from
                             // being added twice.
-                            if ((availability.IsActive && this.CheckContactAvailability(availability)) && !list2.Contains(contact))
+                            if ((availability.IsActive && this.CheckContactAvailability(availability)) && !availableContacts.Contains(contact))
                             {
-                                list2.Add(contact);
+                                availableContacts.Add(contact);
                             }
                         }
                     }
-                    list2 = list2.Distinct<Contact>().ToList<Contact>();
-                    return list2.ToArray();
+                    availableContacts = availableContacts.Distinct<Contact>().ToList<Contact>();
+                    return availableContacts.ToArray();
                 }
             }
             return null;
@@ -86,18 +86,18 @@ namespace DorvoFen
             {
                 return null;
             }
-            List<Contact> list = new List<Contact>();
+            List<Contact> contacts = new List<Contact>();
             using (CallBizEntities entities = new CallBizEntities())
             {
-                List<Department> list2 = (from p in entities.Departments.Include("Contacts")
+                List<Department> departments = (from p in entities.Departments.Include("Contacts")
                     where p.CustomerID == customerId
                     select p).ToList<Department>();
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < departments.Count; i++)
                 {
-                    list.AddRange(list2[i].Contacts);
+                    contacts.AddRange(departments[i].Contacts);
                 }
             }
-            return list;
+            return contacts;
         }
 
         /// <summary>
@@ -110,25 +110,25 @@ namespace DorvoFen
             {
                 using (CallBizEntities entities = new CallBizEntities())
                 {
-                    List<Contact> list = new List<Contact>();
-                    List<Department> list2 = (from p in entities.Departments.Include("Contacts.ContactAvailabilities")
+                    List<Contact> availableContacts = new List<Contact>();
+                    List<Department> departments = (from p in entities.Departments.Include("Contacts.ContactAvailabilities")
                         where p.CustomerID == customerId
                         select p).ToList<Department>();
-                    for (int i = 0; i < list2.Count; i++)
+                    for (int i = 0; i < departments.Count; i++)
                     {
-                        for (int j = 0; j < list2[i].Contacts.Count; j++)
+                        for (int j = 0; j < departments[i].Contacts.Count; j++)
                         {
-                            foreach (ContactAvailability availability in list2[i].Contacts[j].ContactAvailabilities)
+                            foreach (ContactAvailability availability in departments[i].Contacts[j].ContactAvailabilities)
                             {
-                                if ((availability.IsActive && this.CheckContactAvailability(availability)) && !list.Contains(list2[i].Contacts[j]))
+                                if ((availability.IsActive && this.CheckContactAvailability(availability)) && !availableContacts.Contains(departments[i].Contacts[j]))
                                 {
-                                    list.Add(list2[i].Contacts[j]);
+                                    availableContacts.Add(departments[i].Contacts[j]);
                                 }
                             }
                         }
                     }
-                    list = list.Distinct<Contact>().ToList<Contact>();
-                    return list.ToArray();
+                    availableContacts = availableContacts.Distinct<Contact>().ToList<Contact>();
+                    return availableContacts.ToArray();
                 }
             }
             return null;
@@ -145,25 +145,25 @@ namespace DorvoFen
             {
                 using (CallBizEntities entities = new CallBizEntities())
                 {
-                    List<Contact> list = new List<Contact>();
-                    List<Department> list2 = (from p in entities.Departments.Include("Contacts.ContactAvailabilities")
+                    List<Contact> unavailableContacts = new List<Contact>();
+                    List<Department> departments = (from p in entities.Departments.Include("Contacts.ContactAvailabilities")
                         where p.CustomerID == customerId
                         select p).ToList<Department>();
-                    for (int i = 0; i < list2.Count; i++)
+                    for (int i = 0; i < departments.Count; i++)
                     {
-                        for (int j = 0; j < list2[i].Contacts.Count; j++)
+                        for (int j = 0; j < departments[i].Contacts.Count; j++)
                         {
-                            foreach (ContactAvailability availability in list2[i].Contacts[j].ContactAvailabilities)
+                            foreach (ContactAvailability availability in departments[i].Contacts[j].ContactAvailabilities)
                             {
-                                if ((availability.IsActive && !this.CheckContactAvailability(availability)) && !list.Contains(list2[i].Contacts[j]))
+                                if ((availability.IsActive && !this.CheckContactAvailability(availability)) && !unavailableContacts.Contains(departments[i].Contacts[j]))
                                 {
-                                    list.Add(list2[i].Contacts[j]);
+                                    unavailableContacts.Add(departments[i].Contacts[j]);
                                 }
                             }
                         }
                     }
-                    list = list.Distinct<Contact>().ToList<Contact>();
-                    return list.ToArray();
+                    unavailableContacts = unavailableContacts.Distinct<Contact>().ToList<Contact>();
+                    return unavailableContacts.ToArray();
                 }
             }
             return null;
