@@ -69,16 +69,16 @@ namespace DorvoFen
                     return null;
                 // The file collection is replaced with only active files, so inactive ones never
                 // reach the caller.
-                TrackableCollection<DepartmentFile> tcdf = new TrackableCollection<DepartmentFile>();
+                TrackableCollection<DepartmentFile> activeFiles = new TrackableCollection<DepartmentFile>();
                 foreach (DepartmentFile df in d.DepartmentFiles.Where(p=>p.IsActive))
                 {
 
                     if (df.IsActive == true)
                     { 
-                        tcdf.Add(df);
+                        activeFiles.Add(df);
                     }
                 }
-                d.DepartmentFiles = tcdf;
+                d.DepartmentFiles = activeFiles;
                 return d;
             }
         }

@@ -27,13 +27,13 @@ namespace DorvoFen
 
                 // Only active departments are kept, and the VIP filter below is checked against
                 // this reduced list.
-                TrackableCollection<Department> newD = new TrackableCollection<Department>();
+                TrackableCollection<Department> activeDepartments = new TrackableCollection<Department>();
                 foreach (Department dep in customer.Departments)
                 {
-                    if (dep.IsActive == true) newD.Add(dep);
+                    if (dep.IsActive == true) activeDepartments.Add(dep);
                 }
 
-                TrackableCollection<VipContact> newV = new TrackableCollection<VipContact>();
+                TrackableCollection<VipContact> activeVipContacts = new TrackableCollection<VipContact>();
                 foreach (VipContact vip in customer.VipContacts)
                 {
                     
@@ -41,18 +41,18 @@ namespace DorvoFen
                     // list; contacts with no department are dropped.
                     if (vip.IsActive == true)
                     {
-                        bool chec = false;
-                        foreach (Department dep in newD)
+                        bool hasActiveDepartment = false;
+                        foreach (Department dep in activeDepartments)
                         {
-                            if (dep.ID == vip.DepartmentID && vip.DepartmentID != null) {chec=true;break;}
+                            if (dep.ID == vip.DepartmentID && vip.DepartmentID != null) {hasActiveDepartment=true;break;}
                         }
-                        if (chec) newV.Add(vip);
+                        if (hasActiveDepartment) activeVipContacts.Add(vip);
                     }
                 }
                 // Replacing the loaded collections leaves the returned customer holding only the
                 // filtered departments and contacts.
-                customer.Departments = newD;
-                customer.VipContacts = newV;
+                customer.Departments = activeDepartments;
+                customer.VipContacts = activeVipContacts;
 
 
                 return customer;
@@ -105,7 +105,7 @@ namespace DorvoFen
         public sp_get_customerDescription_Result[] GetCustomerDescription()
         {
 
-            List<sp_get_customerDescription_Result> fullMsg = new List<sp_get_customerDescription_Result>();
+            List<sp_get_customerDescription_Result> descriptions = new List<sp_get_customerDescription_Result>();
             SqlProviders DB = new SqlProviders();
             DB.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
 
@@ -125,7 +125,7 @@ namespace DorvoFen
 
 
 
-                    fullMsg.Add(v);
+                    descriptions.Add(v);
 
                 }
 
@@ -133,7 +133,7 @@ namespace DorvoFen
 
 
 
-            return fullMsg.ToArray();
+            return descriptions.ToArray();
 
         }
 

@@ -91,14 +91,14 @@ namespace DorvoFen
                                select i).Count() > 0
                         select p;
 
-                List<KeyValuePair<DateTime, Call>> d = new List<KeyValuePair<DateTime, Call>>();
+                List<KeyValuePair<DateTime, Call>> callsByStart = new List<KeyValuePair<DateTime, Call>>();
                 foreach (var call in calls)
                 {
                     // Keys are start times; calls starting at the same moment are all kept.
-                    d.Add(new KeyValuePair<DateTime, Call>(call.StartDate, call));
+                    callsByStart.Add(new KeyValuePair<DateTime, Call>(call.StartDate, call));
                 }
 
-                var ordered = d.OrderBy(p => p.Key);
+                var ordered = callsByStart.OrderBy(p => p.Key);
                 return ordered.Select(p => p.Value).ToArray();
             }
         }
