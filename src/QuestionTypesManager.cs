@@ -18,7 +18,7 @@ namespace DorvoFen
         /// </summary>
         public void SaveQuestionType(QuestionType qt)
         {
-            if (ValidateQuestionAnswer(qt))
+            if (ValidateQuestionType(qt))
             {
                 using (var context = new CallBizEntities())
                 {
@@ -35,7 +35,7 @@ namespace DorvoFen
             }
         }
 
-        protected static bool ValidateQuestionAnswer(CallBizDTO.QuestionType qt)
+        protected static bool ValidateQuestionType(CallBizDTO.QuestionType qt)
         {
             return (qt !=null) && (qt.Name != null) && (qt.Name.Trim() != "");
         }
