@@ -34,19 +34,16 @@ namespace DorvoFen
             using (CallBizEntities dbContext = new CallBizEntities())
             {
                 // Query the database to check if the name already exist.
-                Customer returnCustomer = dbContext.Customers.SingleOrDefault(p => p.Title == CustomerName);
-                return returnCustomer;
+                return dbContext.Customers.SingleOrDefault(p => p.Title == CustomerName);
             }
         }
 
         public Customer CheckIfCustomerPhoneAlreadyExist(string phone)
         {
-            Customer exsistingCustomer = null;
             using (CallBizEntities dbContext = new CallBizEntities())
             {
                 // Query the database to check if the phone already exist.
-                exsistingCustomer = dbContext.Customers.SingleOrDefault(p => p.SubscriberNum == phone && p.IsActive == true);
-                return exsistingCustomer;
+                return dbContext.Customers.SingleOrDefault(p => p.SubscriberNum == phone && p.IsActive == true);
             }
         }
 
@@ -125,8 +122,7 @@ namespace DorvoFen
         {
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                int retPriority = dbContext.PriorityCustomers.Where(p => p.CustomerID == customerID).Select(p => p.PriorityCode).SingleOrDefault();
-                return retPriority;
+                return dbContext.PriorityCustomers.Where(p => p.CustomerID == customerID).Select(p => p.PriorityCode).SingleOrDefault();
             }
         }
 
@@ -138,8 +134,7 @@ namespace DorvoFen
         {
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer[] customersArr = dbContext.Customers.Where(p => p.IsActive == true).ToArray();
-                return customersArr;
+                return dbContext.Customers.Where(p => p.IsActive == true).ToArray();
             }
         }
 
@@ -193,8 +188,7 @@ namespace DorvoFen
             { return null; }
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer customer = dbContext.Customers.SingleOrDefault(p => p.ID == CustomerId && p.IsActive == isActive);
-                return customer;
+                return dbContext.Customers.SingleOrDefault(p => p.ID == CustomerId && p.IsActive == isActive);
             }
         }
 
@@ -843,8 +837,7 @@ namespace DorvoFen
             using (CallBizEntities dbContext = new CallBizEntities())
             {
                 //Query for relevant warnings
-                Warning[] warnings = dbContext.Warnings.Where(c => c.IsActive == true && c.CustomerID == CustomerId && ((c.EndDate > System.DateTime.Now) || (c.EndDate == null))).ToArray();
-                return warnings;
+                return dbContext.Warnings.Where(c => c.IsActive == true && c.CustomerID == CustomerId && ((c.EndDate > System.DateTime.Now) || (c.EndDate == null))).ToArray();
             }
         }
         #endregion
@@ -860,8 +853,7 @@ namespace DorvoFen
         {
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer currCustomer = dbContext.Customers.Include("CustomerPayWays").Where(p => p.ID == CustomerID).SingleOrDefault();
-                return currCustomer;
+                return dbContext.Customers.Include("CustomerPayWays").Where(p => p.ID == CustomerID).SingleOrDefault();
             }
         }
         #endregion
@@ -872,8 +864,7 @@ namespace DorvoFen
         {
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer currCustomer = dbContext.Customers.Include("CustomerProducts.Product").Include("CustomerDistributions.CustomerProduct.Product").Where(p => p.ID == CustomerID).SingleOrDefault();
-                return currCustomer;
+                return dbContext.Customers.Include("CustomerProducts.Product").Include("CustomerDistributions.CustomerProduct.Product").Where(p => p.ID == CustomerID).SingleOrDefault();
             }
         }
 
@@ -1038,8 +1029,7 @@ namespace DorvoFen
             slqData.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString; ;
             ListDictionary ldPram = new ListDictionary();            
             ldPram.Add("@CustomerID", CustomerID);
-            int returnResult = (int)slqData.LoadFromSqlScalar("sp_get_distributionCount",ldPram);
-            return returnResult;
+            return (int)slqData.LoadFromSqlScalar("sp_get_distributionCount",ldPram);
         }
 
 
@@ -1090,8 +1080,7 @@ namespace DorvoFen
         {
             using (CallBizEntities callBizDBContext = new CallBizEntities())
             {
-                Company comp = callBizDBContext.Companies.FirstOrDefault(c => c.ID == companyID);
-                return comp;
+                return callBizDBContext.Companies.FirstOrDefault(c => c.ID == companyID);
             }
         }
 
@@ -1123,8 +1112,7 @@ namespace DorvoFen
             }
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer currentCustomer = dbContext.Customers.SingleOrDefault(p => p.ReshetCallTag == Tag && p.IsActive == true);
-                return currentCustomer;
+                return dbContext.Customers.SingleOrDefault(p => p.ReshetCallTag == Tag && p.IsActive == true);
             }
         }
     }

@@ -49,8 +49,7 @@ namespace DorvoFen
         public Call GetCallByID(int callId)
         {
             var _callsManager = new CallsManager();
-            var call = _callsManager.GetCallsByID2(callId);
-            return call;
+            return _callsManager.GetCallsByID2(callId);
         }
         public string GetEndClientSmsViewMessageByID(Call call, ref string strPhone)
         {
@@ -404,16 +403,14 @@ namespace DorvoFen
         {
             var mapArguments = new ListDictionary();
             mapArguments.Add("@CustomerID", customerId);
-            DataTable result = _sqlProviders.LoadFromSqlDataTable("EndClient.SP_GetEndClientSmsPtrofile", mapArguments);
-            return result;
+            return _sqlProviders.LoadFromSqlDataTable("EndClient.SP_GetEndClientSmsPtrofile", mapArguments);
         }
         private bool FixEndClientSmsPtrofile(int formId, string strTemplate)
         {
             var mapArguments = new ListDictionary();
             mapArguments.Add("@FormID", formId);
             mapArguments.Add("@Message", strTemplate);
-            bool result = _sqlProviders.LoadFromSql("EndClient.SP_FixEndClientSmsPtrofile", mapArguments);
-            return result;
+            return _sqlProviders.LoadFromSql("EndClient.SP_FixEndClientSmsPtrofile", mapArguments);
         }
 
         public string GetEndClientPhone(Call call)
@@ -513,8 +510,7 @@ namespace DorvoFen
         {
             var mapArguments = new ListDictionary();
             mapArguments.Add("@FormID", formId);
-            string result = (string)_sqlProviders.LoadFromSqlScalar("EndClient.SP_GetTemplateMessageByFormID", mapArguments);
-            return result;
+            return (string)_sqlProviders.LoadFromSqlScalar("EndClient.SP_GetTemplateMessageByFormID", mapArguments);
         }
         public bool DeleteSmsEndClientService(int customerId)
         {

@@ -66,11 +66,9 @@ namespace DorvoFen
         /// </summary>
         public static bool ValidateSheet(Sheet f)
         {
-            bool b;
             if (f == null)
                 return false;
-            b = f.CategoryID != 0;
-            return b;
+            return f.CategoryID != 0;
         }
 
         public Sheet GetSheetBySheetId(int SheetId)

@@ -21,12 +21,9 @@ namespace DorvoFen
                 string encryptedPassword = EncryptManagement.PasswordEncrypt(password);
                 // SingleOrDefault throws if two active users share the username and encrypted
                 // password, and returns null when none match.
-                User user = context.Users
+                return context.Users
                     .Include("UsersAgents")
                     .SingleOrDefault(u => u.Username == username.Trim() && u.Password == encryptedPassword.Trim() && u.IsActive == true);
-
-
-                return user;
             }
         }
 

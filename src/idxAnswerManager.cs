@@ -20,14 +20,13 @@ namespace DorvoFen
 
             // The casts throw if ID or txtValue comes back as DBNull, so the procedure must return
             // both columns non-null.
-            idxAnswer[] answers = dt.Rows.Cast<System.Data.DataRow>()
+            return dt.Rows.Cast<System.Data.DataRow>()
                 .Select(row => new idxAnswer
                 {
                     ID = (int)row["ID"],
                     txtValue = (string)row["txtValue"]
                 })
                 .ToArray();
-            return answers;
         }
 
         /// <summary>

@@ -44,14 +44,13 @@ namespace DorvoFen
             param.Add("@ID",lastID);
             DataTable dt = sp.LoadFromSqlDataTable("sp_get_idxQuestions", param);
 
-            idxQuestion[] questions = dt.Rows.Cast<System.Data.DataRow>()
+            return dt.Rows.Cast<System.Data.DataRow>()
                 .Select(row => new idxQuestion
                 {
                     ID = (int)row["ID"],
                     txtValue = (string)row["txtValue"]
                 })
                 .ToArray();
-            return questions;
         }
 
         /// <summary>
