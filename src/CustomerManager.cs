@@ -686,7 +686,7 @@ namespace DorvoFen
                     trackcustomerWarningsList.Add(wac);
                 }
 
-                customer.WarningsByCustomers = trackcustomerWarningsList as TrackableCollection<WarningsByCustomer>;
+                customer.WarningsByCustomers = trackcustomerWarningsList;
 
 
                 // Get all department , categories and call scripts.
@@ -704,7 +704,7 @@ namespace DorvoFen
                         trackdepWarningsList.Add(wag);
                     }
 
-                    depsList[i].WarningsByDepartments = trackdepWarningsList as TrackableCollection<WarningsByDepartment>;
+                    depsList[i].WarningsByDepartments = trackdepWarningsList;
                 }
                 foreach (Department dep in depsList)
                 {
@@ -726,7 +726,7 @@ namespace DorvoFen
                             trackWarningsByCatList.Add(wag);
                         }
 
-                        catListTelList[i].WarningsByCategories = trackWarningsByCatList as TrackableCollection<WarningsByCategory>;
+                        catListTelList[i].WarningsByCategories = trackWarningsByCatList;
                     }
 
                     foreach (Category c in catListTelList)
@@ -747,7 +747,7 @@ namespace DorvoFen
                             {
                                 trackWarningsByFormList.Add(wag);
                             }
-                            sheetList[i].WarningsByForms = trackWarningsByFormList as TrackableCollection<WarningsByForm>;
+                            sheetList[i].WarningsByForms = trackWarningsByFormList;
                         }
 
                         foreach (Sheet s in sheetList)
@@ -781,7 +781,7 @@ namespace DorvoFen
                                         trackWarningsByQList.Add(wag);
                                     }
 
-                                    qList[i].WarningsByQuestions = trackWarningsByQList as TrackableCollection<WarningsByQuestion>;
+                                    qList[i].WarningsByQuestions = trackWarningsByQList;
 
                                     for (int j = 0; j < qList[i].QuestionAnswers.Count; j++)
                                     {
@@ -795,7 +795,7 @@ namespace DorvoFen
                                             trackWarningsByAnswerList.Add(wag);
                                         }
 
-                                        qList[i].QuestionAnswers[j].WarningsByAnswers = trackWarningsByAnswerList as TrackableCollection<WarningsByAnswer>;
+                                        qList[i].QuestionAnswers[j].WarningsByAnswers = trackWarningsByAnswerList;
                                     }
                                 }
 
@@ -983,7 +983,7 @@ namespace DorvoFen
             string FileName = "";
             if (FilesUrl[FilesUrl.Length - 1].IndexOf(".mp3") > -1 && FilesUrl[FilesUrl.Length - 1].Trim().IndexOfAny(Path.GetInvalidFileNameChars()) < 0)
             {
-                FileName = FilesUrl[FilesUrl.Length - 1].ToString().Trim();
+                FileName = FilesUrl[FilesUrl.Length - 1].Trim();
                 if (System.IO.File.Exists(WorkFolder + "/" + CustomerID.ToString() + "/" + FileName))
                 {
                     dateContent += "4:exists=" + WorkFolder + "\\" + CustomerID.ToString() + "\\" + FileName + ";";
