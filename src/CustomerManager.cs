@@ -255,9 +255,9 @@ namespace DorvoFen
                 foreach (Department dep in depsList)
                 {
                     TrackableCollection<Category> catList = new TrackableCollection<Category>();
-                    List<Category> catListTelList = dbContext.Categories.Where(i => i.DepartmentID == dep.ID && i.IsActive == true).ToList();
+                    List<Category> activeCategories = dbContext.Categories.Where(i => i.DepartmentID == dep.ID && i.IsActive == true).ToList();
 
-                    foreach (Category c in catListTelList)
+                    foreach (Category c in activeCategories)
                     {
                         TrackableCollection<Sheet> trackSheetList = new TrackableCollection<Sheet>();
                         List<Sheet> sheetList = dbContext.Sheets.Where(p => p.CategoryID == c.ID && p.IsActive == true).ToList();
@@ -711,13 +711,13 @@ namespace DorvoFen
                     TrackableCollection<Category> catList = new TrackableCollection<Category>();
 
                     //Get all categorys by department id and active == true
-                    List<Category> catListTelList = dbEntities.Categories.Where(i => i.DepartmentID == dep.ID && i.IsActive == true).ToList();
+                    List<Category> activeCategories = dbEntities.Categories.Where(i => i.DepartmentID == dep.ID && i.IsActive == true).ToList();
 
                     //Get warnings by category
                     int catID;
-                    for (int i = 0; i < catListTelList.Count; i++)
+                    for (int i = 0; i < activeCategories.Count; i++)
                     {
-                        catID = catListTelList[i].ID;
+                        catID = activeCategories[i].ID;
                         TrackableCollection<WarningsByCategory> trackWarningsByCatList = new TrackableCollection<WarningsByCategory>();
                         List<WarningsByCategory> WarningsByCatList = dbEntities.WarningsByCategories.Where(p => p.CustomerID == customer.ID && p.RelationId == catID && p.IsActive == true && ((p.EndDate > System.DateTime.Now) || (p.EndDate == null))).ToList();
 
@@ -726,10 +726,10 @@ namespace DorvoFen
                             trackWarningsByCatList.Add(wag);
                         }
 
-                        catListTelList[i].WarningsByCategories = trackWarningsByCatList;
+                        activeCategories[i].WarningsByCategories = trackWarningsByCatList;
                     }
 
-                    foreach (Category c in catListTelList)
+                    foreach (Category c in activeCategories)
                     {
                         c.Department = null;
                         TrackableCollection<Sheet> trackSheetList = new TrackableCollection<Sheet>();
