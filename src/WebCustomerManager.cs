@@ -32,7 +32,7 @@ namespace DorvoFen
         public int SaveWebCustomer(WebCustomer customerFromClient)
         {
             //BundleType { 1:Human, 2:Pasgo }
-            if (customerFromClient.BundleType != 1 && customerFromClient.BundleType != 2)
+            if (customerFromClient.BundleType != (int)BundleType.Human && customerFromClient.BundleType != (int)BundleType.Pasgo)
                 throw new Exception(string.Format("BundleType {0} is not defined", customerFromClient.BundleType));
 
             using (CallBizEntities context = new CallBizEntities())
@@ -465,8 +465,8 @@ namespace DorvoFen
         /// </summary>
         public GeneralListItems WebLoginDeshBoars(int Subscriber, string password)
         {
-            GeneralListItems newretu = new GeneralListItems();
-            newretu.OrderID = 0;
+            GeneralListItems loginResult = new GeneralListItems();
+            loginResult.OrderID = 0;
             using (CallBizEntities context = new CallBizEntities())
             {
                 //check if active
@@ -478,21 +478,21 @@ namespace DorvoFen
                     int RedirectCount = c.CustomerProducts.Count(p => p.ProductID == 13);
                     if (RedirectCount == 0) // dont have 51 products: log ok but rerdirect to "other"
                     {
-                        newretu.ID = -1;//logis ok BUT redirect to "other"
+                        loginResult.ID = -1;//logis ok BUT redirect to "other"
                     }
                     else
                     {
-                        newretu.ID = c.ID;//log and go forward to desh bord
-                        newretu.OrderID = (!c.IsMessageDeshVisible.HasValue) ? 1 : Input.Num(c.IsMessageDeshVisible);
+                        loginResult.ID = c.ID;//log and go forward to desh bord
+                        loginResult.OrderID = (!c.IsMessageDeshVisible.HasValue) ? 1 : Input.Num(c.IsMessageDeshVisible);
 
                         
                     }
                 }
                 else {//email/subscriber not exist in sql OR not active
-                    newretu.ID = 0;
+                    loginResult.ID = 0;
                 }
             }
-            return newretu;
+            return loginResult;
         }
 
         /// <summary>
@@ -501,12 +501,12 @@ namespace DorvoFen
         /// </summary>
         public void SetCustomerLoginMessage(int CustomerID)
         {
-            SqlProviders SqlProviders1 = new SqlProviders();
-            SqlProviders1.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
+            SqlProviders providers = new SqlProviders();
+            providers.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
             ListDictionary parameters = new ListDictionary();
             parameters.Add("@CustomerID", CustomerID);
 
-            SqlProviders1.LoadFromSql("sp_set_customer_login_message", parameters);
+            providers.LoadFromSql("sp_set_customer_login_message", parameters);
         }
 
     }
