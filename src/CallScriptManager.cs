@@ -131,14 +131,14 @@ namespace DorvoFen
                         int valueNextQ = questionanswer.NextQuestion == null ? 0 : Input.Num(questionanswer.NextQuestion.ValueID);
                         // A next question found by ValueID takes priority; the direct
                         // NextQuestionID is used only when no ValueID is present.
-                        int NextQuestionIDDummy = valueNextQ > 0 ? 0 : Input.Num(questionanswer.NextQuestionID);
-                        bool flagParaToInsert = true;
+                        int NextQuestionID = valueNextQ > 0 ? 0 : Input.Num(questionanswer.NextQuestionID);
+                        bool insertAnswer = true;
                         //Before insert check that there is veil response
-                        if (valueNextQ == 0 && NextQuestionIDDummy == 0 && QuestionAnswerID == 0 && questionanswer.ValueID == -999)
+                        if (valueNextQ == 0 && NextQuestionID == 0 && QuestionAnswerID == 0 && questionanswer.ValueID == -999)
                         {
-                            flagParaToInsert = false;
+                            insertAnswer = false;
                         }
-                        if (flagParaToInsert)
+                        if (insertAnswer)
                         {
                             //Save QuestionAnswer
                             listDic = new ListDictionary();
@@ -146,7 +146,7 @@ namespace DorvoFen
                             listDic.Add("@QuestionValueID", question.ValueID);
 
                             listDic.Add("@NextQuestionValueID", valueNextQ);
-                            listDic.Add("@NextQuestionID", NextQuestionIDDummy);
+                            listDic.Add("@NextQuestionID", NextQuestionID);
 
                             listDic.Add("@AnswerValueID", questionanswer.ValueID);
                             listDic.Add("@QuestionAnswerID", QuestionAnswerID);
