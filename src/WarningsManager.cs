@@ -95,12 +95,12 @@ namespace DorvoFen
                        int qid = callscript[i].Questions[j].ID;
                        // Question warnings use relation type 5 and answer warnings use relation
                        // type 6.
-                       Warning[] w = context.Warnings.Where(p => p.RelationType == 5 && p.RelationId == qid).ToArray();
-                       for (int y = 0; y < w.Length; y++)
+                       Warning[] questionWarnings = context.Warnings.Where(p => p.RelationType == 5 && p.RelationId == qid).ToArray();
+                       for (int y = 0; y < questionWarnings.Length; y++)
                        {
-                           w[y].IsActive = false;
-                           w[y].MarkAsModified();
-                           context.Warnings.ApplyChanges(w[y]);
+                           questionWarnings[y].IsActive = false;
+                           questionWarnings[y].MarkAsModified();
+                           context.Warnings.ApplyChanges(questionWarnings[y]);
                            // Each warning is saved as soon as it is changed, so a failure partway
                            // leaves the earlier ones already deactivated.
                            context.SaveChanges();
@@ -110,12 +110,12 @@ namespace DorvoFen
                        for (int z = 0; z < callscript[i].Questions[j].QuestionAnswers.Count; z++)
                        {
                            int qaid = callscript[i].Questions[j].QuestionAnswers[z].ID;
-                           Warning[] w2 = context.Warnings.Where(p => p.RelationType == 6 && p.RelationId == qaid).ToArray();
-                           for (int k = 0; k < w2.Length; k++)
+                           Warning[] answerWarnings = context.Warnings.Where(p => p.RelationType == 6 && p.RelationId == qaid).ToArray();
+                           for (int k = 0; k < answerWarnings.Length; k++)
                            {
-                               w2[k].IsActive = false;
-                               w2[k].MarkAsModified();
-                               context.Warnings.ApplyChanges(w2[k]);
+                               answerWarnings[k].IsActive = false;
+                               answerWarnings[k].MarkAsModified();
+                               context.Warnings.ApplyChanges(answerWarnings[k]);
                                context.SaveChanges();
                                context.AcceptAllChanges();
                            }
