@@ -84,25 +84,23 @@ namespace DorvoFen
         /// </summary>
         public Dictionary<int,string> GetQuestionByIdx_CallScriptId(CallScript s)
         {
-            Dictionary<int, string> d = new Dictionary<int, string>();
             if(s.ID==0)
                 return null;
 
-            d = s.Questions.Where(q => q.CallScriptID == s.ID).ToDictionary(p => p.ValueID, p => p.idxQuestion.txtValue);
-            return d;
+            return s.Questions.Where(q => q.CallScriptID == s.ID).ToDictionary(p => p.ValueID, p => p.idxQuestion.txtValue);
         }
 
-        public Dictionary<int,string>GetQuestionByIdx_QuestionArr(Question[] q)
+        public Dictionary<int,string>GetQuestionByIdx_QuestionArr(Question[] questions)
         {
             Dictionary<int, string> d = new Dictionary<int, string>();
             // An empty array gives null rather than an empty dictionary; duplicate ValueIDs make
             // Add throw.
-            if (q.Length==0)
+            if (questions.Length==0)
                 return null;
 
-            foreach (Question Q in q)
+            foreach (Question question in questions)
             {
-                d.Add(Q.ValueID, Q.idxQuestion.txtValue);
+                d.Add(question.ValueID, question.idxQuestion.txtValue);
             }
             return d;
         }
