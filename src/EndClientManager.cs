@@ -438,10 +438,10 @@ namespace DorvoFen
 
                 if (formId > 0)
                 {
-                    var callScriptBLL = new CBInternalService();
+                    var service = new CBInternalService();
                     if (callScript == null)
                     {
-                        callScript = callScriptBLL.GetCallScriptByFormID(formId);
+                        callScript = service.GetCallScriptByFormID(formId);
                     }
 
                     if (callScript != null)
