@@ -55,13 +55,13 @@ namespace DorvoFen
         public void setCharge(int Month, int Year)
         {
 
-            DateTime dat = new DateTime(Year, Month, 1);
+            DateTime firstDay = new DateTime(Year, Month, 1);
             ListDictionary parameters = new ListDictionary();
 
             SqlProviders lobjSqlFunction = new SqlProviders();
             lobjSqlFunction.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString;
             parameters = new ListDictionary();
-            parameters.Add("@firstDay", dat);
+            parameters.Add("@firstDay", firstDay);
             lobjSqlFunction.LoadFromSql("sp_set_Debits", parameters);
 
         }
