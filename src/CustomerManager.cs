@@ -34,19 +34,16 @@ namespace DorvoFen
             using (CallBizEntities dbContext = new CallBizEntities())
             {
                 // Query the database to check if the name already exist.
-                Customer returnCustomer = dbContext.Customers.SingleOrDefault(p => p.Title == CustomerName);
-                return returnCustomer;
+                return dbContext.Customers.SingleOrDefault(p => p.Title == CustomerName);
             }
         }
 
         public Customer CheckIfCustomerPhoneAlreadyExist(string phone)
         {
-            Customer exsistingCustomer = null;
             using (CallBizEntities dbContext = new CallBizEntities())
             {
                 // Query the database to check if the phone already exist.
-                exsistingCustomer = dbContext.Customers.SingleOrDefault(p => p.SubscriberNum == phone && p.IsActive == true);
-                return exsistingCustomer;
+                return dbContext.Customers.SingleOrDefault(p => p.SubscriberNum == phone && p.IsActive == true);
             }
         }
 
@@ -125,8 +122,7 @@ namespace DorvoFen
         {
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                int retPriority = dbContext.PriorityCustomers.Where(p => p.CustomerID == customerID).Select(p => p.PriorityCode).SingleOrDefault();
-                return retPriority;
+                return dbContext.PriorityCustomers.Where(p => p.CustomerID == customerID).Select(p => p.PriorityCode).SingleOrDefault();
             }
         }
 
@@ -138,8 +134,7 @@ namespace DorvoFen
         {
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer[] customersArr = dbContext.Customers.Where(p => p.IsActive == true).ToArray();
-                return customersArr;
+                return dbContext.Customers.Where(p => p.IsActive == true).ToArray();
             }
         }
 
@@ -193,8 +188,7 @@ namespace DorvoFen
             { return null; }
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer customer = dbContext.Customers.SingleOrDefault(p => p.ID == CustomerId && p.IsActive == isActive);
-                return customer;
+                return dbContext.Customers.SingleOrDefault(p => p.ID == CustomerId && p.IsActive == isActive);
             }
         }
 
@@ -261,9 +255,9 @@ namespace DorvoFen
                 foreach (Department dep in depsList)
                 {
                     TrackableCollection<Category> catList = new TrackableCollection<Category>();
-                    List<Category> catListTelList = dbContext.Categories.Where(i => i.DepartmentID == dep.ID && i.IsActive == true).ToList();
+                    List<Category> activeCategories = dbContext.Categories.Where(i => i.DepartmentID == dep.ID && i.IsActive == true).ToList();
 
-                    foreach (Category c in catListTelList)
+                    foreach (Category c in activeCategories)
                     {
                         TrackableCollection<Sheet> trackSheetList = new TrackableCollection<Sheet>();
                         List<Sheet> sheetList = dbContext.Sheets.Where(p => p.CategoryID == c.ID && p.IsActive == true).ToList();
@@ -692,7 +686,7 @@ namespace DorvoFen
                     trackcustomerWarningsList.Add(wac);
                 }
 
-                customer.WarningsByCustomers = trackcustomerWarningsList as TrackableCollection<WarningsByCustomer>;
+                customer.WarningsByCustomers = trackcustomerWarningsList;
 
 
                 // Get all department , categories and call scripts.
@@ -710,20 +704,20 @@ namespace DorvoFen
                         trackdepWarningsList.Add(wag);
                     }
 
-                    depsList[i].WarningsByDepartments = trackdepWarningsList as TrackableCollection<WarningsByDepartment>;
+                    depsList[i].WarningsByDepartments = trackdepWarningsList;
                 }
                 foreach (Department dep in depsList)
                 {
                     TrackableCollection<Category> catList = new TrackableCollection<Category>();
 
                     //Get all categorys by department id and active == true
-                    List<Category> catListTelList = dbEntities.Categories.Where(i => i.DepartmentID == dep.ID && i.IsActive == true).ToList();
+                    List<Category> activeCategories = dbEntities.Categories.Where(i => i.DepartmentID == dep.ID && i.IsActive == true).ToList();
 
                     //Get warnings by category
                     int catID;
-                    for (int i = 0; i < catListTelList.Count; i++)
+                    for (int i = 0; i < activeCategories.Count; i++)
                     {
-                        catID = catListTelList[i].ID;
+                        catID = activeCategories[i].ID;
                         TrackableCollection<WarningsByCategory> trackWarningsByCatList = new TrackableCollection<WarningsByCategory>();
                         List<WarningsByCategory> WarningsByCatList = dbEntities.WarningsByCategories.Where(p => p.CustomerID == customer.ID && p.RelationId == catID && p.IsActive == true && ((p.EndDate > System.DateTime.Now) || (p.EndDate == null))).ToList();
 
@@ -732,10 +726,10 @@ namespace DorvoFen
                             trackWarningsByCatList.Add(wag);
                         }
 
-                        catListTelList[i].WarningsByCategories = trackWarningsByCatList as TrackableCollection<WarningsByCategory>;
+                        activeCategories[i].WarningsByCategories = trackWarningsByCatList;
                     }
 
-                    foreach (Category c in catListTelList)
+                    foreach (Category c in activeCategories)
                     {
                         c.Department = null;
                         TrackableCollection<Sheet> trackSheetList = new TrackableCollection<Sheet>();
@@ -753,7 +747,7 @@ namespace DorvoFen
                             {
                                 trackWarningsByFormList.Add(wag);
                             }
-                            sheetList[i].WarningsByForms = trackWarningsByFormList as TrackableCollection<WarningsByForm>;
+                            sheetList[i].WarningsByForms = trackWarningsByFormList;
                         }
 
                         foreach (Sheet s in sheetList)
@@ -787,7 +781,7 @@ namespace DorvoFen
                                         trackWarningsByQList.Add(wag);
                                     }
 
-                                    qList[i].WarningsByQuestions = trackWarningsByQList as TrackableCollection<WarningsByQuestion>;
+                                    qList[i].WarningsByQuestions = trackWarningsByQList;
 
                                     for (int j = 0; j < qList[i].QuestionAnswers.Count; j++)
                                     {
@@ -801,7 +795,7 @@ namespace DorvoFen
                                             trackWarningsByAnswerList.Add(wag);
                                         }
 
-                                        qList[i].QuestionAnswers[j].WarningsByAnswers = trackWarningsByAnswerList as TrackableCollection<WarningsByAnswer>;
+                                        qList[i].QuestionAnswers[j].WarningsByAnswers = trackWarningsByAnswerList;
                                     }
                                 }
 
@@ -843,8 +837,7 @@ namespace DorvoFen
             using (CallBizEntities dbContext = new CallBizEntities())
             {
                 //Query for relevant warnings
-                Warning[] warnings = dbContext.Warnings.Where(c => c.IsActive == true && c.CustomerID == CustomerId && ((c.EndDate > System.DateTime.Now) || (c.EndDate == null))).ToArray();
-                return warnings;
+                return dbContext.Warnings.Where(c => c.IsActive == true && c.CustomerID == CustomerId && ((c.EndDate > System.DateTime.Now) || (c.EndDate == null))).ToArray();
             }
         }
         #endregion
@@ -860,8 +853,7 @@ namespace DorvoFen
         {
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer currCustomer = dbContext.Customers.Include("CustomerPayWays").Where(p => p.ID == CustomerID).SingleOrDefault();
-                return currCustomer;
+                return dbContext.Customers.Include("CustomerPayWays").Where(p => p.ID == CustomerID).SingleOrDefault();
             }
         }
         #endregion
@@ -872,8 +864,7 @@ namespace DorvoFen
         {
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer currCustomer = dbContext.Customers.Include("CustomerProducts.Product").Include("CustomerDistributions.CustomerProduct.Product").Where(p => p.ID == CustomerID).SingleOrDefault();
-                return currCustomer;
+                return dbContext.Customers.Include("CustomerProducts.Product").Include("CustomerDistributions.CustomerProduct.Product").Where(p => p.ID == CustomerID).SingleOrDefault();
             }
         }
 
@@ -992,7 +983,7 @@ namespace DorvoFen
             string FileName = "";
             if (FilesUrl[FilesUrl.Length - 1].IndexOf(".mp3") > -1 && FilesUrl[FilesUrl.Length - 1].Trim().IndexOfAny(Path.GetInvalidFileNameChars()) < 0)
             {
-                FileName = FilesUrl[FilesUrl.Length - 1].ToString().Trim();
+                FileName = FilesUrl[FilesUrl.Length - 1].Trim();
                 if (System.IO.File.Exists(WorkFolder + "/" + CustomerID.ToString() + "/" + FileName))
                 {
                     dateContent += "4:exists=" + WorkFolder + "\\" + CustomerID.ToString() + "\\" + FileName + ";";
@@ -1038,8 +1029,7 @@ namespace DorvoFen
             slqData.RawConnectionString = ConfigurationManager.ConnectionStrings["SqlCallbiz"].ConnectionString; ;
             ListDictionary ldPram = new ListDictionary();            
             ldPram.Add("@CustomerID", CustomerID);
-            int returnResult = (int)slqData.LoadFromSqlScalar("sp_get_distributionCount",ldPram);
-            return returnResult;
+            return (int)slqData.LoadFromSqlScalar("sp_get_distributionCount",ldPram);
         }
 
 
@@ -1090,8 +1080,7 @@ namespace DorvoFen
         {
             using (CallBizEntities callBizDBContext = new CallBizEntities())
             {
-                Company comp = callBizDBContext.Companies.FirstOrDefault(c => c.ID == companyID);
-                return comp;
+                return callBizDBContext.Companies.FirstOrDefault(c => c.ID == companyID);
             }
         }
 
@@ -1123,8 +1112,7 @@ namespace DorvoFen
             }
             using (CallBizEntities dbContext = new CallBizEntities())
             {
-                Customer currentCustomer = dbContext.Customers.SingleOrDefault(p => p.ReshetCallTag == Tag && p.IsActive == true);
-                return currentCustomer;
+                return dbContext.Customers.SingleOrDefault(p => p.ReshetCallTag == Tag && p.IsActive == true);
             }
         }
     }
