@@ -1266,8 +1266,7 @@ namespace DorvoFen
                     int lastColumnCount = -1;
                     int lastRowWrited = 0;
                     DataView dv = new DataView(dtEx);
-                    DataTable formIDs = new DataTable();
-                    formIDs = dv.ToTable(true, "FormID");
+                    DataTable formIDs = dv.ToTable(true, "FormID");
                     int _FormID = 0;
                     int _callscriptid = 0;
                     int titleCallScriptID = 0;
